@@ -1,0 +1,14 @@
+namespace ALROREN.Park.AbnormalData
+{
+    /// <summary>
+    /// Keeps all the base SQL Server behaviour and adds only its own type for this deployment.
+    /// </summary>
+    public class AbnormalDataDaoCsSqlServer : AbnormalDataDaoSqlServer
+    {
+        #region constructor
+        public AbnormalDataDaoCsSqlServer(CarSafe.Common.Data.DbContext db) : base(db)
+        {
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+using CarSafe.Common.Data;
+
+namespace ALROREN.Park.BookingOrder
+{
+    public class BookingOrderDaoCsSqlServer : BookingOrderDaoSqlServer
+    {
+        public BookingOrderDaoCsSqlServer(DbContext db) : base(db) { }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using carsafe.os.Util;
+using CA.Center.Comm;
+using CarSafe.Common.Data;
+using CarSafe.Common.Data.SqlClient;
+
+namespace ALROREN.Park.TollDevice
+{
+    /// <summary>
+    /// The Data Access Object implementation for TollDeviceDaoSqlServer.
+    /// </summary>
+    public class TollDeviceDaoCsSqlServer : TollDeviceDaoSqlServer
+    {
+        /// <summary>
+        /// Adds no behaviour; the base implementation does all the work. The DbContext passed in is
+        /// forwarded unchanged.
+        /// </summary>
+        public TollDeviceDaoCsSqlServer(DbContext db)
+            : base(db)
+        {
+        }
+    }
+}

@@ -1,0 +1,431 @@
+using ALROREN.Service.NorretecBestPay.Request;
+using ALROREN.Service.NorretecBestPay.Response;
+using Newtonsoft.Json.Linq;
+using System;
+using g = System.Collections.Generic;
+
+namespace ALROREN.Service.Handlers.Customs
+{
+    public class ParkMCardOrderCreateHandler : HandlerBase
+    {
+        public ParkMCardOrderCreateHandler(Configurations.ServiceItemElement config)
+            : base(config)
+        { }
+
+        public override Center.Comm.Packets.JsonPacket Handle(Center.Comm.Packets.JsonPacket req)
+        {
+            if (req.Data == null)
+            {
+                throw new Exception("参数为空");
+            }
+
+            int credentialType = 0;
+            string credential = null;
+
+            ALROREN.Center.WSModel.OrderModel order = new Center.WSModel.OrderModel();
+            order.ChargeType = Center.WSModel.ChargeType.Normal;
+            order.ChargeStartTime = DateTime.Now;
+
+            if (req.Data["credentialType"] == null || req.Data["credentialType"].ToString() == "")
+            {
+                throw new Exception("凭证类型为空");
+            }
+            else
+            {
+                credentialType = int.Parse(req.Data["credentialType"].ToString());
+            }
+
+            if (req.Data["credential"] == null || req.Data["credential"].ToString() == "")
+            {
+                throw new Exception("凭证为空");
+            }
+            else
+            {
+                credential = req.Data["credential"].ToString();
+            }
+
+            if (credentialType == 1)
+            {
+                order.VoucherType = 1;
+                order.BarCode = credential;
+                order.LicensePlate = credential;
+                order.CardMaterial = 4;
+            }
+            else
+            {
+                order.VoucherType = 4;
+                order.BarCode = credential;
+                order.CardID = credential;
+                order.CardMaterial = 1;
+            }           
+
+            if (req.Data["aeceivable"] == null || req.Data["aeceivable"].ToString() == "")
+            {
+                throw new Exception("应收金额为空");
+            }
+            else
+            {
+                order.Receivable = Convert.ToDecimal(req.Data["aeceivable"].ToString());
+            }
+
+            if (req.Data["amount"] == null || req.Data["amount"].ToString() == "")
+            {
+                throw new Exception("实收金额为空");
+            }
+            else
+            {
+                order.Amount = Convert.ToDecimal(req.Data["amount"].ToString());
+            }
+
+            if (req.Data["preExpireDate"] == null || req.Data["preExpireDate"].ToString() == "")
+            {
+                throw new Exception("缴费前的过期时间为空");
+            }
+            else
+            {
+                order.InDate = Convert.ToDateTime(req.Data["preExpireDate"].ToString());
+            }
+
+            if (req.Data["currExpireDate"] == null || req.Data["currExpireDate"].ToString() == "")
+            {
+                throw new Exception("缴费后的过期时间为空");
+            }
+            else
+            {
+                order.OutDate = Convert.ToDateTime(req.Data["currExpireDate"].ToString());
+            }
+
+            if (req.Data["payMonth"] == null || req.Data["payMonth"].ToString() == "")
+            {
+            }
+            else
+            {
+                order.PayMonth = Convert.ToInt32(req.Data["payMonth"].ToString());
+            }
+
+            Pub.PubFactory pubFactory = new Pub.PubFactory();
+            Pub.SysInfoSet.ISysInfoSetService sysInfoSetService = pubFactory.GetService<Pub.SysInfoSet.ISysInfoSetService>();
+
+            string mcardmaxExtensionDays = sysInfoSetService.GetItemValue("Parking", "MaxNaturalDaysForMonthCardExtension");
+            int maxDays = 0;
+            if (!string.IsNullOrWhiteSpace(mcardmaxExtensionDays) && int.TryParse(mcardmaxExtensionDays, out maxDays) && maxDays > 0)
+            {
+                if (DateTime.Now > order.InDate)
+                {
+                    if ((order.OutDate - DateTime.Now).TotalDays > maxDays)
+                    {
+                        throw new Exception(string.Format("月卡有效期不得大于当前{0}个自然日!", maxDays));
+                    }
+                }
+                else
+                {
+                    if ((order.InDate - DateTime.Now).TotalDays + (order.OutDate - order.InDate).TotalDays > maxDays)
+                    {
+                        throw new Exception(string.Format("月卡有效期不得大于当前{0}个自然日!", maxDays));
+                    }
+                }
+            }
+
+            if (order.PayMonth > 0)
+            {
+                int maxChargeMonths = sysInfoSetService.GetMaxMCardChargeMonths();
+                if (maxChargeMonths > 0 && order.PayMonth > maxChargeMonths)
+                {
+                    throw new Exception(string.Format("缴费月数最大为{0}", maxChargeMonths));
+                }
+            }
+
+            if (req.Data["payType"] == null || req.Data["payType"].ToString() == "")
+            {
+                order.PayType = Center.WSModel.PayType.nopay;  //不知道支付类型时，设置为未支付
+            }
+            else
+            {
+                order.PayType = (Center.WSModel.PayType)Convert.ToInt32(req.Data["payType"].ToString());
+            }
+
+            if (req.Data["isGroupCharge"] != null && req.Data["isGroupCharge"].ToString() != "")
+            {
+                order.IsGroupCharge = Convert.ToBoolean(req.Data["isGroupCharge"].ToString());
+            }
+
+            if (req.Data["groupID"] != null && req.Data["groupID"].ToString() != "")
+            {
+                order.GroupID = Convert.ToInt32(req.Data["groupID"].ToString());
+            }
+
+            if (req.Data["wsNo"] != null && req.Data["wsNo"].ToString() != "")
+            {
+                order.WorkStationNo = req.Data["wsNo"].ToString();
+            }
+
+            if (req.Data["remark"] != null && req.Data["remark"].ToString() != "")
+            {
+                order.Remark = req.Data["remark"].ToString();
+            }
+
+            Center.Comm.Packets.ResJsonPacket resPacket = new Center.Comm.Packets.ResJsonPacket();
+
+            Park.ParkFactory factory = new Park.ParkFactory();
+            Park.Order.IOrderService orderService = factory.GetService<Park.Order.IOrderService>();
+            orderService.SystemType = factory.SystemType;
+            try
+            {
+                Park.Parameter parameter = new Park.Parameter();
+                parameter.Credential = credential;
+                parameter.CredentialType = credentialType;
+                Park.MCardCharge.ICharger charger = factory.CreateMCardCharger();
+                Park.MCardCharge.InfoResult result = charger.GetCardInfo(parameter);
+                if (result == null)
+                    throw new Exception("未找到卡片信息");
+                if (!result.Success)
+                    throw new Exception(result.Message);
+
+                order.CardNo = result.CardNo;
+                order.CardID = result.CardID;
+                orderService.InsertOrder(order);
+
+                JObject jObj = new JObject();
+                jObj["orderNo"] = order.OrderNo;
+                jObj["cardNo"] = order.CardNo;
+                jObj["cardId"] = order.CardID;
+
+                resPacket.Data = jObj;
+                resPacket.Status = true;
+                resPacket.Code = 200;
+            }
+            catch (Exception ex)
+            {
+                resPacket.Code = 500;
+                resPacket.Message = ex.Message;
+            }
+
+            return resPacket;
+        }
+    }
+
+    public class NorretecMonthlyCardPaymentHandler : HandlerBase
+    {
+        public NorretecMonthlyCardPaymentHandler(Configurations.ServiceItemElement config)
+            : base(config)
+        { }
+        public override Center.Comm.Packets.JsonPacket Handle(Center.Comm.Packets.JsonPacket req)
+        {
+            Park.MCardCharge.ChargeParameter param = new Park.MCardCharge.ChargeParameter();
+            param.Credential = req.Data["plateNo"].ToString();
+            param.CredentialType = 1;
+            param.Number = req.Data["payMos"].ToObject<int>();
+            if (req.Data["paytype"] == null)
+            {
+                param.PayType = Center.WSModel.PayType.unknown;
+            }
+            else
+            {
+                param.PayType = (Center.WSModel.PayType)req.Data["paytype"].ToObject<int>();
+            }
+            Park.MCardCharge.ChargeResult chargeResult = null;
+            Center.Comm.Packets.NorretecResJsonPacket resPacket = new Center.Comm.Packets.NorretecResJsonPacket();
+            resPacket.Data = new JObject();
+            resPacket.Data["plateNo"] = req.Data["plateNo"].ToString();
+            resPacket.ErrorCode = "0";
+            try
+            {
+                using (Park.ParkFactory factory = new Park.ParkFactory(base.Conn))
+                {
+                    Park.MCardCharge.ICharger charger = factory.CreateMCardCharger();
+                    chargeResult = charger.Charge(param);
+                  
+                    Park.MCardCharge.InfoResult result = new Park.MCardCharge.InfoResult();
+                    result=charger.GetCardInfo(param);
+                    resPacket.Data["expireDate"] = result.ExpiryDate.ToString("yyyy-MM-dd");
+                }
+
+                if (chargeResult == null)
+                    throw new Exception("充值失败");
+                if (!chargeResult.Success)
+                {
+                    throw new Exception(chargeResult.Message);
+                }
+            }
+            catch (Exception ex)
+            {
+                resPacket.ErrorCode = "1"; //未知错误
+                resPacket.ErrorMsg = ex.Message;
+            }
+            return resPacket;
+        }
+    }
+
+    public class CatUpdatePlsMapHandler : HandlerBase
+    {
+        public CatUpdatePlsMapHandler(Configurations.ServiceItemElement config)
+            : base(config)
+        { }
+        public override Center.Comm.Packets.JsonPacket Handle(Center.Comm.Packets.JsonPacket req)
+        {
+            int areaId = 0;
+            if (req.Data == null)
+            {
+                return new Center.Comm.Packets.ResJsonPacket(false, 500, "参数为空");
+            }
+            else if (req.Data["areaId"] == null || !int.TryParse(req.Data["areaId"].ToString(), out areaId))
+            {
+                return new Center.Comm.Packets.ResJsonPacket(false, 500, "车场分区编号为空或非整型数字");
+            }
+            else if (req.Data["mapNo"] == null || string.IsNullOrEmpty(req.Data["mapNo"].ToString()))
+            {
+                return new Center.Comm.Packets.ResJsonPacket(false, 500, "地图编号为空");
+            }
+            else if (req.Data["imgData"] == null || string.IsNullOrEmpty(req.Data["imgData"].ToString()))
+            {
+                return new Center.Comm.Packets.ResJsonPacket(false, 500, "车位地图数据为空");
+            }
+
+            Center.Comm.Packets.ResJsonPacket jPacket = new Center.Comm.Packets.ResJsonPacket();
+            jPacket.Code = 200;
+            jPacket.Status = true;
+
+            try
+            {
+                Center.WSProxy.CAToneParkWebService client = Center.WSProxy.WSProxyFactory.GetCAToneParkWebService();
+                var result = client.UpdateBerthMap(areaId, 
+                    req.Data["mapNo"].ToString(), 
+                    req.Data["mapName"]==null?null:req.Data["mapName"].ToString(), 
+                    Convert.FromBase64String(req.Data["imgData"].ToString()));
+                if (result == null)
+                {
+                    throw new Exception("更新失败");
+                }
+
+                if (result.ErrCode != 0)
+                {
+                    if (result.ErrCode == 200) { jPacket.Code = 500; }
+                    else { jPacket.Code = result.ErrCode; }
+                    jPacket.Message = result.ErrMsg;
+                }
+            }
+            catch (Exception ex)
+            {
+                jPacket.Code = 500;
+                jPacket.Status = false;
+                jPacket.Message = ex.Message;
+            }
+
+            return jPacket;
+        }
+    }
+
+    public class ParkMCardInfoHandler : HandlerBase
+    {
+        public ParkMCardInfoHandler(Configurations.ServiceItemElement config)
+            : base(config)
+        { }
+
+        public override Center.Comm.Packets.JsonPacket Handle(Center.Comm.Packets.JsonPacket req)
+        {
+            Park.Parameter parameter = new Park.Parameter();
+            parameter.Credential = req.Data["credential"].ToString();
+            parameter.CredentialType = req.Data["credentialtype"].ToObject<int>();
+            int thenum = 0;
+            int flag = 0;
+            Park.MCardCharge.InfoResult result = null;
+            if (req.Data["number"] != null && req.Data["number"].ToString() != "")
+            {
+                thenum = int.Parse(req.Data["number"].ToString());
+            }
+
+            using (Park.ParkFactory factory = new Park.ParkFactory(base.Conn))
+            {
+                Park.MCardCharge.ICharger charger = factory.CreateMCardCharger();
+                result = charger.GetCardInfo(parameter);
+            }
+
+            if (result == null)
+                throw new Exception("未找到卡片信息");
+            if (!result.Success)
+                throw new Exception(result.Message);
+
+            if (req.Data["isGetInParkInfo"] != null && req.Data["isGetInParkInfo"].ToString() == "1")
+            {
+                Park.Car.ICarService carService = new Park.ParkFactory().GetService<Park.Car.ICarService>();
+                flag = carService.HasInPark(result.LicensePlate) ? 1 : 2;
+            }
+
+            if (ALROREN.Center.Comm.ConfigUtil.Get("monthcard.notallowcharge") == "true")
+            {
+                Park.Tariff.ITariffService service = new Park.ParkFactory().GetService<Park.Tariff.ITariffService>();
+                Park.Tariff.MonthTariffModel model = service.MonthTariffQuery(result.TariffID);
+                if (model?.Charge == 0)
+                {
+                    throw new Exception("月卡收费车型收费金额为0，不允许自助延期");
+                }
+            }
+
+            Center.Comm.Packets.ResJsonPacket resPacket = new Center.Comm.Packets.ResJsonPacket();
+            resPacket.Data = new JObject();
+            resPacket.Data["name"] = result.Name;
+            resPacket.Data["monthlyrent"] = result.MonthlyRent * (thenum < 1 ? 1 : thenum);
+            resPacket.Data["carno"] = result.LicensePlate;
+            resPacket.Data["expirydate"] = result.ExpiryDate.ToString("yyyy-MM-dd HH:mm:ss");
+            resPacket.Data["tariffid"] = result.TariffID.ToString();
+            resPacket.Data["UserNo"] = result.UserNo;
+            resPacket.Data["groupID"] = result.GroupID.ToString();
+            resPacket.Data["groupCardNum"] = result.GroupCardNum.ToString();
+            resPacket.Data["berth"] = result.Berth.ToString();
+            resPacket.Data["chargeBy"] = result.ChargeBy.ToString();
+            resPacket.Data["isInPark"] = flag.ToString();
+            if (thenum >= 1)
+            {
+                resPacket.Data["newexpirydate"] = Center.Comm.DateUtil.AddNaturalMonths(result.ExpiryDate, thenum).ToString("yyyy-MM-dd HH:mm:ss");
+            }
+            resPacket.Code = 200;
+            resPacket.Status = true;
+            return resPacket;
+        }
+    }
+    public class AlvebexGetFreeSpaceNumHandler : HandlerBase
+    {
+        public AlvebexGetFreeSpaceNumHandler(Configurations.ServiceItemElement config)
+            : base(config)
+        {
+
+        }
+
+        public override Center.Comm.Packets.JsonPacket Handle(Center.Comm.Packets.JsonPacket req)
+        {
+            int parkLotId = -1;
+            if (req.Data["parkId"] != null && req.Data["parkId"].ToString() != "")
+            {
+                if (!int.TryParse(req.Data["parkId"].ToString(), out parkLotId))
+                {
+                    throw new Exception("无效的车场ID");
+                }
+            }
+
+            AlvebexGetFreeSpaceNumResJsonPacket resPacket = new AlvebexGetFreeSpaceNumResJsonPacket();
+            try
+            {
+                Park.ParkFactory factory = new Park.ParkFactory();
+                Park.Car.ICarService carService = factory.GetService<Park.Car.ICarService>();
+                Park.Car.ParkLotSurplusInfo info = carService.GetParkLotSurplusInfo(parkLotId);
+                if (String.IsNullOrEmpty(info.AreaNo))
+                {
+                    Center.Configurations.CenterSection section = System.Configuration.ConfigurationManager.GetSection("c") as Center.Configurations.CenterSection;
+                    info.AreaId = int.Parse(section.Branch.No);
+                    info.AreaNo = section.Branch.Name;
+                }
+                resPacket.ParkLotSurplusInfos = new g::List<Park.Car.ParkLotSurplusInfo>();
+                resPacket.ParkLotSurplusInfos.Add(info);
+            }
+            catch (Exception ex)
+            {
+                resPacket.ResCode = 1;
+                resPacket.ResMsg = ex.Message;
+                tordenia.os.Util.Logger.GetRoot().Error("停车流量查询时出现错误", ex);
+            }
+
+            return resPacket;
+        }
+    }
+
+}

@@ -1,0 +1,58 @@
+using System;
+using ALROREN.Service.Configurations;
+using CA.Center.Comm.Packets;
+using System.Web;
+
+namespace ALROREN.Service.Handlers.Customs {
+    public class FaceBlacklistAddHandler  : HandlerBase
+    {
+        public FaceBlacklistAddHandler(ServiceItemElement config) : base(config) {
+
+        }
+
+        public override CA.Center.Comm.Packets.JsonPacket Handle(JsonPacket req) {
+
+            string uuId = "";
+
+            if (req.Data == null) {
+                throw new Exception("参数为空");
+            }
+
+            #region 用户注册号
+            if(req.Data["uuId"] == null || req.Data["uuId"].ToString() == "") {
+                throw new Exception("用户注册号为空");
+            } else {
+                uuId = req.Data["uuId"].ToString();
+            }
+            #endregion
+
+            CA.Center.Comm.Packets.ResJsonPacket res = new ResJsonPacket();
+            res.Code = (int)System.Net.HttpStatusCode.InternalServerError;
+            res.Status = false;
+            
+            try {
+                CA.Pub.PubFactory factory = new CA.Pub.PubFactory();
+                CA.Pub.Face.IFaceService faceService = factory.GetService<CA.Pub.Face.IFaceService>();
+              
+                CA.Pub.Face.FaceEnrollModel model = faceService.GetFaceEnrollById(uuId);
+                if (model == null) {
+                    res.Message = "添加人脸黑名单失败,该用户注册号不存在";
+                    return res;
+                }
+
+                res.Code = (int)System.Net.HttpStatusCode.OK;
+                res.Status = true;
+
+                CA.Center.WSProxy.ShakeWebService.ShakeSoapClient proxy = CA.Center.WSProxy.WSProxyFactory.GetShakeWebService();
+                proxy.ToBlack(uuId);// 调用ws的同步方法
+
+            } catch (Exception e) {
+                res.Message = e.Message;
+                CA.Center.Comm.Logger.GetRoot().Error("添加人脸黑名单时出现错误：", e);
+            }
+            
+            return res;
+        }
+
+    }
+}

@@ -1,0 +1,9 @@
+using TordeNia.CardSystem.Server.Packages;
+using CA.Center.Comm;
+
+namespace ALROREN.Service.Packages {
+    public class X5008ResPackage : ResPackage {
+        public X5008ResPackage() {
+        }
+    }
+}

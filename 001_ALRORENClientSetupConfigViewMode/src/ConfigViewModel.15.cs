@@ -1,5 +1,5 @@
 using ALROREN.Client.Setup.Config.Comm;
-using CarSafe.Common;
+using TordeNia.Common;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;

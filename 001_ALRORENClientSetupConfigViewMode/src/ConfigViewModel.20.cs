@@ -1,4 +1,4 @@
-using CA.Center.WSProxy.API;
+using ALROREN.Center.WSProxy.API;
 using System.Configuration.Install;
 using System.ComponentModel;
 using System.Windows;

@@ -1,8 +1,8 @@
 using System.ComponentModel;
 using System.Windows.Threading;
-using CarSafe.Common.Commands;
+using TordeNia.Common.Commands;
 using System.Windows;
-using CA.Center.WSModel.Device;
+using ALROREN.Center.WSModel.Device;
 using ALROREN.Client.Setup.Config.Models.Config;
 
 namespace ALROREN.Client.Setup.Config.ViewModels

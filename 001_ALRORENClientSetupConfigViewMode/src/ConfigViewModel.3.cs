@@ -1,4 +1,4 @@
-using CarSafe.Common;
+using TordeNia.Common;
 using Newtonsoft.Json.Linq;
 using System;
 using System.ComponentModel;

@@ -1,7 +1,7 @@
 using System;
 using System.Configuration;
 using System.Reflection;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using ALROREN.Park.Charge;
 using ALROREN.Park.Controller;
 using ALROREN.Park.MCardCharge;
@@ -12,10 +12,10 @@ using TordeNia.Common;
 using TordeNia.Common.Data;
 using ALROREN.Park.ScoreCard;
 using System.ServiceModel;
-using CA.Pub;
+using ALROREN.Pub;
 using log4net;
-using CA.Center.WSModel;
-using CA.Center.WSProxy;
+using ALROREN.Center.WSModel;
+using ALROREN.Center.WSProxy;
 using tordenia.os.Util;
 using RestSharp;
 namespace ALROREN.Park

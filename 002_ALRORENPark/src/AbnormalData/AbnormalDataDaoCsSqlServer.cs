@@ -6,7 +6,7 @@ namespace ALROREN.Park.AbnormalData
     public class AbnormalDataDaoCsSqlServer : AbnormalDataDaoSqlServer
     {
         #region constructor
-        public AbnormalDataDaoCsSqlServer(CarSafe.Common.Data.DbContext db) : base(db)
+        public AbnormalDataDaoCsSqlServer(TordeNia.Common.Data.DbContext db) : base(db)
         {
         }
         #endregion

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
-using CarSafe.Common.Data;
-using carsafe.os.Util;
+using TordeNia.Common.Data;
+using tordenia.os.Util;
 
 namespace ALROREN.Park.AbnormalData
 {
@@ -41,8 +41,8 @@ namespace ALROREN.Park.AbnormalData
 
         #region property
 
-        private CarSafe.Common.Data.DbContext _db;
-        protected CarSafe.Common.Data.DbContext Db
+        private TordeNia.Common.Data.DbContext _db;
+        protected TordeNia.Common.Data.DbContext Db
         {
             get { return _db; }
         }
@@ -50,7 +50,7 @@ namespace ALROREN.Park.AbnormalData
         #endregion
 
         #region constructor
-        public AbnormalDataDaoSqlServer(CarSafe.Common.Data.DbContext db)
+        public AbnormalDataDaoSqlServer(TordeNia.Common.Data.DbContext db)
         {
             _db = db;
         }
@@ -171,7 +171,7 @@ namespace ALROREN.Park.AbnormalData
         {
             StringBuilder sql = new StringBuilder();
             // The language id comes from the global Config.LangID, not from a parameter.
-            sql.AppendFormat(GetQuerySQL(carsafe.os.Util.Config.LangID, 0));
+            sql.AppendFormat(GetQuerySQL(tordenia.os.Util.Config.LangID, 0));
 
             // The window ends at the database clock, getdate(), but starts from the local clock.
             // For example, seconds = 30 gives a window from local now minus 30 s to server now.
@@ -196,7 +196,7 @@ namespace ALROREN.Park.AbnormalData
         /// </summary>
         public List<AbnormalDataModel> GetAbnormalOpenGateList(int dataCount)
         {
-            StringBuilder sql = new StringBuilder(GetQuerySQL(carsafe.os.Util.Config.LangID, dataCount));
+            StringBuilder sql = new StringBuilder(GetQuerySQL(tordenia.os.Util.Config.LangID, dataCount));
 
             // Covers the last 24 hours from the local clock. dataCount caps the rows, and 0
             // returns them all.
@@ -226,7 +226,7 @@ namespace ALROREN.Park.AbnormalData
         public List<AbnormalDataModel> GetAbnormalDataList(AbnormalDataConditionModel condition)
         {
             // With a null condition, or no TopCount, the row count is not limited.
-            StringBuilder sql = new StringBuilder(GetQuerySQL(carsafe.os.Util.Config.LangID, condition != null && condition.TopCount.HasValue ? condition.TopCount.Value : 0));
+            StringBuilder sql = new StringBuilder(GetQuerySQL(tordenia.os.Util.Config.LangID, condition != null && condition.TopCount.HasValue ? condition.TopCount.Value : 0));
 
             sql.Append(GetWhere(condition));
 

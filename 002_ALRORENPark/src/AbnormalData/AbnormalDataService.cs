@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using CarSafe.Common.Data;
-using CarSafe.Common.Model;
+using TordeNia.Common.Data;
+using TordeNia.Common.Model;
 
 namespace ALROREN.Park.AbnormalData
 {

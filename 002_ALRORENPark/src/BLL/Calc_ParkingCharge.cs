@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using CarSafe.CardSystem.Function;
+using TordeNia.CardSystem.Function;
 using System.Data.SqlClient;
 using System.Data;
 using System.Configuration;

@@ -1,9 +1,9 @@
 using System;
 using ALROREN.Park.Entity;
-using CarSafe.CardSystem.Function;
+using TordeNia.CardSystem.Function;
 using System.Data.SqlClient;
 using System.Data;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 
 namespace ALROREN.Park.BLL
 {

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
-using CA.Center.Comm.Data;
+using ALROREN.Center.Comm.Data;
 using ALROREN.Park.Entity;
-using CarSafe.CardSystem.Function;
+using TordeNia.CardSystem.Function;
 
 namespace ALROREN.Park.BLL
 {

@@ -1,8 +1,8 @@
 using System.Data;
 using System.Data.SqlClient;
-using CA.Center.Comm.Data;
+using ALROREN.Center.Comm.Data;
 using ALROREN.Park.Entity;
-using CarSafe.CardSystem.Function;
+using TordeNia.CardSystem.Function;
 
 namespace ALROREN.Park.BLL
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using CarSafe.CardSystem.Function;
+using TordeNia.CardSystem.Function;
 using ALROREN.Park.Entity;
 using ALROREN.Park.Charge;
 

@@ -84,7 +84,7 @@ namespace ALROREN.Park.BLL
             }
             p[11].Value = chargeStartTime == null || chargeStartTime == DateTime.MinValue ? (DateTime?)null : chargeStartTime;
             
-            CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_ADD", p, out r);
+            TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_ADD", p, out r);
             return p[0].Value.ToString();
         }
 
@@ -153,7 +153,7 @@ namespace ALROREN.Park.BLL
             else
                 p[16].Value = entity.ChargeStartTime;
             p[17].Value = (int)entity.PayRequestSource;
-            CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_Update", p, out r);
+            TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_Update", p, out r);
             return r > 0;
         }
 
@@ -168,7 +168,7 @@ namespace ALROREN.Park.BLL
                                        "@OrderNo", SqlDbType.VarChar, 32)
                                };
             p[0].Value = OrderNo;
-            using (IDataReader dr = CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_Get", p))
+            using (IDataReader dr = TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_Get", p))
             {
                 if (dr.Read())
                 {
@@ -187,7 +187,7 @@ namespace ALROREN.Park.BLL
                                        "@NumNo", SqlDbType.VarChar, 20)
                                };
             p[0].Value = NumNo;
-            using (IDataReader dr = CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_GetByNumNo", p))
+            using (IDataReader dr = TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_GetByNumNo", p))
             {
                 if (dr.Read())
                 {
@@ -201,7 +201,7 @@ namespace ALROREN.Park.BLL
         {
             Entity.Pay_Order m = new Entity.Pay_Order();
             SqlParameter[] p = { };
-            using (IDataReader dr = CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_GetOutDate", p))
+            using (IDataReader dr = TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_GetOutDate", p))
             {
                 if (dr.Read())
                 {
@@ -215,7 +215,7 @@ namespace ALROREN.Park.BLL
         {
             SqlParameter[] p = { 
                             };
-            DataSet ds = CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_Get_Cancel", p, "ds");
+            DataSet ds = TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_Get_Cancel", p, "ds");
             IList<Entity.Pay_Order> list = new List<Entity.Pay_Order>();
             if (ds != null)
             {
@@ -259,7 +259,7 @@ namespace ALROREN.Park.BLL
             p[4].Value = "*";
             p[5].Value = OrderBy;
             p[6].Value = "OrderNo";
-            DataSet ds = CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pageation", p, "ds");
+            DataSet ds = TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pageation", p, "ds");
             IList<Entity.Pay_Order> list = new List<Entity.Pay_Order>();
             if (ds != null)
             {
@@ -284,7 +284,7 @@ namespace ALROREN.Park.BLL
         {
             Entity.Pay_Order m = null;
             string sql = string.Format("{0} WHERE OrderNo = '{2}' UNION ALL {1} WHERE OrderNo = '{2}'", SQL_GET, SQL_GET_HISTORY, EscapeSql(orderNo));
-            using (IDataReader dr = CarSafe.CardSystem.Function.DbHelperMSSQL.ExecuteReader(sql))
+            using (IDataReader dr = TordeNia.CardSystem.Function.DbHelperMSSQL.ExecuteReader(sql))
             {
                 if (dr.Read())
                 {
@@ -301,7 +301,7 @@ namespace ALROREN.Park.BLL
             IList<Entity.Pay_Order> list = new List<Entity.Pay_Order>();
             string condition = string.Format("WHERE OperID = '{0}' AND OutDate >= CONVERT(DATETIME, '{1}', 111) AND Status = 1", EscapeSql(operId), EscapeSql(workDate));
             string sql = string.Format("{0} {2} UNION ALL {1} {2} ORDER BY orderNo DESC", SQL_GET_HISTORY, SQL_GET, condition);
-            DataSet ds = CarSafe.CardSystem.Function.DbHelperMSSQL.Query(sql);
+            DataSet ds = TordeNia.CardSystem.Function.DbHelperMSSQL.Query(sql);
             if (ds != null)
             {
                 if (ds.Tables[0] != null)
@@ -320,7 +320,7 @@ namespace ALROREN.Park.BLL
                                        "@CardInID", SqlDbType.BigInt)
 							   };
             p[0].Value = CardInID;
-            using (IDataReader dr = CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_StatusCheck", p))
+            using (IDataReader dr = TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_StatusCheck", p))
             {
                 if (dr.Read())
                 {
@@ -334,14 +334,14 @@ namespace ALROREN.Park.BLL
         {
             int r = 0;
             SqlParameter[] p = { };
-            CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_OrderHistory", p, out r);
+            TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Pay_Order_OrderHistory", p, out r);
         }
 
         public bool ExistTempOrder(string cardId)
         {
             string sql = string.Format("select CalcTime from Park_ChargeCalcIng Where CardId='{0}'", EscapeSql(cardId));
 
-            DataSet ds = CarSafe.CardSystem.Function.DbHelperMSSQL.Query(sql);
+            DataSet ds = TordeNia.CardSystem.Function.DbHelperMSSQL.Query(sql);
 
             return ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows != null && ds.Tables[0].Rows.Count > 0;
         }
@@ -360,7 +360,7 @@ namespace ALROREN.Park.BLL
             {
                 throw new Exception("取消失败,未找到计费记录");
             }
-            IDataReader dr = CarSafe.CardSystem.Function.DbHelperMSSQL.RunProcedure("Post_ParkingCharge", p);
+            IDataReader dr = TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Post_ParkingCharge", p);
         }
     }
 }

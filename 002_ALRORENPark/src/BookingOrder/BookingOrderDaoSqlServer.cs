@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 using System.Data;
 
 namespace ALROREN.Park.BookingOrder
@@ -149,7 +149,7 @@ namespace ALROREN.Park.BookingOrder
             List<BookingOrderModel> list = new List<BookingOrderModel>();
 
             string sqlCmd = string.Format("{0} WHERE Credential='{1}' and StartTime<='{2}' and EndTime>='{2}' ",
-                SQL_GET_BOOKINGORDER, (plate ?? string.Empty).Replace("'", "''"), carsafe.os.Util.DateUtil.Format(visitTime));
+                SQL_GET_BOOKINGORDER, (plate ?? string.Empty).Replace("'", "''"), tordenia.os.Util.DateUtil.Format(visitTime));
 
             DataTable databl = this.Db.QueryTable(sqlCmd);
             if (databl != null && databl.Rows.Count > 0)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using TordeNia.Common.Data;
 
 namespace ALROREN.Park.BookingOrder

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 using System.Data;
 namespace ALROREN.Park.BusinessAllFree
 {

@@ -1,6 +1,6 @@
 using System.Data.SqlClient;
 
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 
 namespace ALROREN.Park.BusinessSet
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using CA.Center.WSModel;
+using ALROREN.Center.WSModel;
 
 
 namespace ALROREN.Park.Car

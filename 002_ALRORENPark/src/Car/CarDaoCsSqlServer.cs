@@ -1,8 +1,8 @@
 using System.Data.SqlClient;
-using CA.Center.Comm;
-using CA.Center.Comm.Data;
-using CA.Center.WSModel;
-using CA.Pub;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Data;
+using ALROREN.Center.WSModel;
+using ALROREN.Pub;
 using ALROREN.Park;
 using TordeNia.Common;
 using TordeNia.Common.Data;

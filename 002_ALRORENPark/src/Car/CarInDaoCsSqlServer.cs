@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using TordeNia.Common.Data;
-using CA.AB.Recharge.Cards;
+using ALROREN.AB.Recharge.Cards;
 using System.Data;
 using tordenia.os.Util;
 

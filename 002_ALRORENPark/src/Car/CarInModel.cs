@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
-using CA.Center.WSModel;
+using ALROREN.Center.WSModel;
 using System.Runtime.Serialization;
-using CA.Center.Comm;
-using CarSafe.Common.Data;
+using ALROREN.Center.Comm;
+using TordeNia.Common.Data;
 using ALROREN.Park.CarCheck;
 using ALROREN.Park.Card;
 using ALROREN.Park.Control;
 using ALROREN.Park.WorkStation;
-using CarSafe.CardSystem.Function;
+using TordeNia.CardSystem.Function;
 
 namespace ALROREN.Park.Car
 {

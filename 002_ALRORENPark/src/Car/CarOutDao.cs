@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using TordeNia.Common;
-using CA.Pub.Card;
+using ALROREN.Pub.Card;
 
 namespace ALROREN.Park.Car
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using CarSafe.Common.Data;
-using carsafe.os.Util;
+using TordeNia.Common.Data;
+using tordenia.os.Util;
 using System.Data;
 
 namespace ALROREN.Park.Car

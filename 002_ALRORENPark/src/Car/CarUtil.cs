@@ -3,9 +3,9 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Security.Cryptography;
-using CA.Center.WSModel;
-using CA.Center.WSProxy;
-using CA.Center.WSProxy.FileWebServices;
+using ALROREN.Center.WSModel;
+using ALROREN.Center.WSProxy;
+using ALROREN.Center.WSProxy.FileWebServices;
 
 namespace ALROREN.Park.Car
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using TordeNia.Common;
-using CA.Center.WSModel;
+using ALROREN.Center.WSModel;
 
 namespace ALROREN.Park.Car
 {
@@ -158,7 +158,7 @@ namespace ALROREN.Park.Car
         /// <param name="operName"></param>
         /// <param name="wsNo"></param>
         /// <returns></returns>
-        int UpdateParkInRecord(CarInModel carIn, CA.Pub.Card.CardModel newCard,
+        int UpdateParkInRecord(CarInModel carIn, ALROREN.Pub.Card.CardModel newCard,
                                         string newLicensePlate, int operId, string operName, string wsNo);
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using carsafe.os.Util;
+using tordenia.os.Util;
 
 namespace ALROREN.Park.Car
 {

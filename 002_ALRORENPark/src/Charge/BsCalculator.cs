@@ -1,5 +1,5 @@
-using CA.Center.Comm;
-using CA.Center.WSModel;
+using ALROREN.Center.Comm;
+using ALROREN.Center.WSModel;
 using ALROREN.Park.Car;
 using ALROREN.Park.Order;
 using ALROREN.Park.ShoppingBill;
@@ -338,7 +338,7 @@ namespace ALROREN.Park.Charge
                     freeType = 100 + p.FreeType.Value;
                 }
                 // 提交前确认 进入BS收费页面前计费信息
-                if (!CA.Center.Comm.DateUtil.IsEmpty(p.CalcEndTime) && calcTime.ToString("yyyy-MM-dd HH:mm:ss") != p.CalcEndTime.ToString("yyyy-MM-dd HH:mm:ss"))
+                if (!ALROREN.Center.Comm.DateUtil.IsEmpty(p.CalcEndTime) && calcTime.ToString("yyyy-MM-dd HH:mm:ss") != p.CalcEndTime.ToString("yyyy-MM-dd HH:mm:ss"))
                     throw new Exception("提交费用失败,计费截止时间不一致,请重新计算费用.");
 
                 if (!p.OnlyPartialFee && ConfigUtil.CheckRepeatParkPay)

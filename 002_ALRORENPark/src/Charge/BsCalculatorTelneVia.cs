@@ -1,4 +1,4 @@
-using CA.Center.WSModel;
+using ALROREN.Center.WSModel;
 
 namespace ALROREN.Park.Charge {
     /// <summary>

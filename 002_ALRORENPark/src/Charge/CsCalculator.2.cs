@@ -1,20 +1,20 @@
 using Newtonsoft.Json;
-using carsafe.os.Util;
-using carsafe.os.Util.Network;
-using CA.AB.Recharge;
-using CA.Center.Comm;
-using CA.Center.WSModel;
-using CA.ICCard;
-using CA.JLtoll.WSModel;
-using CA.Pub;
-using CA.Pub.SysInfoSet;
-using CA.SentryServer.Business.Model;
-using CarSafe.Common.Data;
-using CA.SecondReckoner;
-using CA.Pub.SysParamSet;
-using carsafe.os.Custom.Oblarel;
-using carsafe.os.Custom.BelvaLio;
-using CA.HR.WSModel;
+using tordenia.os.Util;
+using tordenia.os.Util.Network;
+using ALROREN.AB.Recharge;
+using ALROREN.Center.Comm;
+using ALROREN.Center.WSModel;
+using ALROREN.ICCard;
+using ALROREN.JLtoll.WSModel;
+using ALROREN.Pub;
+using ALROREN.Pub.SysInfoSet;
+using ALROREN.SentryServer.Business.Model;
+using TordeNia.Common.Data;
+using ALROREN.SecondReckoner;
+using ALROREN.Pub.SysParamSet;
+using tordenia.os.Custom.Oblarel;
+using tordenia.os.Custom.BelvaLio;
+using ALROREN.HR.WSModel;
 
 namespace ALROREN.Park.Charge
 {

@@ -1,21 +1,21 @@
 using System;
 using Newtonsoft.Json;
-using carsafe.os.Util;
-using carsafe.os.Util.Network;
-using CA.AB.Recharge;
-using CA.Center.Comm;
-using CA.Center.WSModel;
-using CA.ICCard;
-using CA.JLtoll.WSModel;
-using CA.Pub;
-using CA.Pub.SysInfoSet;
-using CA.SentryServer.Business.Model;
-using CarSafe.Common.Data;
-using CA.SecondReckoner;
-using CA.Pub.SysParamSet;
-using carsafe.os.Custom.Oblarel;
-using carsafe.os.Custom.BelvaLio;
-using CA.HR.WSModel;
+using tordenia.os.Util;
+using tordenia.os.Util.Network;
+using ALROREN.AB.Recharge;
+using ALROREN.Center.Comm;
+using ALROREN.Center.WSModel;
+using ALROREN.ICCard;
+using ALROREN.JLtoll.WSModel;
+using ALROREN.Pub;
+using ALROREN.Pub.SysInfoSet;
+using ALROREN.SentryServer.Business.Model;
+using TordeNia.Common.Data;
+using ALROREN.SecondReckoner;
+using ALROREN.Pub.SysParamSet;
+using tordenia.os.Custom.Oblarel;
+using tordenia.os.Custom.BelvaLio;
+using ALROREN.HR.WSModel;
 
 namespace ALROREN.Park.Charge
 {
@@ -36,14 +36,14 @@ namespace ALROREN.Park.Charge
             if (p.CredentialType == 1)
             {
                 // 创建会员插件实例
-                carsafe.os.Custom.TordeLio.PlateBusiness service = new carsafe.os.Custom.TordeLio.PlateBusiness();
+                tordenia.os.Custom.TordeLio.PlateBusiness service = new tordenia.os.Custom.TordeLio.PlateBusiness();
                 // 获取当前会员车牌信息
                 string jsonPlate = service.GetDetailByplateNo(p.Credential);
                 // If the reply is the JSON literal null, result is null and the next check throws
                 // a NullReferenceException.
-                carsafe.os.Custom.TordeLio.WSResult result = JsonConvert.DeserializeObject<carsafe.os.Custom.TordeLio.WSResult>(jsonPlate);
+                tordenia.os.Custom.TordeLio.WSResult result = JsonConvert.DeserializeObject<tordenia.os.Custom.TordeLio.WSResult>(jsonPlate);
 
-                CA.Center.Comm.Logger.GetRoot().Info(string.Format("从星海获取到车辆【{0}】的会员信息: {1}。", p.Credential, jsonPlate));
+                ALROREN.Center.Comm.Logger.GetRoot().Info(string.Format("从星海获取到车辆【{0}】的会员信息: {1}。", p.Credential, jsonPlate));
 
                 // Only code 0 switches the tariff. Any other code leaves the CarType the base
                 // chose.
@@ -59,11 +59,11 @@ namespace ALROREN.Park.Charge
                         // int.Parse throws on a null, empty or non-numeric parameter value. That
                         // case is caught just below.
                         p.CarType = int.Parse(carType);
-                        CA.Center.Comm.Logger.GetRoot().Info(string.Format("从系统中获取到星海会员收费车型: {0}。", p.CarType));
+                        ALROREN.Center.Comm.Logger.GetRoot().Info(string.Format("从系统中获取到星海会员收费车型: {0}。", p.CarType));
                     }
                     catch (Exception e)
                     {
-                        CA.Center.Comm.Logger.GetRoot().Error("从系统中获取到的星海会员收费车型无效。", e);
+                        ALROREN.Center.Comm.Logger.GetRoot().Error("从系统中获取到的星海会员收费车型无效。", e);
                         // The parse error is logged with its details, but the thrown exception
                         // does not carry it as InnerException, so callers see only the message.
                         throw new Exception("从系统中获取到的星海会员收费车型无效。");

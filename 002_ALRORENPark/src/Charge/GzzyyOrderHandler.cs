@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CA.Center.WSModel;
-using CA.Center.Comm;
+using ALROREN.Center.WSModel;
+using ALROREN.Center.Comm;
 using System.Threading;
-using carsafe.os.Custom.Gzzyy;
-using carsafe.os.Util;
+using tordenia.os.Custom.Gzzyy;
+using tordenia.os.Util;
 
 namespace ALROREN.Park.Charge
 {

@@ -1,4 +1,4 @@
-using CA.Center.WSModel;
+using ALROREN.Center.WSModel;
 using System;
 
 namespace ALROREN.Park.Charge

@@ -1,8 +1,8 @@
 using TordeNia.Common.Data;
-using CA.AB.Recharge.Credentials;
-using CA.AB.Recharge.Cards;
-using CA.AB.Recharge.Chargers;
-using CA.AB.Recharge.Payments;
+using ALROREN.AB.Recharge.Credentials;
+using ALROREN.AB.Recharge.Cards;
+using ALROREN.AB.Recharge.Chargers;
+using ALROREN.AB.Recharge.Payments;
 using Newtonsoft.Json;
 
 namespace ALROREN.Park.Charge

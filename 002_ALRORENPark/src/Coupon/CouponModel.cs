@@ -1,8 +1,8 @@
 using System;
 using System.Runtime.Serialization;
 
-using CA.Center.WSModel;
-using CA.Center.Comm;
+using ALROREN.Center.WSModel;
+using ALROREN.Center.Comm;
 
 using Newtonsoft.Json.Linq;
 

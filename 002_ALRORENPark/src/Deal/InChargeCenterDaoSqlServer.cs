@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 using ALROREN.Park.Deal;
 
 namespace ALROREN.Park.Deal
@@ -247,7 +247,7 @@ namespace ALROREN.Park.Deal
             {
                 // Text values go through SqlUtil.GetValue4SqlServer before being placed inside the
                 // quotes, because they are embedded directly in the SQL text.
-                sb.AppendFormat(" AND a.CardNo = '{0}' ", carsafe.os.Util.SqlUtil.GetValue4SqlServer(condition.CardNo));
+                sb.AppendFormat(" AND a.CardNo = '{0}' ", tordenia.os.Util.SqlUtil.GetValue4SqlServer(condition.CardNo));
             }
             if (condition.CardInId > 0)
             {
@@ -255,14 +255,14 @@ namespace ALROREN.Park.Deal
             }
             // A date counts as unset when DateUtil.IsEmpty says so. Otherwise it must match
             // ChargeDateTime exactly, in DateUtil.Format form.
-            if (!carsafe.os.Util.DateUtil.IsEmpty(condition.ChargeDateTime))
+            if (!tordenia.os.Util.DateUtil.IsEmpty(condition.ChargeDateTime))
             {
-                sb.AppendFormat(" AND a.ChargeDateTime = '{0}'", carsafe.os.Util.DateUtil.Format(condition.ChargeDateTime));
+                sb.AppendFormat(" AND a.ChargeDateTime = '{0}'", tordenia.os.Util.DateUtil.Format(condition.ChargeDateTime));
             }
 
             if (!String.IsNullOrEmpty(condition.BillSN))
             {
-                sb.AppendFormat(" AND a.BillSN = '{0}' ", carsafe.os.Util.SqlUtil.GetValue4SqlServer(condition.BillSN));
+                sb.AppendFormat(" AND a.BillSN = '{0}' ", tordenia.os.Util.SqlUtil.GetValue4SqlServer(condition.BillSN));
             }
             // LastDays overwrites ChargeBeginDate and ChargeEndDate on the caller's condition
             // object, so it takes precedence over explicit dates. The start is midnight of the day
@@ -275,15 +275,15 @@ namespace ALROREN.Park.Deal
                 condition.ChargeBeginDate = new DateTime(start.Year, start.Month, start.Day);
                 condition.ChargeEndDate = now;
             }
-            if (!carsafe.os.Util.DateUtil.IsEmpty(condition.ChargeBeginDate))
+            if (!tordenia.os.Util.DateUtil.IsEmpty(condition.ChargeBeginDate))
             {
                 // The bounds are inclusive on both ends. They combine with the exact
                 // ChargeDateTime filter if both are given.
-                sb.AppendFormat(" AND a.ChargeDateTime >= '{0}'", carsafe.os.Util.DateUtil.Format(condition.ChargeBeginDate));
+                sb.AppendFormat(" AND a.ChargeDateTime >= '{0}'", tordenia.os.Util.DateUtil.Format(condition.ChargeBeginDate));
             }
-            if (!carsafe.os.Util.DateUtil.IsEmpty(condition.ChargeEndDate))
+            if (!tordenia.os.Util.DateUtil.IsEmpty(condition.ChargeEndDate))
             {
-                sb.AppendFormat(" AND a.ChargeDateTime <= '{0}'", carsafe.os.Util.DateUtil.Format(condition.ChargeEndDate));
+                sb.AppendFormat(" AND a.ChargeDateTime <= '{0}'", tordenia.os.Util.DateUtil.Format(condition.ChargeEndDate));
             }
             if (condition.Uploaded != null)
             {

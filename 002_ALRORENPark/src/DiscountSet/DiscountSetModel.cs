@@ -1,9 +1,9 @@
 using System;
 using System.Runtime.Serialization;
 
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 
-using carsafe.os.Util;
+using tordenia.os.Util;
 
 namespace ALROREN.Park.DiscountSet
 {

@@ -1,8 +1,8 @@
-using CA.Center.Comm;
-using CA.Center.Comm.Data;
-using CA.Center.Comm.Utility;
-using CA.Center.WSModel.Park;
-using CA.Center.WSProxy.Park;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Data;
+using ALROREN.Center.Comm.Utility;
+using ALROREN.Center.WSModel.Park;
+using ALROREN.Center.WSProxy.Park;
 using TordeNia.Common.Data;
 using log4net;
 using System;

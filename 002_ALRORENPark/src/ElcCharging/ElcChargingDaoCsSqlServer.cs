@@ -1,6 +1,6 @@
-using CA.Center.Comm.Data;
+using ALROREN.Center.Comm.Data;
 using ALROREN.Park;
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 
 namespace ALROREN.Park.ElcCharging
 {

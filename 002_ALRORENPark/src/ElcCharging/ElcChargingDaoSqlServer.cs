@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Text;
-using CA.Center.Comm.Data;
+using ALROREN.Center.Comm.Data;
 using ALROREN.Park;
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 
 namespace ALROREN.Park.ElcCharging
 {

@@ -1,5 +1,5 @@
 using System;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using tordenia.os.Util;
 using tordenia.os.Custom.LogToDB;
 using ALROREN.Park.Order;

@@ -1,7 +1,7 @@
 namespace ALROREN.Park.Entity
 {
     using System;
-    using CarSafe.Common.Data.SqlClient;
+    using TordeNia.Common.Data.SqlClient;
 
     /// <summary>
     /// Entity class for database table "Park_ShoppingBill".

@@ -1,4 +1,4 @@
-using CA.Center.Comm.SerializeUtility;
+using ALROREN.Center.Comm.SerializeUtility;
 using System;
 
 namespace ALROREN.Park.Entity

@@ -3,8 +3,8 @@ using System.Data;
 using System.Collections.Generic;
 using TordeNia.Common;
 using TordeNia.Common.Data;
-using CA.Center.Comm.Data;
-using CA.Center.WSModel;
+using ALROREN.Center.Comm.Data;
+using ALROREN.Center.WSModel;
 
 namespace ALROREN.Park.Invoice
 {

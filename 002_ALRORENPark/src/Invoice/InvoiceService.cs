@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using CarSafe.Common.Data;
-using CA.Center.WSModel;
-using CA.Center.WSModel.CA;
-using CA.Center.Comm;
-using CA.Center.Comm.Util;
+using TordeNia.Common.Data;
+using ALROREN.Center.WSModel;
+using ALROREN.Center.WSModel.CA;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Util;
 using ALROREN.Park.AppCenter;
 using ALROREN.Park.Entity;
 using ALROREN.Park.Order;
 
-using carsafe.os.Util;
+using tordenia.os.Util;
 
 namespace ALROREN.Park.Invoice
 {

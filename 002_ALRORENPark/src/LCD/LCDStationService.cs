@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TordeNia.Common.Data;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 
 namespace ALROREN.Park.LCD
 {

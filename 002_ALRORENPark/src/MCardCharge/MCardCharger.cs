@@ -1,5 +1,5 @@
-using CA.AB.Recharge.Cards;
-using CA.AB.Recharge.Chargers;
+using ALROREN.AB.Recharge.Cards;
+using ALROREN.AB.Recharge.Chargers;
 using TordeNia.Common.Data;
 using System;
 using System.Linq;

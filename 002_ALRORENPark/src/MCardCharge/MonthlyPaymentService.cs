@@ -2,13 +2,13 @@ using System.Collections.Generic;
 
 namespace ALROREN.Park.MCardCharge
 {
-    using carsafe.os.Util;
-    using CarSafe.Common.Data.SqlClient;
-    using CA.Pub;
-    using carsafe.os.Util.Network;
-    using CarSafe.Common.Data;
-    using CA.Center.Comm;
-    using CarSafe.Common.Data.SqlClient.DaoUtil.Util;
+    using tordenia.os.Util;
+    using TordeNia.Common.Data.SqlClient;
+    using ALROREN.Pub;
+    using tordenia.os.Util.Network;
+    using TordeNia.Common.Data;
+    using ALROREN.Center.Comm;
+    using TordeNia.Common.Data.SqlClient.DaoUtil.Util;
 
     /// <summary>
     /// 月票续费逻辑处理类

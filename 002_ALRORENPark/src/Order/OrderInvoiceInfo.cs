@@ -1,5 +1,5 @@
 using System;
-using CA.Pub;
+using ALROREN.Pub;
 using TordeNia.Common;
 using ALROREN.Park.Invoice;
 using TordeNia.Common.Data;
@@ -59,7 +59,7 @@ namespace ALROREN.Park.Order
         /// 订单状态
         /// </summary>
         [System.Runtime.Serialization.DataMember]
-        public CA.Center.WSModel.OrderStatus Status { get; set; }
+        public ALROREN.Center.WSModel.OrderStatus Status { get; set; }
 
         /// <summary>
         /// 专用区域ID

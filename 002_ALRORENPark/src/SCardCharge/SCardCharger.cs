@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 using ALROREN.AB.Recharge.Chargers;
 using ALROREN.AB.Recharge.Cards;
 

@@ -4,13 +4,13 @@ using System.Data.SqlClient;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using carsafe.os.Util;
-using CA.Pub.TelneVia;
-using CA.Pub;
-using CA.Center.Comm;
-using CA.AB.Recharge;
-using CA.Center.WSModel;
-using CA.SentryServer.Business.Model;
+using tordenia.os.Util;
+using ALROREN.Pub.TelneVia;
+using ALROREN.Pub;
+using ALROREN.Center.Comm;
+using ALROREN.AB.Recharge;
+using ALROREN.Center.WSModel;
+using ALROREN.SentryServer.Business.Model;
 
 namespace ALROREN.Park.ScoreCard
 {
@@ -109,7 +109,7 @@ namespace ALROREN.Park.ScoreCard
             // cannot tell it apart from a real cancel.
             if (order == null)
             {
-                carsafe.os.Util.Logger.GetRoot().Warn(string.Format("{0}订单不存在", orderNo));
+                tordenia.os.Util.Logger.GetRoot().Warn(string.Format("{0}订单不存在", orderNo));
                 return true;
             }
 

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using CarSafe.Common.Data.SqlClient;
-using CarSafe.Common.Data;
-using CA.Center.Comm;
-using CarSafe.Common.Data.SqlClient.DaoUtil;
+using TordeNia.Common.Data.SqlClient;
+using TordeNia.Common.Data;
+using ALROREN.Center.Comm;
+using TordeNia.Common.Data.SqlClient.DaoUtil;
 
 namespace ALROREN.Park.ScoreCard
 {

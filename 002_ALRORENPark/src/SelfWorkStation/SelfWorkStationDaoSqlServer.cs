@@ -1,4 +1,4 @@
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using TordeNia.Common.Data;
 using System;
 using System.Collections.Generic;

@@ -22,7 +22,7 @@ namespace ALROREN.Park.ShoppingBill
 
         #region constructor
 
-        public ShoppingBillDaoCsSqlServer(CarSafe.Common.Data.DbContext db)
+        public ShoppingBillDaoCsSqlServer(TordeNia.Common.Data.DbContext db)
             : base(db)
         {
         }

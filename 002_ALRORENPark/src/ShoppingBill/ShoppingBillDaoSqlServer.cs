@@ -26,11 +26,11 @@ namespace ALROREN.Park.ShoppingBill
                  VALUES
                        ({0})";
 
-        readonly CarSafe.Common.Data.DbContext _db;
-        protected CarSafe.Common.Data.DbContext Db { get { return _db; } }
+        readonly TordeNia.Common.Data.DbContext _db;
+        protected TordeNia.Common.Data.DbContext Db { get { return _db; } }
 
 
-        public ShoppingBillDaoSqlServer(CarSafe.Common.Data.DbContext db)
+        public ShoppingBillDaoSqlServer(TordeNia.Common.Data.DbContext db)
         {
             _db = db;
         }
@@ -134,15 +134,15 @@ namespace ALROREN.Park.ShoppingBill
         public int InsertShoppingBill(ShoppingBillModel tollDataModel)
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            builder.Append("'").Append(CA.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(tollDataModel.BarCode)).Append("',");
+            builder.Append("'").Append(ALROREN.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(tollDataModel.BarCode)).Append("',");
             builder.Append("'").Append(EscapeSql(tollDataModel.ShoppingBillNumber)).Append("',");
-            if (CA.Center.Comm.DateUtil.IsEmpty(tollDataModel.ShoppingDateTime))
+            if (ALROREN.Center.Comm.DateUtil.IsEmpty(tollDataModel.ShoppingDateTime))
             {
                 builder.Append("null,");
             }
             else
             {
-                builder.Append("").Append(CA.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(tollDataModel.ShoppingDateTime)).Append(",");
+                builder.Append("").Append(ALROREN.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(tollDataModel.ShoppingDateTime)).Append(",");
             }
             builder.Append("").Append(tollDataModel.ShoppingMoney).Append(",");
             builder.Append("'").Append(EscapeSql(tollDataModel.CardID)).Append("',");
@@ -154,24 +154,24 @@ namespace ALROREN.Park.ShoppingBill
             builder.Append("").Append(tollDataModel.CalcAmount).Append(",");
             builder.Append("").Append(tollDataModel.RealAmount).Append(",");
             builder.Append("").Append(tollDataModel.UsedType).Append(",");
-            if (CA.Center.Comm.DateUtil.IsEmpty(tollDataModel.CalcDateTime))
+            if (ALROREN.Center.Comm.DateUtil.IsEmpty(tollDataModel.CalcDateTime))
             {
                 builder.Append("null,");
             }
             else
             {
-                builder.Append("").Append(CA.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(tollDataModel.CalcDateTime)).Append(",");
+                builder.Append("").Append(ALROREN.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(tollDataModel.CalcDateTime)).Append(",");
             }
             builder.Append("'").Append(EscapeSql(tollDataModel.WorkStationNo)).Append("',");
             builder.Append("").Append(tollDataModel.ChargeSeqNo).Append(",");
             builder.Append("").Append(tollDataModel.Used ? 1 : 0).Append(",");
-            if (CA.Center.Comm.DateUtil.IsEmpty(tollDataModel.UseDatetime))
+            if (ALROREN.Center.Comm.DateUtil.IsEmpty(tollDataModel.UseDatetime))
             {
                 builder.Append("null,");
             }
             else
             {
-                builder.Append("").Append(CA.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(tollDataModel.UseDatetime)).Append(",");
+                builder.Append("").Append(ALROREN.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(tollDataModel.UseDatetime)).Append(",");
             }
             builder.Append("").Append(tollDataModel.SourceFlag).Append(",");
             builder.Append("'").Append(EscapeSql(tollDataModel.OrderNo)).Append("'");
@@ -180,7 +180,7 @@ namespace ALROREN.Park.ShoppingBill
 
         public int DeleteShoppingBillByBarCode(string barcode)
         {
-            return Db.Excute(string.Format("DELETE FROM Park_ShoppingBill WHERE BarCode='{0}'", CA.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(barcode)));
+            return Db.Excute(string.Format("DELETE FROM Park_ShoppingBill WHERE BarCode='{0}'", ALROREN.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(barcode)));
         }
 
         public int DeleteUnusedShoppingBillByCardId(string workStationNo, string cardId)
@@ -315,7 +315,7 @@ namespace ALROREN.Park.ShoppingBill
 
         public ShoppingBillModel GetShoppingBillByBarCode(string barcode)
         {
-            DataTable dt = Db.QueryTable(string.Format("{0} WHERE a.BarCode='{1}' ORDER BY a.ShoppingDateTime DESC", SQL_GET, CA.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(barcode)));
+            DataTable dt = Db.QueryTable(string.Format("{0} WHERE a.BarCode='{1}' ORDER BY a.ShoppingDateTime DESC", SQL_GET, ALROREN.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(barcode)));
             if (dt != null && dt.Rows.Count > 0)
             {
                 return ProcessResultSet(dt.Rows[0]);

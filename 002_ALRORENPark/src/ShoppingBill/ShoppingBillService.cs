@@ -1,9 +1,9 @@
-using CA.Pub;
-using CA.Pub.Card;
+using ALROREN.Pub;
+using ALROREN.Pub.Card;
 
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using System;
 using System.Collections.Generic;
 

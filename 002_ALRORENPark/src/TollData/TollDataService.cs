@@ -5,10 +5,10 @@ using TordeNia.Common.Data;
 using ALROREN.Park.BusinessSet;
 using ALROREN.Park.Car;
 using ALROREN.Park.DiscountSet;
-using CA.Pub;
-using CA.Pub.Card;
-using CA.Pub.SysInfoSet;
-using CA.Center.Comm;
+using ALROREN.Pub;
+using ALROREN.Pub.Card;
+using ALROREN.Pub.SysInfoSet;
+using ALROREN.Center.Comm;
 
 namespace ALROREN.Park.TollData
 {
@@ -458,7 +458,7 @@ namespace ALROREN.Park.TollData
             try
             {
                 //删除该卡号的所有优惠记录
-                if (CA.Pub.PubFactory.IsValidAtLastOnScanningBusinessFixedQrcode)
+                if (ALROREN.Pub.PubFactory.IsValidAtLastOnScanningBusinessFixedQrcode)
                     TollDataDao.DeleteTollDataByCardId(cardID);
 
                 if (!string.IsNullOrEmpty(discountID) && discountIdArray != null)

@@ -1,8 +1,8 @@
 using System;
-using carsafe.os.Util;
-using CA.Center.Comm;
-using CarSafe.Common.Data;
-using CarSafe.Common.Data.SqlClient;
+using tordenia.os.Util;
+using ALROREN.Center.Comm;
+using TordeNia.Common.Data;
+using TordeNia.Common.Data.SqlClient;
 
 namespace ALROREN.Park.TollDevice
 {

@@ -1,4 +1,4 @@
-using CarSafe.Common.Data;
+using TordeNia.Common.Data;
 namespace ALROREN.Park.WorkStation
 {
     /// <summary>

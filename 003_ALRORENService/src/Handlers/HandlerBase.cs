@@ -4,7 +4,6 @@ using tordenia.os.Util;
 
 using Newtonsoft.Json.Linq;
 using ALROREN.Service.Configurations;
-using ALROREN.Service.Utils;
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
 

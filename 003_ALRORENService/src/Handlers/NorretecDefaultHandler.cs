@@ -1,10 +1,6 @@
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
-using ALROREN.Center.WSProxy.ReportWebService;
 using TordeNia.Common.Data;
-using CASB.Service.Config;
-using CASB.Service.Handlers;
-using CASB.Service.SqlResolver;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park.Car;
 using Newtonsoft.Json.Linq;
 

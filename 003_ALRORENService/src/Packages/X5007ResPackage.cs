@@ -1,5 +1,5 @@
 using TordeNia.CardSystem.Server.Packages;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 
 namespace ALROREN.Service.Packages {
     public class X5007ResPackage : ResPackage  {
@@ -9,4 +9,4 @@ namespace ALROREN.Service.Packages {
         } // construct
 
     } // class: X5007ResPackage
-} // namespace: CA.Service.Packages
+} // namespace: ALROREN.Service.Packages

@@ -1,5 +1,5 @@
 using TordeNia.CardSystem.Server.Packages;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 
 namespace ALROREN.Service.Packages {
     public class X5008ResPackage : ResPackage {

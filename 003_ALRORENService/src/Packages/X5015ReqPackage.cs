@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using TordeNia.CardSystem.Server.Packages;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 
 namespace ALROREN.Service.Packages {
     /// <summary>
@@ -30,4 +30,4 @@ namespace ALROREN.Service.Packages {
             }
         }
     } // class: X5015ReqPackage
-} // namespace: CA.Service.Packages
+} // namespace: ALROREN.Service.Packages

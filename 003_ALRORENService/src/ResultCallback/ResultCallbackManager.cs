@@ -1,4 +1,4 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using tordenia.os.Util;
 
 namespace ALROREN.Service.ResultCallback

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using ALROREN.Service.Configurations;
 using Newtonsoft.Json.Linq;
 using TordeNia.CardSystem.Server.Util;
-using CA.Center.WSProxy;
-using CA.Center.WSProxy.ShakeWebService;
-using CA.Center.Comm;
+using ALROREN.Center.WSProxy;
+using ALROREN.Center.WSProxy.ShakeWebService;
+using ALROREN.Center.Comm;
 
 namespace ALROREN.Service.Handlers.Customs {
     /// <summary>

@@ -1,24 +1,24 @@
 using tordenia.os.CATone.CardReader;
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
-using CA.Center.Configurations;
-using CA.Center.WSProxy;
-using CA.Center.WSProxy.CatOne;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.Configurations;
+using ALROREN.Center.WSProxy;
+using ALROREN.Center.WSProxy.CatOne;
 using ALROREN.Park.Car;
 using log4net;
-using CA.Pub;
-using CA.Pub.SysInfoSet;
-using CA.Acss.Log;
+using ALROREN.Pub;
+using ALROREN.Pub.SysInfoSet;
+using ALROREN.Acss.Log;
 using ALROREN.Park;
 using ALROREN.Service.Configurations;
-using CA.Overlap.Entity;
-using CA.Overlap.BLL.InterfaceSet;
-using CA.Overlap.Service.InOutProcess;
-using CA.Center.WSModel;
+using ALROREN.Overlap.Entity;
+using ALROREN.Overlap.BLL.InterfaceSet;
+using ALROREN.Overlap.Service.InOutProcess;
+using ALROREN.Center.WSModel;
 
 using Newtonsoft.Json.Linq;
 
-using CA.Center.WSProxy.ShakeWebService;
+using ALROREN.Center.WSProxy.ShakeWebService;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -3,18 +3,18 @@ namespace ALROREN.Service.Handlers.Customs
   using System;
   using System.Configuration;
   using Acss.Device.V26;
-  using CA.Acss;
-  using CA.Acss.Device;
-  using CA.Acss.Guard;
-  using CA.Acss.Monitor;
-  using CA.Center.Comm;
-  using CA.Center.Comm.Packets;
-  using CA.Center.WSModel;
-  using CA.Center.WSProxy;
-  using CA.Op.Biz;
-  using CA.Op.Data;
-  using CA.Op.Data.Dbos;
-  using CA.Op.Data.Dtos;
+  using ALROREN.Acss;
+  using ALROREN.Acss.Device;
+  using ALROREN.Acss.Guard;
+  using ALROREN.Acss.Monitor;
+  using ALROREN.Center.Comm;
+  using ALROREN.Center.Comm.Packets;
+  using ALROREN.Center.WSModel;
+  using ALROREN.Center.WSProxy;
+  using ALROREN.Op.Biz;
+  using ALROREN.Op.Data;
+  using ALROREN.Op.Data.Dbos;
+  using ALROREN.Op.Data.Dtos;
   using ALROREN.Service.Configurations;
   using tordenia.os.Util;
   using TordeNia.Common.Data;
@@ -81,7 +81,7 @@ namespace ALROREN.Service.Handlers.Customs
       {
         // The controller number is passed through TSqlBuilder.GetValue4SqlServer before being put
         // between quotes; doorNo and enable are ints that were already parsed.
-        string sql = string.Format("update Acss_DoorSet set EnableIBMS={2} where controllerno='{0}' and doorno={1}", CA.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(controllerno), doorNo, enable);
+        string sql = string.Format("update Acss_DoorSet set EnableIBMS={2} where controllerno='{0}' and doorno={1}", ALROREN.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(controllerno), doorNo, enable);
         DbContext dbc = new DbContext(ConfigurationManager.AppSettings["DBConnection"]);
 
         int rows = dbc.Excute(sql);
@@ -105,7 +105,7 @@ namespace ALROREN.Service.Handlers.Customs
         // A database error is reported with code 600 to keep it apart from the missing-door 500.
         // Status is left at its default on both failure paths.
         res.Code = 600;
-        CA.Center.Comm.Logger.GetRoot().Error(string.Format("IBMS{0}失败:controllerno={1},doorNo={2}:", word, controllerno, doorNo), ex);
+        ALROREN.Center.Comm.Logger.GetRoot().Error(string.Format("IBMS{0}失败:controllerno={1},doorNo={2}:", word, controllerno, doorNo), ex);
       }
 
       return res;

@@ -1,5 +1,5 @@
-using CA.Acss;
-using CA.Center.Comm.Packets;
+using ALROREN.Acss;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 using Newtonsoft.Json.Linq;

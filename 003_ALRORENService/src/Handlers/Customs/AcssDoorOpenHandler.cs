@@ -6,15 +6,15 @@ using ALROREN.Service.Configurations;
 using ALROREN.Service.Utils;
 using Newtonsoft.Json.Linq;
 using ALROREN.Service.DataAccess;
-using CA.Center.Comm.Packets;
-using CA.Center.Comm;
-using CA.Acss.Controller;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.Comm;
+using ALROREN.Acss.Controller;
 using TordeNia.CardSystem.Server.Packages;
-using CA.Pub;
-using CA.Pub.Face;
-using CA.Pub.Card;
-using CA.Center.Comm.Packets.SCPackets;
-using CA.Center.Comm.Packets.ICDPackets;
+using ALROREN.Pub;
+using ALROREN.Pub.Face;
+using ALROREN.Pub.Card;
+using ALROREN.Center.Comm.Packets.SCPackets;
+using ALROREN.Center.Comm.Packets.ICDPackets;
 using Newtonsoft.Json;
 
 namespace ALROREN.Service.Handlers.Customs
@@ -211,7 +211,7 @@ namespace ALROREN.Service.Handlers.Customs
 
             string faceImage = null;
             VideoCtrlModel videoCtrl = null;
-            CA.Acss.AcssFactory factory = new CA.Acss.AcssFactory();
+            ALROREN.Acss.AcssFactory factory = new ALROREN.Acss.AcssFactory();
             // Snapshot errors are only logged, so a failed capture never undoes an open that
             // already succeeded.
             try

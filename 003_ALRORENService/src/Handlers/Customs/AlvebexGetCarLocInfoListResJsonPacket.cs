@@ -2,7 +2,7 @@ namespace ALROREN.Service.Handlers.Customs
 {
   using System.Collections.Generic;
   using Newtonsoft.Json.Linq;
-  using CA.Center.Comm;
+  using ALROREN.Center.Comm;
   using ALROREN.Park.Car;
 
   /// <summary>

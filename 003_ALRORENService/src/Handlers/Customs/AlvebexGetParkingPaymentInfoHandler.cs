@@ -1,6 +1,6 @@
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
-using CA.Center.Configurations;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.Configurations;
 using TordeNia.Common.Data;
 using tordenia.os.Util;
 using log4net;
@@ -81,9 +81,9 @@ namespace ALROREN.Service.Handlers.Customs
             try
 
             {
-                if(CA.Center.Comm.ConfigUtil.NotAllowChargeCarCalc == true)
+                if(ALROREN.Center.Comm.ConfigUtil.NotAllowChargeCarCalc == true)
                 {
-                    var cardservice = new CA.Pub.PubFactory().GetService<CA.Pub.Card.ICardService>();
+                    var cardservice = new ALROREN.Pub.PubFactory().GetService<ALROREN.Pub.Card.ICardService>();
                     if(cardservice.IsChargeCard(licence))
                     {
                         throw new Exception("车辆不在场内！") ;

@@ -1,7 +1,7 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using System;
 using System.Configuration;
-using CA.Center.Configurations;
+using ALROREN.Center.Configurations;
 using ALROREN.Park.Car;
 using ALROREN.Park;
 using TordeNia.Common.Ext;

@@ -1,6 +1,6 @@
 using tordenia.os.Util;
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 using ALROREN.Service.Configurations;

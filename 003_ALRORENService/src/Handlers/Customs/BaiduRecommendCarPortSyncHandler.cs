@@ -1,6 +1,6 @@
 using System;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using System.Web;
 
 namespace ALROREN.Service.Handlers.Customs {
@@ -8,8 +8,8 @@ namespace ALROREN.Service.Handlers.Customs {
         public BaiduRecommendCarPortSyncHandler(ServiceItemElement config) : base(config) {
         }
 
-        public override CA.Center.Comm.Packets.JsonPacket Handle(JsonPacket req) {
-            CA.Center.Configurations.CenterSection centerConfig = System.Configuration.ConfigurationManager.GetSection("c") as CA.Center.Configurations.CenterSection;
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle(JsonPacket req) {
+            ALROREN.Center.Configurations.CenterSection centerConfig = System.Configuration.ConfigurationManager.GetSection("c") as ALROREN.Center.Configurations.CenterSection;
             string serialNumber = centerConfig.Branch.No;
 
             string parkOrderId = null;
@@ -72,8 +72,8 @@ namespace ALROREN.Service.Handlers.Customs {
                     return res;
                 }
                 try {
-                    CA.Center.WSProxy.FileWebServices.IFileWebServices fileWebservice = CA.Center.WSProxy.WSProxyFactory.GetFileWebService();
-                    CA.Center.WSModel.ResBaseModel bookresult = fileWebservice.SetBookingLed( ledmodel.LedNo, bookingorder.Credential, String.Empty);
+                    ALROREN.Center.WSProxy.FileWebServices.IFileWebServices fileWebservice = ALROREN.Center.WSProxy.WSProxyFactory.GetFileWebService();
+                    ALROREN.Center.WSModel.ResBaseModel bookresult = fileWebservice.SetBookingLed( ledmodel.LedNo, bookingorder.Credential, String.Empty);
                     if (bookresult.ResStatus != 1) {
                         tordenia.os.Util.Logger.GetRoot().Error(string.Format("设置预约信息屏失败：{1}[{0}]: {2}", ledmodel.LedNo, ledmodel.LedName, bookresult.ResStatusDesc));
                         res.ResCode = 5;

@@ -1,4 +1,4 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json.Linq;
 
 namespace ALROREN.Service.Handlers.Customs

@@ -1,6 +1,6 @@
-using CA.Center.Comm.Packets;
-using CA.Center.WSModel;
-using CA.Center.WSProxy;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.WSModel;
+using ALROREN.Center.WSProxy;
 using ALROREN.Service.Configurations;
 using System;
 

@@ -1,6 +1,6 @@
 using System;
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
 using Newtonsoft.Json;
 using System.Configuration;
@@ -95,7 +95,7 @@ namespace ALROREN.Service.Handlers.Customs
                 //请求体
                 string request = Newtonsoft.Json.JsonConvert.SerializeObject(model);
                 //返回响应
-                string result = CA.Center.Comm.HttpHelper.CreatePostHttpResponse2(_lvDengConfig.ParkAddr, request,3000);
+                string result = ALROREN.Center.Comm.HttpHelper.CreatePostHttpResponse2(_lvDengConfig.ParkAddr, request,3000);
                 //返回体
                 var resp = Newtonsoft.Json.JsonConvert.DeserializeObject<LvDentResp>(result);
                 //设置返回值

@@ -1,12 +1,12 @@
 namespace ALROREN.Service.Handlers.Customs
 {
     using System;
-    using CA.Op.Data.Dtos;
+    using ALROREN.Op.Data.Dtos;
     using ALROREN.Service.Configurations;
-    using CA.Center.Comm;
-    using CA.Center.Comm.Packets;
-    using CA.Center.WSModel;
-    using CA.Center.WSProxy;
+    using ALROREN.Center.Comm;
+    using ALROREN.Center.Comm.Packets;
+    using ALROREN.Center.WSModel;
+    using ALROREN.Center.WSProxy;
     using System.Configuration;
     using Newtonsoft.Json.Linq;
 

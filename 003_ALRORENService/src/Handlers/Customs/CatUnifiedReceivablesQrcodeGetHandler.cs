@@ -1,4 +1,4 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Charge;
 using ALROREN.Service.Configurations;
@@ -19,7 +19,7 @@ namespace ALROREN.Service.Handlers.Customs
         {
         }
 
-        public override CA.Center.Comm.Packets.JsonPacket Handle(CA.Center.Comm.Packets.JsonPacket req)
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle(ALROREN.Center.Comm.Packets.JsonPacket req)
         {
             GetUnifiedReceivablesQrcodeParameter p = new GetUnifiedReceivablesQrcodeParameter();
             ResJsonPacket r = new ResJsonPacket();

@@ -4,21 +4,21 @@ using System.Globalization;
 using System.Configuration;
 using Newtonsoft.Json.Linq;
 
-using CA.Center;
-using CA.Center.Comm.Data;
-using CA.Center.Comm.Packets;
-using CA.Center.Comm;
-using CA.Center.Comm.BaseModel;
-using CA.Center.WSProxy;
+using ALROREN.Center;
+using ALROREN.Center.Comm.Data;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.BaseModel;
+using ALROREN.Center.WSProxy;
 
 using tordenia.os.Util;
 
-using CA.Pub;
-using CA.Elev;
+using ALROREN.Pub;
+using ALROREN.Elev;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 using tordenia.os;
-using CA.Acss;
+using ALROREN.Acss;
 using ALROREN.Service.Core;
 using TordeNia.CardSystem.Server;
 using ALROREN.Park.Settlement;
@@ -27,7 +27,7 @@ using TordeNia.Common.Data;
 using System.Data;
 using tordenia.os.Custom.Sztttf;
 using ALROREN.Park.Card;
-using CA.Pub.AG;
+using ALROREN.Pub.AG;
 using Logger = tordenia.os.Util.Logger;
 using DateUtil = tordenia.os.Util.DateUtil;
 
@@ -152,7 +152,7 @@ namespace ALROREN.Service.Handlers.Customs
                 if (ConfigurationManager.AppSettings["CatUploadInOutData"] != null && ConfigurationManager.AppSettings["CatUploadInOutData"] == "true")
                 {
                     CAToneParkWebService client = WSProxyFactory.GetCAToneParkWebService();
-                    CA.Center.WSModel.ResResult res = client.UploadInData4(T0, T1, req.Data["cardNo"] == null ? null : req.Data["cardNo"].ToString(), req.Data["licensePlate"] == null ? null : req.Data["licensePlate"].ToString(), T5, req.Data["bookingNo"] == null ? null : req.Data["bookingNo"].ToString(), T3, sourceType, username, mobile, gatename, userno, gateno, openmode, openmodename, plateColor,ReadDbSet.DefaultChargeFreeTime);
+                    ALROREN.Center.WSModel.ResResult res = client.UploadInData4(T0, T1, req.Data["cardNo"] == null ? null : req.Data["cardNo"].ToString(), req.Data["licensePlate"] == null ? null : req.Data["licensePlate"].ToString(), T5, req.Data["bookingNo"] == null ? null : req.Data["bookingNo"].ToString(), T3, sourceType, username, mobile, gatename, userno, gateno, openmode, openmodename, plateColor,ReadDbSet.DefaultChargeFreeTime);
                     if (res == null)
                     {
                         throw new Exception("上传失败");
@@ -310,8 +310,8 @@ namespace ALROREN.Service.Handlers.Customs
         /// <param name="ret"></param>
         private void TelneViaCheckCarRule(JsonPacket req, ResJsonPacket ret)
         {
-            CA.Pub.TelneVia.TelneViaService service = ObjectFactory.GetService<CA.Pub.TelneVia.TelneViaService>();
-            CA.Pub.TelneVia.CheckCarRuleRes res = service.CheckCarRule(req.Data["licensePlate"].ToString(), DateUtil.GetTimestamp(DateTime.ParseExact(req.Data["inDate"].ToString(), "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)).ToString(), "1");
+            ALROREN.Pub.TelneVia.TelneViaService service = ObjectFactory.GetService<ALROREN.Pub.TelneVia.TelneViaService>();
+            ALROREN.Pub.TelneVia.CheckCarRuleRes res = service.CheckCarRule(req.Data["licensePlate"].ToString(), DateUtil.GetTimestamp(DateTime.ParseExact(req.Data["inDate"].ToString(), "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)).ToString(), "1");
             if (res.Code == 1)
             {
                 // A passed rule check forces Status back to true even after an earlier platform
@@ -361,7 +361,7 @@ namespace ALROREN.Service.Handlers.Customs
             ParkFactory pf = new ParkFactory();
             PubFactory pf2 = new PubFactory();
             ICarService s = pf.GetService<ICarService>();
-            CA.Pub.Card.ICardService cs = pf2.GetService<CA.Pub.Card.ICardService>();
+            ALROREN.Pub.Card.ICardService cs = pf2.GetService<ALROREN.Pub.Card.ICardService>();
             string areaCode = req.Data["areaId"].ToString();
             try
             {
@@ -370,7 +370,7 @@ namespace ALROREN.Service.Handlers.Customs
                 {
                     throw new Exception("入场记录不存在");
                 }
-                CA.Pub.Card.CardModel card = cs.GetCardInfoByLicensePlate(model.LicensePlate);
+                ALROREN.Pub.Card.CardModel card = cs.GetCardInfoByLicensePlate(model.LicensePlate);
                 if (card != null && card.ParkCardInfo != null)
                 {
                     // Card type ids 26 and 27 are reported as long-term parking; all other cards,
@@ -490,7 +490,7 @@ namespace ALROREN.Service.Handlers.Customs
                 {
                     //刷卡
                     PubFactory pf = new PubFactory();
-                    CA.Pub.Card.ICardService s = pf.GetService<CA.Pub.Card.ICardService>();
+                    ALROREN.Pub.Card.ICardService s = pf.GetService<ALROREN.Pub.Card.ICardService>();
                     if (req.Data["cardNo"] == null || string.IsNullOrEmpty(req.Data["cardNo"].ToString()))
                     {
                         throw new Exception("刷卡信息卡号不存在");
@@ -515,7 +515,7 @@ namespace ALROREN.Service.Handlers.Customs
                                 left join Pub_HR_User u on u.UserNo=b.UserNo
                                 WHERE  ('{0}'= '' or B.CardNo='{0}') 
                                 order by IOTime desc;"
-                                , CA.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(req.Data["cardNo"].ToString()));
+                                , ALROREN.Center.Comm.Data.TSqlBuilder.GetValue4SqlServer(req.Data["cardNo"].ToString()));
                     #endregion
 
                     #region CardSafeServer_dbsql
@@ -584,7 +584,7 @@ namespace ALROREN.Service.Handlers.Customs
                 // The parse result is ignored. A bad date leaves inDate at DateTime.MinValue,
                 // which is then sent as is.
                 DateTime.TryParseExact(req.Data["inDate"].ToString(), "yyyy-MM-dd HH:mm:ss", new CultureInfo("zh-CN", true), DateTimeStyles.None, out inDate);
-                CA.Center.Configurations.CenterSection section = ConfigurationManager.GetSection("c") as CA.Center.Configurations.CenterSection;
+                ALROREN.Center.Configurations.CenterSection section = ConfigurationManager.GetSection("c") as ALROREN.Center.Configurations.CenterSection;
                 // Configuration section "c" must exist, otherwise section is null and the failure
                 // is reported as 521.
                 string branchNo = section.Branch.No;
@@ -644,14 +644,14 @@ namespace ALROREN.Service.Handlers.Customs
 
                 string url = ALROREN.Park.IxveTra.IxveTraConfig.ServerAddress+  "/PostCarInInfo";
                 string json = tordenia.os.Util.ObjectFactory.JsonSerialize(model);
-                CA.Center.Comm.Logger.GetRoot().Info(string.Format("园区平台进场上报请求参数：URL：{0} \r\n DATA：{1}", url, json));
+                ALROREN.Center.Comm.Logger.GetRoot().Info(string.Format("园区平台进场上报请求参数：URL：{0} \r\n DATA：{1}", url, json));
 
                 string response = HttpHelper.CreatePostHttpResponse2(url, json, 10000);
 
                 if (!string.IsNullOrWhiteSpace(response))
                 {
 
-                    CA.Center.Comm.Logger.GetRoot().Info(string.Format("园区平台进场上报返回的参数DATA：{0}", response));
+                    ALROREN.Center.Comm.Logger.GetRoot().Info(string.Format("园区平台进场上报返回的参数DATA：{0}", response));
                     ALROREN.Park.IxveTra.IxveTraResponse res = tordenia.os.Util.ObjectFactory.JsonDeserialize<ALROREN.Park.IxveTra.IxveTraResponse>(response);
                     // Success needs both Code 200 and Data true. An empty reply or any other reply
                     // marks the entry as failed with 521 but leaves Message unchanged.
@@ -753,11 +753,11 @@ namespace ALROREN.Service.Handlers.Customs
         /// <param name="ret"></param>
         private static void ZuolinUploadInData(JsonPacket req, ResJsonPacket ret)
         {
-            CA.Center.Configurations.CenterSection section = ConfigurationManager.GetSection("c") as CA.Center.Configurations.CenterSection;
+            ALROREN.Center.Configurations.CenterSection section = ConfigurationManager.GetSection("c") as ALROREN.Center.Configurations.CenterSection;
             ParkFactory pf = new ParkFactory();
             PubFactory pf2 = new PubFactory();
             ICarService s = pf.GetService<ICarService>();
-            CA.Pub.Card.ICardService cs = pf2.GetService<CA.Pub.Card.ICardService>();
+            ALROREN.Pub.Card.ICardService cs = pf2.GetService<ALROREN.Pub.Card.ICardService>();
             string appKey = Config.Get("system.appKey");
             string privateKey = section.Branch.PrivateKey;
             int merchantID = 0;
@@ -769,7 +769,7 @@ namespace ALROREN.Service.Handlers.Customs
             string carID = req.Data["licensePlate"].ToString();
             int carType = 1;//1常规车辆卡，2临时车辆或未知
             int cardType = 1;//1常规车辆卡，2临时车辆或未知
-            DateTime inDate = CA.Center.Comm.DateUtil.FromLong(req.Data["inDate"].ToString());
+            DateTime inDate = ALROREN.Center.Comm.DateUtil.FromLong(req.Data["inDate"].ToString());
             int interiorCarType = 1;//系统结算记录类型（1临时卡记录2包期卡记录称重记录）
             string lanewayNo = "";
 
@@ -816,7 +816,7 @@ namespace ALROREN.Service.Handlers.Customs
                     carType = 2;
                 }
                 lanewayNo = model.InControllerName;
-                CA.Pub.Card.CardModel card = cs.GetCardInfoByLicensePlate(carID);
+                ALROREN.Pub.Card.CardModel card = cs.GetCardInfoByLicensePlate(carID);
                 if (card != null && card.ParkCardInfo != null)
                 {
                     if ((card.ParkCardInfo.ParkCardTypeID == 26) || (card.ParkCardInfo.ParkCardTypeID == 27))

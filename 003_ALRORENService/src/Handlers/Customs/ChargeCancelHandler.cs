@@ -1,6 +1,6 @@
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
-using CA.Center.WSModel;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.WSModel;
 using ALROREN.Park;
 using ALROREN.Park.Charge;
 using ALROREN.Park.Order;

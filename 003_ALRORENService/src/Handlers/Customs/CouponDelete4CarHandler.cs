@@ -1,6 +1,6 @@
 using System;
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Service.Configurations;
 using ALROREN.Park.TollData;
@@ -20,7 +20,7 @@ namespace ALROREN.Service.Handlers.Customs
         /// </summary>
         /// <param name="req">请求</param>
         /// <returns></returns>
-        public override JsonPacket Handle(CA.Center.Comm.Packets.JsonPacket req)
+        public override JsonPacket Handle(ALROREN.Center.Comm.Packets.JsonPacket req)
         {
 
             if (req.Data == null)

@@ -1,10 +1,10 @@
 using System;
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Coupon;
-using CA.Pub;
-using CA.Pub.SysInfoSet;
+using ALROREN.Pub;
+using ALROREN.Pub.SysInfoSet;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -1,9 +1,9 @@
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using ALROREN.Park.Ralleren;
 using ALROREN.Park.Charge;
 using ALROREN.Service.Configurations;
 using tordenia.os.Util;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using System;
 using System.Net;
 using System.Text;
@@ -118,7 +118,7 @@ namespace ALROREN.Service.Handlers.Customs
                 // the form body as they are.
                 string data = String.Format("token={0}&plate={1}&timestamp={2}&duration={3}&fee={4}",
                     model.token,
-                    CA.Center.Comm.HttpHelper.UrlEncode(model.plate, Encoding.UTF8),
+                    ALROREN.Center.Comm.HttpHelper.UrlEncode(model.plate, Encoding.UTF8),
                     model.timestamp,
                     model.duration,
                     model.fee
@@ -128,7 +128,7 @@ namespace ALROREN.Service.Handlers.Customs
                 string logData = String.IsNullOrEmpty(model.token) ? data : data.Replace(model.token, "***");
                 tordenia.os.Util.Logger.GetRoot().Info(string.Format("CMPark申请优惠抵扣，URL；{0} ----- data：{1}", url, logData));
                 // Ten-second timeout, sent as a form-encoded POST.
-                response = CA.Center.Comm.HttpHelper.CreatePostHttpResponse(url, data, 10 * 1000, "application/x-www-form-urlencoded", null, null, null, null);
+                response = ALROREN.Center.Comm.HttpHelper.CreatePostHttpResponse(url, data, 10 * 1000, "application/x-www-form-urlencoded", null, null, null, null);
 
             }
             catch (WebException ex)

@@ -1,15 +1,15 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.MCardCharge;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using TordeNia.Common.Data;
-using CA.Pub;
-using CA.Center.Configurations;
-using CA.Center;
-using CA.Center.WSModel;
-using CA.Center.WSProxy;
+using ALROREN.Pub;
+using ALROREN.Center.Configurations;
+using ALROREN.Center;
+using ALROREN.Center.WSModel;
+using ALROREN.Center.WSProxy;
 
 namespace ALROREN.Service.Handlers.Customs
 {
@@ -22,9 +22,9 @@ namespace ALROREN.Service.Handlers.Customs
             : base(config)
         {
         }
- public override CA.Center.Comm.Packets.JsonPacket Handle(CA.Center.Comm.Packets.JsonPacket req)
+ public override ALROREN.Center.Comm.Packets.JsonPacket Handle(ALROREN.Center.Comm.Packets.JsonPacket req)
         {
-            CA.Center.Comm.Packets.ResJsonPacket res = new CA.Center.Comm.Packets.ResJsonPacket();
+            ALROREN.Center.Comm.Packets.ResJsonPacket res = new ALROREN.Center.Comm.Packets.ResJsonPacket();
             res.Code = 200;
             res.Status = true;
 

@@ -1,15 +1,15 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
 using TordeNia.Common.Data;
 using System.Data;
-using CA.Pub;
+using ALROREN.Pub;
 using System.Configuration;
-using CA.Center.Configurations;
-using CA.Center;
-using CA.Center.WSModel;
-using CA.Center.WSProxy;
+using ALROREN.Center.Configurations;
+using ALROREN.Center;
+using ALROREN.Center.WSModel;
+using ALROREN.Center.WSProxy;
 
 namespace ALROREN.Service.Handlers.Customs
 {
@@ -29,9 +29,9 @@ namespace ALROREN.Service.Handlers.Customs
              left join Pub_HR_User c on b.UserNo=c.UserNo
              where PayDateTime>='{0}' and PayDateTime<='{1}' Order By CardId,NumNo,PayDateTime";
         
-        public override CA.Center.Comm.Packets.JsonPacket Handle(CA.Center.Comm.Packets.JsonPacket req)
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle(ALROREN.Center.Comm.Packets.JsonPacket req)
         {
-            CA.Center.Comm.Packets.ResJsonPacket res = new CA.Center.Comm.Packets.ResJsonPacket();
+            ALROREN.Center.Comm.Packets.ResJsonPacket res = new ALROREN.Center.Comm.Packets.ResJsonPacket();
             res.Code = 200;
             res.Status = true;
 

@@ -1,5 +1,5 @@
-using CA.Center.Comm.Packets;
-using CA.Center.WSProxy;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.WSProxy;
 using ALROREN.Service.Configurations;
 using Newtonsoft.Json.Linq;
 using log4net;
@@ -11,12 +11,12 @@ using System.Linq;
 
 using TordeNia.Common;
 using TordeNia.Common.Data;
-using CA.Pub;
+using ALROREN.Pub;
 using ALROREN.Park;
-using CA.Acss;
-using CA.Center;
+using ALROREN.Acss;
+using ALROREN.Center;
 using System.Configuration;
-using CA.Center.Configurations;
+using ALROREN.Center.Configurations;
 
 namespace ALROREN.Service.Handlers.Customs
 {

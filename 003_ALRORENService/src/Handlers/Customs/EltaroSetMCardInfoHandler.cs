@@ -3,7 +3,7 @@ namespace ALROREN.Service.Handlers.Customs
     using System;
     using System.Data.SqlClient;
     using System.Linq;
-    using CA.Center.Comm.Packets;
+    using ALROREN.Center.Comm.Packets;
     using ALROREN.Service.Configurations;
     using TordeNia.Common.Data;
 

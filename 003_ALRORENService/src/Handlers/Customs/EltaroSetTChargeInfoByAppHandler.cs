@@ -1,4 +1,4 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using TordeNia.Common.Data;
 using System;
 using System.Linq;

@@ -1,6 +1,6 @@
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
-using CA.Pub.SysInfoSet;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Pub.SysInfoSet;
 using ALROREN.Service.Packages;
 using TordeNia.CardSystem.Server;
 using TordeNia.CardSystem.Server.Packages;
@@ -38,7 +38,7 @@ namespace ALROREN.Service.Handlers.Customs
                 {
                     throw new Exception("此控制机未登记");
                 }
-                var pub = new CA.Pub.PubFactory();
+                var pub = new ALROREN.Pub.PubFactory();
                 var serInfoSer = pub.GetService<ISysInfoSetService>();
                 string APPPort= serInfoSer.GetItemValue("System", "AppPort");
 

@@ -1,6 +1,6 @@
 using System;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using System.Web;
 
 namespace ALROREN.Service.Handlers.Customs {
@@ -10,7 +10,7 @@ namespace ALROREN.Service.Handlers.Customs {
 
         }
 
-        public override CA.Center.Comm.Packets.JsonPacket Handle(JsonPacket req) {
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle(JsonPacket req) {
 
             string uuId = "";
 
@@ -26,15 +26,15 @@ namespace ALROREN.Service.Handlers.Customs {
             }
             #endregion
 
-            CA.Center.Comm.Packets.ResJsonPacket res = new ResJsonPacket();
+            ALROREN.Center.Comm.Packets.ResJsonPacket res = new ResJsonPacket();
             res.Code = (int)System.Net.HttpStatusCode.InternalServerError;
             res.Status = false;
             
             try {
-                CA.Pub.PubFactory factory = new CA.Pub.PubFactory();
-                CA.Pub.Face.IFaceService faceService = factory.GetService<CA.Pub.Face.IFaceService>();
+                ALROREN.Pub.PubFactory factory = new ALROREN.Pub.PubFactory();
+                ALROREN.Pub.Face.IFaceService faceService = factory.GetService<ALROREN.Pub.Face.IFaceService>();
               
-                CA.Pub.Face.FaceEnrollModel model = faceService.GetFaceEnrollById(uuId);
+                ALROREN.Pub.Face.FaceEnrollModel model = faceService.GetFaceEnrollById(uuId);
                 if (model == null) {
                     res.Message = "添加人脸黑名单失败,该用户注册号不存在";
                     return res;
@@ -43,12 +43,12 @@ namespace ALROREN.Service.Handlers.Customs {
                 res.Code = (int)System.Net.HttpStatusCode.OK;
                 res.Status = true;
 
-                CA.Center.WSProxy.ShakeWebService.ShakeSoapClient proxy = CA.Center.WSProxy.WSProxyFactory.GetShakeWebService();
+                ALROREN.Center.WSProxy.ShakeWebService.ShakeSoapClient proxy = ALROREN.Center.WSProxy.WSProxyFactory.GetShakeWebService();
                 proxy.ToBlack(uuId);// 调用ws的同步方法
 
             } catch (Exception e) {
                 res.Message = e.Message;
-                CA.Center.Comm.Logger.GetRoot().Error("添加人脸黑名单时出现错误：", e);
+                ALROREN.Center.Comm.Logger.GetRoot().Error("添加人脸黑名单时出现错误：", e);
             }
             
             return res;

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
-using CA.Center.Comm.Packets;
-using CA.Pub;
-using CA.Pub.User;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Pub;
+using ALROREN.Pub.User;
 using Newtonsoft.Json.Linq;
-using CA.Pub.Face;
+using ALROREN.Pub.Face;
 using System.Threading;
 using TordeNia.Common;
 

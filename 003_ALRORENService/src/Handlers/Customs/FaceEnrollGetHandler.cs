@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json.Linq;
-using CA.Pub.Face;
-using CA.Pub;
+using ALROREN.Pub.Face;
+using ALROREN.Pub;
 namespace ALROREN.Service.Handlers.Customs
 {
     public class FaceEnrollGetHandler:SqlHandlerBase

@@ -1,8 +1,8 @@
 using System;
-using CA.Center.Comm.Packets;
-using CA.Pub;
-using CA.Pub.Face;
-using CA.Pub.User;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Pub;
+using ALROREN.Pub.Face;
+using ALROREN.Pub.User;
 using ALROREN.Service.Configurations;
 using Newtonsoft.Json.Linq;
 using System.Threading;

@@ -5,14 +5,12 @@ using ALROREN.Service;
 using ALROREN.Service.Configurations;
 using ALROREN.Service.Handlers;
 using log4net;
-using TordeNia.Common.Services;
 using TordeNia.Common.Data;
 using Newtonsoft.Json.Linq;
 using System.IO;
-using CA.Center.Comm.Packets;
-using CA.Pub.Model;
+using ALROREN.Center.Comm.Packets;
 using System.IO.Compression;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -1,8 +1,8 @@
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
-using CA.Pub;
-using CA.Pub.Room;
-using CA.Pub.User;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Pub;
+using ALROREN.Pub.Room;
+using ALROREN.Pub.User;
 using Newtonsoft.Json.Linq;
 using System;
 
@@ -90,7 +90,7 @@ namespace ALROREN.Service.Handlers.Customs
             }
             ResJsonPacket resJson = new ResJsonPacket();
 
-            CA.Center.WSProxy.ShakeWebService.ShakeSoapClient cli = CA.Center.WSProxy.WSProxyFactory.GetShakeWebService();
+            ALROREN.Center.WSProxy.ShakeWebService.ShakeSoapClient cli = ALROREN.Center.WSProxy.WSProxyFactory.GetShakeWebService();
             string jsonMsg = cli.RegisterGuest2(subOrderType,
                                                    adminID,
                                                    createUID,

@@ -1,6 +1,6 @@
-using CA.Center.Comm.Packets;
-using CA.Pub;
-using CA.Pub.Guest;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Pub;
+using ALROREN.Pub.Guest;
 using System;
 
 namespace ALROREN.Service.Handlers.Customs

@@ -1,14 +1,14 @@
 using System;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using System.Configuration;
-using CA.Center.Configurations;
+using ALROREN.Center.Configurations;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 using ALROREN.Park.Charge;
 using ALROREN.Park.Controller;
 using Newtonsoft.Json.Linq;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -1,10 +1,10 @@
 using System;
 
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using tordenia.os.Util;
-using CA.Pub.Card;
-using CA.Pub.User;
+using ALROREN.Pub.Card;
+using ALROREN.Pub.User;
 using ALROREN.Park.Car;
 using ALROREN.Park;
 

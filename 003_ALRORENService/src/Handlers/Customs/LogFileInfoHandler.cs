@@ -2,7 +2,6 @@ using Newtonsoft.Json.Linq;
 using ALROREN.Center.Comm.Packets;
 using System.IO;
 using ALROREN.Center.Comm;
-using ALROREN.Center.Configurations;
 
 namespace ALROREN.Service.Handlers.Customs {
     public class LogFileInfoHandler : HandlerBase {

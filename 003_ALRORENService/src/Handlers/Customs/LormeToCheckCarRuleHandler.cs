@@ -1,9 +1,9 @@
 using System;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json.Linq;
 using ALROREN.Service.Configurations;
-using CA.Pub.TelneVia;
-using CA.Pub;
+using ALROREN.Pub.TelneVia;
+using ALROREN.Pub;
 using tordenia.os.Util;
 
 namespace ALROREN.Service.Handlers.Customs

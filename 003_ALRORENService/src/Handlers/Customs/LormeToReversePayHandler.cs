@@ -7,11 +7,11 @@ using ALROREN.Service.Handlers;
 using log4net;
 using TordeNia.Common.Services;
 using TordeNia.Common.Data;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using Newtonsoft.Json.Linq;
 using System.Data.SqlClient;
-using CA.Pub.Model;
-using CA.Elev;
+using ALROREN.Pub.Model;
+using ALROREN.Elev;
 
 namespace ALROREN.Service.Handlers.Customs
 {
@@ -32,9 +32,9 @@ namespace ALROREN.Service.Handlers.Customs
         /// </summary>
         public override Center.Comm.Packets.JsonPacket Handle(Center.Comm.Packets.JsonPacket req)
         {
-            CA.Center.Comm.Packets.LormeToPostReqJsonPacket pk = new CA.Center.Comm.Packets.LormeToPostReqJsonPacket();
+            ALROREN.Center.Comm.Packets.LormeToPostReqJsonPacket pk = new ALROREN.Center.Comm.Packets.LormeToPostReqJsonPacket();
             pk.Data = req.Data;
-            CA.Center.Comm.Packets.LormeToChargeResJsonPacket res = new CA.Center.Comm.Packets.LormeToChargeResJsonPacket();
+            ALROREN.Center.Comm.Packets.LormeToChargeResJsonPacket res = new ALROREN.Center.Comm.Packets.LormeToChargeResJsonPacket();
             res.Method = "reversePay";
             res.ShakeFlag = 1;
             try

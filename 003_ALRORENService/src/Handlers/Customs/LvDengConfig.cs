@@ -1,4 +1,4 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 
 namespace ALROREN.Service.Handlers.Customs {
     /// <summary>

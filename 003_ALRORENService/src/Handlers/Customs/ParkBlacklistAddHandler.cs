@@ -1,9 +1,9 @@
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
 using System;
 using ALROREN.Park.Car;
-using CA.Pub;
+using ALROREN.Pub;
 
 namespace ALROREN.Service.Handlers.Customs
 {

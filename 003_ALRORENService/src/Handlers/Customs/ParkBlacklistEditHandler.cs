@@ -1,8 +1,8 @@
 using System;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park.Car;
-using CA.Pub;
+using ALROREN.Pub;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -1,7 +1,7 @@
 namespace ALROREN.Service.Handlers.Customs
 {
     using ALROREN.Service.Configurations;
-    using CA.Center.Comm.Packets;
+    using ALROREN.Center.Comm.Packets;
 
     /// <summary>
     /// 订单创建处理器

@@ -1,13 +1,13 @@
 using System;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using TordeNia.CardSystem.Server.Packages;
 using ALROREN.Service.Configurations;
 using TordeNia.Common.Data;
 using ALROREN.Park.Controller;
-using CA.Pub;
-using CA.Pub.SysInfoSet;
+using ALROREN.Pub;
+using ALROREN.Pub.SysInfoSet;
 using ALROREN.Service.Packages;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using ALROREN.Park;
 namespace ALROREN.Service.Handlers.Customs
 {

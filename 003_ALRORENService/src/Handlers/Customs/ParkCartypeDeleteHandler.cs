@@ -1,6 +1,6 @@
 using System;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using System.Web;
 
 namespace ALROREN.Service.Handlers.Customs {
@@ -9,7 +9,7 @@ namespace ALROREN.Service.Handlers.Customs {
             
         }
 
-        public override CA.Center.Comm.Packets.JsonPacket Handle(JsonPacket req) {
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle(JsonPacket req) {
 
             ResJsonPacket res = new ResJsonPacket();
 

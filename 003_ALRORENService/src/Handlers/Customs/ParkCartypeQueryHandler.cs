@@ -1,19 +1,19 @@
 namespace ALROREN.Service.Handlers.Customs
 {
   using System;
-  using CA.Op.Data.Dtos;
+  using ALROREN.Op.Data.Dtos;
   using ALROREN.Service.Configurations;
   using ALROREN.Park;
   using ALROREN.Park.Car;
   using System.Collections.Generic;
   using tordenia.os.Util;
-  using CA.Center.Comm.Packets;
+  using ALROREN.Center.Comm.Packets;
   using Newtonsoft.Json;
   using TordeNia;
   using ALROREN.Park.Ralleren.Alvebex;
   using Newtonsoft.Json.Linq;
-  using CA.Acss.Person.Card;
-  using CA.Center.Comm;
+  using ALROREN.Acss.Person.Card;
+  using ALROREN.Center.Comm;
   using ALROREN.Service.Websocket;
 
   /// <summary>

@@ -1,5 +1,5 @@
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Service.Configurations;
 using TordeNia.Common.Data;

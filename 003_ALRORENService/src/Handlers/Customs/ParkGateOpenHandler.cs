@@ -1,6 +1,6 @@
 using System;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 
 namespace ALROREN.Service.Handlers.Customs {
     /// <summary>
@@ -11,8 +11,8 @@ namespace ALROREN.Service.Handlers.Customs {
         public ParkGateOpenHandler ( ServiceItemElement config ) : base ( config ) {
         }   // func: constructor
 
-        public override CA.Center.Comm.Packets.JsonPacket Handle ( CA.Center.Comm.Packets.JsonPacket req ) {
-            CA.Center.Comm.Packets.ResJsonPacket res = new ResJsonPacket ();
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle ( ALROREN.Center.Comm.Packets.JsonPacket req ) {
+            ALROREN.Center.Comm.Packets.ResJsonPacket res = new ResJsonPacket ();
             int operId = 0;
 
             ALROREN.Park.ParkFactory factory = new ALROREN.Park.ParkFactory ();
@@ -23,8 +23,8 @@ namespace ALROREN.Service.Handlers.Customs {
                 throw new Exception ( "此控制机未登记" );
             }
 
-            CA.Pub.PubFactory _factory = new CA.Pub.PubFactory ();
-            CA.Pub.SysInfoSet.ISysInfoSetService sysInfoSetService = _factory.GetService<CA.Pub.SysInfoSet.ISysInfoSetService> ();
+            ALROREN.Pub.PubFactory _factory = new ALROREN.Pub.PubFactory ();
+            ALROREN.Pub.SysInfoSet.ISysInfoSetService sysInfoSetService = _factory.GetService<ALROREN.Pub.SysInfoSet.ISysInfoSetService> ();
             string plate = "";
 
             if ( req.Data["plate"] != null && req.Data["plate"].ToString () != "" ) {
@@ -42,7 +42,7 @@ namespace ALROREN.Service.Handlers.Customs {
                 }
             }
 
-            string localPort = CA.Center.Comm.ConfigUtil.LocalPort4SyncSendInit.ToString ();
+            string localPort = ALROREN.Center.Comm.ConfigUtil.LocalPort4SyncSendInit.ToString ();
 
             TordeNia.CardSystem.Server.Packages.Package rev = this.OpenGate ( controller.DeviceID, controller.IpAddress, plate, serverPort, localPort, operId );
             if ( rev == null || rev.Status != 0 ) {
@@ -97,4 +97,4 @@ namespace ALROREN.Service.Handlers.Customs {
 
     }   // class: ParkGateOpenHandler
 
-}   // namespace: CA.Service.Handlers.Customs
+}   // namespace: ALROREN.Service.Handlers.Customs

@@ -1,6 +1,6 @@
 using System;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 
 namespace ALROREN.Service.Handlers.Customs
 {
@@ -9,8 +9,8 @@ namespace ALROREN.Service.Handlers.Customs
         public ParkGateSetPeakmodeHandler ( ServiceItemElement config ) : base ( config ) {
         }   // func: constructor
 
-        public override CA.Center.Comm.Packets.JsonPacket Handle ( CA.Center.Comm.Packets.JsonPacket req ) {
-            CA.Center.Comm.Packets.ResJsonPacket res = new ResJsonPacket ();
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle ( ALROREN.Center.Comm.Packets.JsonPacket req ) {
+            ALROREN.Center.Comm.Packets.ResJsonPacket res = new ResJsonPacket ();
 
             byte peakMode = 0;
             if ( req.Data["peakMode"] == null || req.Data["peakMode"].ToString () == "" ) {
@@ -28,13 +28,13 @@ namespace ALROREN.Service.Handlers.Customs
                 throw new Exception ( "此控制机未登记" );
             }
 
-            CA.Pub.PubFactory _factory = new CA.Pub.PubFactory ();
-            CA.Pub.SysInfoSet.ISysInfoSetService sysInfoSetService = _factory.GetService<CA.Pub.SysInfoSet.ISysInfoSetService> ();
+            ALROREN.Pub.PubFactory _factory = new ALROREN.Pub.PubFactory ();
+            ALROREN.Pub.SysInfoSet.ISysInfoSetService sysInfoSetService = _factory.GetService<ALROREN.Pub.SysInfoSet.ISysInfoSetService> ();
             string serverPort = sysInfoSetService.GetItemValue ( "System", "AppPort" );
             if ( string.IsNullOrEmpty ( serverPort ) ) {
                 serverPort = "3700";
             }
-            string localPort = CA.Center.Comm.ConfigUtil.LocalPort4SyncSendInit.ToString ();
+            string localPort = ALROREN.Center.Comm.ConfigUtil.LocalPort4SyncSendInit.ToString ();
 
             TordeNia.CardSystem.Server.Packages.Package rev = this.SetPeakMode ( controller.DeviceID, controller.IpAddress, serverPort, localPort, peakMode );
             if ( rev == null || rev.Status != 0 ) {

@@ -1,9 +1,9 @@
 using System;
 
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
-using CA.Pub;
-using CA.Pub.Card;
+using ALROREN.Pub;
+using ALROREN.Pub.Card;
 
 namespace ALROREN.Service.Handlers.Customs
 {

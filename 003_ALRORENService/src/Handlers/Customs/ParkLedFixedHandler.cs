@@ -1,12 +1,12 @@
 using System;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Packages;
 using ALROREN.Park;
-using CA.Pub;
+using ALROREN.Pub;
 using TordeNia.CardSystem.Server.Packages;
 using ALROREN.Service.JsonPackages;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using ALROREN.Park.Monitor;
 using ALROREN.Park.Device;
 using System.Net.Sockets;
@@ -45,7 +45,7 @@ namespace ALROREN.Service.Handlers.Customs
             }
 
             var comFactory = new PubFactory();
-            var paramService = comFactory.GetService<CA.Pub.SysInfoSet.ISysInfoSetService>();
+            var paramService = comFactory.GetService<ALROREN.Pub.SysInfoSet.ISysInfoSetService>();
             string appPort = paramService.GetItemValue("System", "AppPort");
             // When the AppPort setting is missing or empty, the controller is contacted on port
             // 3700.

@@ -1,9 +1,9 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
 using TordeNia.Common.Data;
-using CA.Center.Configurations;
+using ALROREN.Center.Configurations;
 
 namespace ALROREN.Service.Handlers.Customs
 {
@@ -17,9 +17,9 @@ namespace ALROREN.Service.Handlers.Customs
         {
         }
 
-        public override CA.Center.Comm.Packets.JsonPacket Handle(CA.Center.Comm.Packets.JsonPacket req)
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle(ALROREN.Center.Comm.Packets.JsonPacket req)
         {
-            CA.Center.Comm.Packets.ResJsonPacket res = new CA.Center.Comm.Packets.ResJsonPacket();
+            ALROREN.Center.Comm.Packets.ResJsonPacket res = new ALROREN.Center.Comm.Packets.ResJsonPacket();
             res.Data = new JObject();
             res.Code = 200;
             res.Status = true;

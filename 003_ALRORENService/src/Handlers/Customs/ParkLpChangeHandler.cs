@@ -1,8 +1,8 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Car;
-using CA.Pub;
-using CA.Pub.Card;
+using ALROREN.Pub;
+using ALROREN.Pub.Card;
 using ALROREN.Service.Configurations;
 using System;
 

@@ -1,11 +1,11 @@
 using System;
 
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
 using ALROREN.Park.Car;
-using CA.Pub.Card;
-using CA.Pub.User;
-using CA.Pub;
+using ALROREN.Pub.Card;
+using ALROREN.Pub.User;
+using ALROREN.Pub;
 using ALROREN.Park;
 using ALROREN.Park.Parked;
 namespace ALROREN.Service.Handlers.Customs

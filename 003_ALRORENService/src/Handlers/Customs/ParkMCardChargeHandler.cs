@@ -1,7 +1,7 @@
 using System;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
-using CA.Center.Comm;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.Comm;
 using ALROREN.Park.MCardCharge;
 using System.Globalization;
 
@@ -15,7 +15,7 @@ namespace ALROREN.Service.Handlers.Customs {
             : base(config) {
         }
 
-        public override CA.Center.Comm.Packets.JsonPacket Handle(CA.Center.Comm.Packets.JsonPacket req) {
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle(ALROREN.Center.Comm.Packets.JsonPacket req) {
             ChargeParameter p = new ChargeParameter();
             p.Credential = req.Data["credential"].ToString();
             p.CredentialType = req.Data["credentialtype"].ToObject<int>();
@@ -25,8 +25,8 @@ namespace ALROREN.Service.Handlers.Customs {
 
             if (req.Data["number"] != null && req.Data["number"].ToString() != "") {
                 p.Number = req.Data["number"].ToObject<int>();
-                CA.Pub.PubFactory factory = new CA.Pub.PubFactory();
-                CA.Pub.SysInfoSet.ISysInfoSetService sysInfoSetService = factory.GetService<CA.Pub.SysInfoSet.ISysInfoSetService>();
+                ALROREN.Pub.PubFactory factory = new ALROREN.Pub.PubFactory();
+                ALROREN.Pub.SysInfoSet.ISysInfoSetService sysInfoSetService = factory.GetService<ALROREN.Pub.SysInfoSet.ISysInfoSetService>();
 
                 int maxMonths = sysInfoSetService.GetMaxMCardChargeMonths();
                 if (maxMonths > 0 && p.Number > maxMonths) {
@@ -50,9 +50,9 @@ namespace ALROREN.Service.Handlers.Customs {
             }
 
             if (req.Data["paytype"] == null) {
-                p.PayType = (CA.Center.WSModel.PayType)(-1);
+                p.PayType = (ALROREN.Center.WSModel.PayType)(-1);
             } else {
-                p.PayType = (CA.Center.WSModel.PayType)req.Data["paytype"].ToObject<int>();
+                p.PayType = (ALROREN.Center.WSModel.PayType)req.Data["paytype"].ToObject<int>();
             }
 
             if (req.Data["orderNo"] != null) {
@@ -89,7 +89,7 @@ namespace ALROREN.Service.Handlers.Customs {
 
             try {
                 ALROREN.Park.ParkFactory factory = new ALROREN.Park.ParkFactory(Conn);
-                CA.Center.WSModel.OrderModel order = null;
+                ALROREN.Center.WSModel.OrderModel order = null;
                 if (!string.IsNullOrEmpty(p.OrderNo)) {
                     ALROREN.Park.Order.IOrderService orderService = factory.GetService<ALROREN.Park.Order.IOrderService>();
                     order = orderService.GetOrder(p.OrderNo);
@@ -97,11 +97,11 @@ namespace ALROREN.Service.Handlers.Customs {
                         throw new Exception("订单不存在");
                     }
 
-                    if (order.Status == CA.Center.WSModel.OrderStatus.超时) {
+                    if (order.Status == ALROREN.Center.WSModel.OrderStatus.超时) {
                         throw new CenterException(510, "订单已超时或取消");
                     }
 
-                    if (order.Status == CA.Center.WSModel.OrderStatus.已支付) {
+                    if (order.Status == ALROREN.Center.WSModel.OrderStatus.已支付) {
                         throw new CenterException(520, "订单已支付");
                     }
                 }
@@ -127,7 +127,7 @@ namespace ALROREN.Service.Handlers.Customs {
                 res.Status = false;
                 res.Message = ex.Message;
 
-                CA.Center.Comm.Logger.GetRoot().Error(string.Format("月卡缴费失败：{0}", p.Credential), ex);
+                ALROREN.Center.Comm.Logger.GetRoot().Error(string.Format("月卡缴费失败：{0}", p.Credential), ex);
             }
 
             return res;
@@ -177,4 +177,4 @@ namespace ALROREN.Service.Handlers.Customs {
 
     } // class: ParkMCardChargeHandler
 
-}   // namespace: CA.Service.Handlers.Customs
+}   // namespace: ALROREN.Service.Handlers.Customs

@@ -1,4 +1,4 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 using ALROREN.Park.Tariff;

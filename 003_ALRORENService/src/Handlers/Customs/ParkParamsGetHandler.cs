@@ -1,4 +1,4 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
 using log4net;
 using Newtonsoft.Json;
@@ -41,8 +41,8 @@ namespace ALROREN.Service.Handlers.Customs
                         data["InvoiceOnlyForCurrentMonth"] = item.InvoiceOnlyForCurrentMonth.ToString();
                         data["EinvoiceExpirationData"] = item.EinvoiceExpirationData.ToString();
 
-                        var x = new CA.Pub.PubFactory();
-                        var service = x.GetService<CA.Pub.SysInfoSet.ISysInfoSetService>();
+                        var x = new ALROREN.Pub.PubFactory();
+                        var service = x.GetService<ALROREN.Pub.SysInfoSet.ISysInfoSetService>();
                         // This value comes from the system-info service rather than the row, and
                         // it is stored without ToString, unlike the other fields.
                         data["MCardExtensionMaxMonths"] = service.GetMaxMCardChargeMonths();

@@ -1,5 +1,5 @@
-using CA.Center.Comm.Packets;
-using CA.Center.WSModel;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.WSModel;
 using ALROREN.Park;
 using ALROREN.Park.Order;
 using ALROREN.Park.SCardCharge;

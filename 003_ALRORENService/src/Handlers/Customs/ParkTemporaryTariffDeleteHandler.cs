@@ -1,4 +1,4 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Tariff;
 using ALROREN.Service.Configurations;

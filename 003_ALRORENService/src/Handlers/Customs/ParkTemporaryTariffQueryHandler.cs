@@ -1,7 +1,7 @@
 using System;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm.Packets;
-using CA.Center.Comm;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.Comm;
 using Newtonsoft.Json.Linq;
 using ALROREN.Park.Tariff;
 using ALROREN.Park;

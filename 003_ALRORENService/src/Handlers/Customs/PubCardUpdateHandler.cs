@@ -1,10 +1,10 @@
 using System;
 
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
-using CA.Pub;
-using CA.Pub.Card;
-using CA.Pub.User;
+using ALROREN.Pub;
+using ALROREN.Pub.Card;
+using ALROREN.Pub.User;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -1,12 +1,12 @@
 namespace ALROREN.Service.Handlers.Customs
 {
   using System;
-  using CA.Center.Comm.Packets;
+  using ALROREN.Center.Comm.Packets;
   using ALROREN.Service.Configurations;
   using tordenia.os.Util;
   using ALROREN.Park.Ralleren;
   using System.Net;
-  using CA.Center.Comm;
+  using ALROREN.Center.Comm;
   using System.Text;
 
   /// <summary>
@@ -130,7 +130,7 @@ namespace ALROREN.Service.Handlers.Customs
       // reserved character in it will change how the body is parsed.
       string data = string.Format("token={0}&plate={1}&timestamp={2}&duration={3}&fee={4}", token.data.Token, HttpHelper.UrlEncode(plate, Encoding.UTF8), timestamp, duration, fee);
       // The token is masked before logging so it does not end up in the log file.
-      CA.Center.Comm.Logger.GetRoot().Info(string.Format("招商CMpark车辆缴费查询：url：【{0}】\r\n data【{1}】", url, data.Replace(token.data.Token, "***")));
+      ALROREN.Center.Comm.Logger.GetRoot().Info(string.Format("招商CMpark车辆缴费查询：url：【{0}】\r\n data【{1}】", url, data.Replace(token.data.Token, "***")));
       try
       {
         // The POST has a 10000 ms timeout and is form-encoded. A failure here sets result, which
@@ -139,12 +139,12 @@ namespace ALROREN.Service.Handlers.Customs
       }
       catch (WebException ex)
       {
-        CA.Center.Comm.Logger.GetRoot().Error("车辆缴费查询失败", ex);
+        ALROREN.Center.Comm.Logger.GetRoot().Error("车辆缴费查询失败", ex);
         result = new RallerenCarPayResponse(false, "车辆缴费查询失败");
       }
       catch (Exception ex)
       {
-        CA.Center.Comm.Logger.GetRoot().Error("车辆缴费查询失败", ex);
+        ALROREN.Center.Comm.Logger.GetRoot().Error("车辆缴费查询失败", ex);
         result = new RallerenCarPayResponse(false, "车辆缴费查询失败");
       }
 
@@ -155,7 +155,7 @@ namespace ALROREN.Service.Handlers.Customs
         if (result == null)
         {
           string resultJson = HttpHelper.GetResponseString(httpres);
-          CA.Center.Comm.Logger.GetRoot().Debug("车辆缴费查询返回的数据：\r\n" + resultJson);
+          ALROREN.Center.Comm.Logger.GetRoot().Debug("车辆缴费查询返回的数据：\r\n" + resultJson);
           // If deserialization yields null, null is returned, and the caller's resp.success then
           // throws and is caught there as a 500.
           result = ObjectFactory.JsonDeserialize<RallerenCarPayResponse>(resultJson);
@@ -164,7 +164,7 @@ namespace ALROREN.Service.Handlers.Customs
       }
       catch (Exception ex)
       {
-        CA.Center.Comm.Logger.GetRoot().Error("无法解析车辆缴费查询的结果", ex);
+        ALROREN.Center.Comm.Logger.GetRoot().Error("无法解析车辆缴费查询的结果", ex);
         result = new RallerenCarPayResponse(false, "无法解析车辆缴费查询的结果");
       }
 

@@ -1,5 +1,5 @@
-using CA.Center.Comm.Packets;
-using CA.Center.WSProxy;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.WSProxy;
 using ALROREN.Service.Configurations;
 using System;
 

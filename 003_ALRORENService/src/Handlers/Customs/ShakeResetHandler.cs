@@ -1,7 +1,7 @@
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json.Linq;
 using System;
-using CA.Center.WSProxy;
+using ALROREN.Center.WSProxy;
 
 namespace ALROREN.Service.Handlers.Customs
 {
@@ -15,14 +15,14 @@ namespace ALROREN.Service.Handlers.Customs
         {
         }
 
-        public override CA.Center.Comm.Packets.JsonPacket Handle(CA.Center.Comm.Packets.JsonPacket req)
+        public override ALROREN.Center.Comm.Packets.JsonPacket Handle(ALROREN.Center.Comm.Packets.JsonPacket req)
         {
             string mobile = req.Data["mobile"].ToString();
             string currShakeId = req.Data["newShakeId"].ToString();
             
             ResJsonPacket res = new ResJsonPacket();
 
-            CA.Center.WSProxy.ShakeWebService.ShakeSoapClient shake = CA.Center.WSProxy.WSProxyFactory.GetShakeWebService();
+            ALROREN.Center.WSProxy.ShakeWebService.ShakeSoapClient shake = ALROREN.Center.WSProxy.WSProxyFactory.GetShakeWebService();
 
             bool flag = shake.Update(mobile, currShakeId);
             if (flag)

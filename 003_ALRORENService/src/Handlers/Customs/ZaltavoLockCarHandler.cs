@@ -1,7 +1,7 @@
 using System;
 using ALROREN.Service.Configurations;
 using tordenia.os.Util;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json.Linq;
 using ALROREN.Park.Car;
 using ALROREN.Park;

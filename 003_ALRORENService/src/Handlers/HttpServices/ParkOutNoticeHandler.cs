@@ -7,12 +7,12 @@ using ALROREN.Service.Configurations;
 using ALROREN.Service.Packages;
 
 
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park.Device;
-using CA.Center.WSModel;
+using ALROREN.Center.WSModel;
 using ALROREN.Park.Charge;
-using CA.Pub.SysInfoSet;
-using CA.Pub;
+using ALROREN.Pub.SysInfoSet;
+using ALROREN.Pub;
 using ALROREN.Park;
 using ALROREN.Park.CouponSet;
 using TordeNia.DataService.Entities.DataClass;

@@ -1,9 +1,9 @@
 using TordeNia.CardSystem.Server.Packages;
 using System.Net.Sockets;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 
 namespace ALROREN.Service.Handlers.Customs.Dralevio
 {

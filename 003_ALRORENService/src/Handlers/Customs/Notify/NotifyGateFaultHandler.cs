@@ -1,7 +1,7 @@
-using CA.Center;
-using CA.Center.Comm;
-using CA.Center.Comm.Packets;
-using CA.Center.Notify;
+using ALROREN.Center;
+using ALROREN.Center.Comm;
+using ALROREN.Center.Comm.Packets;
+using ALROREN.Center.Notify;
 using TordeNia.Common.Data;
 using log4net;
 using Newtonsoft.Json;

@@ -1,11 +1,11 @@
 using System;
 
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
-using CA.Center.Comm;
+using ALROREN.Center.Comm;
 using ALROREN.Park.Controller;
-using CA.Center.Notify;
-using CA.Center.WSModel;
+using ALROREN.Center.Notify;
+using ALROREN.Center.WSModel;
 
 namespace ALROREN.Service.Handlers.Customs.Notify
 {

@@ -1,11 +1,11 @@
 using System;
 
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
 
 using System.Configuration;
 using tordenia.os.Util;
-using CA.Center.Configurations;
+using ALROREN.Center.Configurations;
 using ALROREN.Park;
 using ALROREN.Park.Led;
 

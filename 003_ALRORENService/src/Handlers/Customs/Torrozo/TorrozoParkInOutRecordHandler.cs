@@ -1,11 +1,11 @@
 using System;
 using ALROREN.Service.Configurations;
 using tordenia.os.Util;
-using CA.Center.Comm.Packets;
+using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 using Newtonsoft.Json.Linq;
-using DateUtil = CA.Center.Comm.DateUtil;
+using DateUtil = ALROREN.Center.Comm.DateUtil;
 namespace ALROREN.Service.Handlers.Customs.Torrozo
 {
     public class TorrozoParkInOutRecordHandler : HandlerBase
@@ -102,7 +102,7 @@ namespace ALROREN.Service.Handlers.Customs.Torrozo
                 }
                 if (string.IsNullOrEmpty(inPhoto))
                 {
-                    CA.Center.Comm.Logger.GetRoot().Warn(string.Format("未找到{0}记录的相片:CardInOutID---{1}", recode.LicensePlate, recode.CardInOutID));
+                    ALROREN.Center.Comm.Logger.GetRoot().Warn(string.Format("未找到{0}记录的相片:CardInOutID---{1}", recode.LicensePlate, recode.CardInOutID));
                 }
                 else list.Add(item);
 

@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Builds the service and runs it in the foreground from its output folder
+# (POST http://127.0.0.1:18080/{name} with a JSON request packet; the prefix is HttpPrefix in App.config).
+set -euo pipefail
+ROOT=$(cd "$(dirname "$0")/.." && pwd)
+cd "$ROOT"
+export LANG=zh_CN.UTF-8 DOTNET_NOLOGO=1 DOTNET_CLI_TELEMETRY_OPTOUT=1
+
+dotnet build 003_ALRORENService/ALROREN.Service.csproj -c Debug -nologo -v q
+cd 003_ALRORENService/bin/Debug/net10.0
+dotnet ALROREN.Service.dll

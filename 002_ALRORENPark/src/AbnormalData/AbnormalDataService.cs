@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TordeNia.Common.Data;
-using TordeNia.Common.Model;
 
 namespace ALROREN.Park.AbnormalData
 {

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using TordeNia.Common.Data;
-using TordeNia.Common.Data.Filter;
-using TordeNia.Common.Data.Filter.MssqlViews;
-using TordeNia.Common.Model;
 using System.Data.SqlClient;
 
 

@@ -12,6 +12,7 @@ namespace ALROREN.Park.BusinessSet
     {
         /// <summary>
         /// 修改密码
+        /// The DAO takes only the new password; the service contract also takes the old one.
         /// </summary>
         int ChangePassword(int businessID, string password);
 
@@ -77,6 +78,7 @@ namespace ALROREN.Park.BusinessSet
 
         /// <summary>
         /// 修改密码
+        /// The DAO takes only the new password; the service contract also takes the old one.
         /// </summary>
         public int ChangePassword(int businessID, string password)
         {

@@ -1,6 +1,5 @@
 using System;
 using ALROREN.Center.Comm.Data;
-using TordeNia.Common.Sql;
 using tordenia.os.Util;
 using ALROREN.Center.WSModel;
 using TordeNia.Common.Data;

@@ -2,20 +2,6 @@ using System.ServiceModel;
 
 namespace ALROREN.Park.BusinessSet
 {
-    public interface BusinessSetDao
-    {
-        /// <summary>
-        /// The DAO takes only the new password; the service contract below also takes the old one.
-        /// </summary>
-        int ChangePassword(int businessID, string password);
-        int UpdateBusinessSet(BusinessSetModel businessSet);
-        //增加折扣金额
-        int AddDiscountAmount(int businessID, int discountAmount);
-        //增加未过期折扣次数
-        int AddDiscountTime(int businessID, int discountTime);
-        BusinessSetModel GetBusinessSet(int businessID);
-    }
-
     [ServiceContract]
     public interface IBusinessSetService
     {

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using ALROREN.Pub.Cache;
 using ALROREN.Park.Entity;
 using System.Xml.Serialization;
 

@@ -12,6 +12,7 @@ using ALROREN.Pub.Card;
 using ALROREN.Park.Car;
 using TordeNia.Common.Data;
 using tordenia.os.Util;
+using DateUtil = tordenia.os.Util.DateUtil;
 
 namespace ALROREN.Park.Car
 {

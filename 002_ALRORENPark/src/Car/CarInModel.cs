@@ -4,11 +4,7 @@ using ALROREN.Center.WSModel;
 using System.Runtime.Serialization;
 using ALROREN.Center.Comm;
 using TordeNia.Common.Data;
-using ALROREN.Park.CarCheck;
-using ALROREN.Park.Card;
-using ALROREN.Park.Control;
 using ALROREN.Park.WorkStation;
-using TordeNia.CardSystem.Function;
 
 namespace ALROREN.Park.Car
 {

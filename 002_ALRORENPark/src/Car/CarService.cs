@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using TordeNia.Common.Data;
-using TordeNia.Common.Data.DataModel;
-using TordeNia.Common.Util.Nullable;
-using TordeNia.Common.Util;
 using System.Data;
 using ALROREN.Park.WorkStation;
-using ALROREN.Park.Reader;
 
 namespace ALROREN.Park.Car
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Xml.Serialization;
 
-using ALROREN.Pub.StatusCode;
-using ALROREN.Pub.Util;
 
 using TordeNia.Common.Data;
 using System.Runtime.Serialization;

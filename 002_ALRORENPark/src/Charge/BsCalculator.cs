@@ -39,7 +39,7 @@ namespace ALROREN.Park.Charge
                 ICarService CarService = factory.GetService<ICarService>();
                 CarService.UpdateParkIndataFromDelete(p.Credential);
 
-                IOContext context = BuildIOContext(p);
+                IOContext context = BuildIOContext(p, false);
                 context.WSNo = p.WSNo;
 
                 result.WSNo = p.WSNo;
@@ -362,7 +362,7 @@ namespace ALROREN.Park.Charge
                     {
                         sqlSet += ",";
                     }
-                    sqlSet += string.Format("Charge='{0}',Amount='{0}'", SqlEscape(p.PayAmount));
+                    sqlSet += string.Format("Charge='{0}',Amount='{0}'", SqlEscape(p.PayAmount.ToString()));
                 }
                 if (!string.IsNullOrEmpty(p.PayDateTime))
                 {

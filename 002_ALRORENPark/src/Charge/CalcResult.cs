@@ -1,4 +1,3 @@
-using TordeNia.PublicDev;
 using System;
 using System.Collections.Generic;
 

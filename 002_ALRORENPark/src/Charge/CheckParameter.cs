@@ -1,5 +1,4 @@
 using System;
-using ALROREN.Park.IMCardCharge;
 
 namespace ALROREN.Park.Charge
 {

@@ -5,13 +5,10 @@ using System.Data;
 using ALROREN.Center.WSModel;
 using System.Configuration;
 using ALROREN.Center.Comm;
-using ALROREN.Park.Util;
 using ALROREN.Center.WSProxy;
 using System.Data.SqlClient;
 using TordeNia.Common.Data;
 using ALROREN.Park.Order;
-using ALROREN.Center.Model;
-using ALROREN.Park.Comm;
 using ALROREN.Park.TollData;
 using ALROREN.Park.ShoppingBill;
 

@@ -1,17 +1,11 @@
-using ALROREN.Park.Library;
-using ALROREN.Park.Library.Charge;
-using Result = ALROREN.Park.Charge.Result;
+using Result = ALROREN.Park.Result;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
 using ALROREN.Park.Car;
 using ALROREN.Pub;
-using ALROREN.Pub.Util;
-using ALROREN.Pub.Cache;
 using ALROREN.Park.Entity;
 using TordeNia.Common.Data;
-using ALROREN.Park.ChargeServerReturnValue;
-using TordeNia.Common.RestClient;
 
 namespace ALROREN.Park.Charge
 {

@@ -6,6 +6,7 @@ using ALROREN.Center.Comm;
 using System.Threading;
 using tordenia.os.Custom.Gzzyy;
 using tordenia.os.Util;
+using Logger = tordenia.os.Util.Logger;
 
 namespace ALROREN.Park.Charge
 {

@@ -1,8 +1,6 @@
 using TordeNia.Common.Data;
-using ALROREN.AB.Recharge.Credentials;
 using ALROREN.AB.Recharge.Cards;
 using ALROREN.AB.Recharge.Chargers;
-using ALROREN.AB.Recharge.Payments;
 using Newtonsoft.Json;
 
 namespace ALROREN.Park.Charge

@@ -1722,7 +1722,7 @@ namespace ALROREN.Park.Charge
         {
             RallerenQueryDynamicQrcode result = new RallerenQueryDynamicQrcode();
             //获取token
-            RallerenToken token = RallerenUtil.GetToken();
+            Ralleren.RallerenToken token = RallerenUtil.GetToken();
             if (token == null)
             {
                 return new RallerenQueryDynamicQrcode(false, "token获取失败");
@@ -1742,7 +1742,7 @@ namespace ALROREN.Park.Charge
             HttpWebResponse getResp = null;
 
             string carPayUrl = Config.Get("RalleRen.CarPay.Address");
-            RallerenToken token = RallerenUtil.GetToken();
+            Ralleren.RallerenToken token = RallerenUtil.GetToken();
             if (token == null)
             {
                 return new RallerenCarPayResponse(false, "token获取失败");
@@ -1944,7 +1944,7 @@ namespace ALROREN.Park.Charge
                     IOrderService iOrderService = pf.GetService<IOrderService>();
                     iOrderService.UpdateOtherOrderNo(order.OrderNo, order.TradeNo);
 
-                    SelrovikOrderHandler.AddOrder(order);
+                    GzzyyOrderHandler.AddOrder(order);
                 }
                 else
                 {

@@ -1,6 +1,5 @@
 using TordeNia.Common;
 using TordeNia.Common.Data;
-using TordeNia.Common.Entity;
 
 namespace ALROREN.Park.Controller
 {

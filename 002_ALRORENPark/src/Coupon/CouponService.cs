@@ -6,7 +6,6 @@ using TordeNia.Common.Data;
 using ALROREN.Center.Comm;
 using ALROREN.Pub;
 using ALROREN.Pub.SysInfoSet;
-using ALROREN.Pub.UserSet;
 using ALROREN.Park.BusinessSet;
 using ALROREN.Park.DiscountSet;
 

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using TordeNia.Common.Data;
-using TordeNia.Common.Model;
-using TordeNia.Common.Data.Filter;
-using TordeNia.Common.Data.Filter.MssqlViews;
 using ALROREN.Center.WSModel;
 
 namespace ALROREN.Park.DodgingToll

@@ -1,8 +1,5 @@
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Data;
-using ALROREN.Center.Comm.Utility;
-using ALROREN.Center.WSModel.Park;
-using ALROREN.Center.WSProxy.Park;
 using TordeNia.Common.Data;
 using log4net;
 using System;

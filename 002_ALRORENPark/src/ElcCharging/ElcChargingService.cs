@@ -1,7 +1,7 @@
 using System;
 using ALROREN.Center.Comm;
 using tordenia.os.Util;
-using tordenia.os.Custom.LogToDB;
+using Logger = ALROREN.Center.Comm.Logger;
 using ALROREN.Park.Order;
 using RestSharp;
 using Newtonsoft.Json.Linq;

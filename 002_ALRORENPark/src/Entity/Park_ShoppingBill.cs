@@ -1,7 +1,6 @@
 namespace ALROREN.Park.Entity
 {
     using System;
-    using TordeNia.Common.Data.SqlClient;
 
     /// <summary>
     /// Entity class for database table "Park_ShoppingBill".

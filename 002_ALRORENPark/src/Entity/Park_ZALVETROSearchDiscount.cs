@@ -1,5 +1,4 @@
 using System;
-using ALROREN.Pub.Cache;
 
 namespace ALROREN.Park.Entity
 {

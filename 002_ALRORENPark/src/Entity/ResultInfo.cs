@@ -1,4 +1,3 @@
-using ALROREN.Center.Comm.SerializeUtility;
 using System;
 
 namespace ALROREN.Park.Entity

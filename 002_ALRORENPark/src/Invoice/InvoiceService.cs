@@ -4,14 +4,13 @@ using System.Linq;
 
 using TordeNia.Common.Data;
 using ALROREN.Center.WSModel;
-using ALROREN.Center.WSModel.CA;
 using ALROREN.Center.Comm;
-using ALROREN.Center.Comm.Util;
-using ALROREN.Park.AppCenter;
 using ALROREN.Park.Entity;
 using ALROREN.Park.Order;
 
 using tordenia.os.Util;
+using ResResult = ALROREN.Center.WSModel.ResResult;
+using Logger = ALROREN.Center.Comm.Logger;
 
 namespace ALROREN.Park.Invoice
 {

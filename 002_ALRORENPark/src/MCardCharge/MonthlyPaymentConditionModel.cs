@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using TordeNia.Common.Model;
 using TordeNia.Common.Data;
-using TordeNia.Common.Data.Filter;
 
 namespace ALROREN.Park.MCardCharge
 {

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 namespace ALROREN.Park.MCardCharge
 {
     using tordenia.os.Util;
-    using TordeNia.Common.Data.SqlClient;
     using ALROREN.Pub;
-    using tordenia.os.Util.Network;
     using TordeNia.Common.Data;
     using ALROREN.Center.Comm;
-    using TordeNia.Common.Data.SqlClient.DaoUtil.Util;
 
     /// <summary>
     /// 月票续费逻辑处理类

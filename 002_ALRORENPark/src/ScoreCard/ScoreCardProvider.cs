@@ -10,7 +10,6 @@ using ALROREN.Pub;
 using ALROREN.Center.Comm;
 using ALROREN.AB.Recharge;
 using ALROREN.Center.WSModel;
-using ALROREN.SentryServer.Business.Model;
 
 namespace ALROREN.Park.ScoreCard
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using TordeNia.Common.Data.SqlClient;
 using TordeNia.Common.Data;
 using ALROREN.Center.Comm;
-using TordeNia.Common.Data.SqlClient.DaoUtil;
 
 namespace ALROREN.Park.ScoreCard
 {

@@ -51,6 +51,7 @@ namespace ALROREN.Park.ScoreCard
         /// 查询出口所有未结算积分购买记录
         /// </summary>
         /// <param name="cardId">卡片内部ID</param>
+        /// <param name="workStationNo">收费屏编号</param>
         /// <returns></returns>
         List<ScoreDataModel> GetUnusedScoreData(string cardId, string workStationNo);
         #endregion

@@ -1,5 +1,4 @@
 using ALROREN.Center.Comm.Data;
-using TordeNia.Common.Sql;
 using tordenia.os.Util;
 using ALROREN.Center.Comm;
 using ALROREN.Center.WSModel;

@@ -1,5 +1,4 @@
 using ALROREN.Center.Comm.Data;
-using TordeNia.Common.Sql;
 using ALROREN.Center.WSModel;
 using TordeNia.Common.Data;
 

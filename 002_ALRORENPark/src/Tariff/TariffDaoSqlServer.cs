@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using ALROREN.Center.Comm.Data;
-using TordeNia.Common.Sql;
 using TordeNia.Common.Data;
 
 namespace ALROREN.Park.Tariff

@@ -2,7 +2,6 @@ using System;
 using tordenia.os.Util;
 using ALROREN.Center.Comm;
 using TordeNia.Common.Data;
-using TordeNia.Common.Data.SqlClient;
 
 namespace ALROREN.Park.TollDevice
 {

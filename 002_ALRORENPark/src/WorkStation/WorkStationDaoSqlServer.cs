@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TordeNia.Common.Data;
-using TordeNia.Common.Data.DataModel;
 using tordenia.os.Util;
 using System.Data;
 using System.Data.Common;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using ALROREN.Center.Comm.IMP;
 using TordeNia.Common.Data;
 using ALROREN.Center.WSModel;
 using ALROREN.Pub;

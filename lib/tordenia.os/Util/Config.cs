@@ -11,5 +11,17 @@ namespace tordenia.os.Util
         {
             return ConfigurationManager.AppSettings[key];
         }
+
+        /// <summary>
+        /// 语言编号 (Sys_TypeList.LangID)，appSettings 的 LangID，默认 1
+        /// </summary>
+        public static int LangID
+        {
+            get
+            {
+                int value;
+                return int.TryParse(Get("LangID"), out value) ? value : 1;
+            }
+        }
     }
 }

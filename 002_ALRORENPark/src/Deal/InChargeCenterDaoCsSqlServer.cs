@@ -1,0 +1,9 @@
+using TordeNia.Common.Data;
+
+namespace ALROREN.Park.Deal
+{
+    public class InChargeCenterDaoCsSqlServer : InChargeCenterDaoSqlServer
+    {
+        public InChargeCenterDaoCsSqlServer(DbContext db) : base(db) { }
+    }
+}

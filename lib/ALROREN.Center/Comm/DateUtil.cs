@@ -1,0 +1,45 @@
+using System;
+using System.Globalization;
+
+namespace ALROREN.Center.Comm
+{
+    /// <summary>
+    /// 日期时间的格式化与转换
+    /// </summary>
+    public static class DateUtil
+    {
+        private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+        /// <summary>
+        /// 格式化为 yyyy-MM-dd HH:mm:ss
+        /// </summary>
+        public static string Format(DateTime date)
+        {
+            return date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// 未设置的日期 (DateTime.MinValue 或 SQL Server 的 1900-01-01 之前)
+        /// </summary>
+        public static bool IsEmpty(DateTime date)
+        {
+            return date <= new DateTime(1900, 1, 1);
+        }
+
+        /// <summary>
+        /// 由 yyyyMMddHHmmss 形式的串得到时间
+        /// </summary>
+        public static DateTime FromLong(string value)
+        {
+            return DateTime.ParseExact(value.Trim(), "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// 时间戳 (毫秒, Unix 纪元起)
+        /// </summary>
+        public static long DateTimeToLongTimeStamp(DateTime date)
+        {
+            return (long)(date.ToUniversalTime() - UnixEpoch).TotalMilliseconds;
+        }
+    }
+}

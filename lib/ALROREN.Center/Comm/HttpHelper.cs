@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+
+namespace ALROREN.Center.Comm
+{
+    /// <summary>
+    /// HTTP 请求
+    /// </summary>
+    public static class HttpHelper
+    {
+        /// <summary>
+        /// 以 POST 方式发送数据，返回响应
+        /// </summary>
+        public static HttpWebResponse CreatePostHttpResponse(string url, string data, int timeout, string contentType,
+            string userAgent, CookieCollection cookies, WebHeaderCollection headers, Encoding requestEncoding)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = "POST";
+            request.Timeout = timeout;
+            request.ContentType = contentType ?? "application/x-www-form-urlencoded";
+            if (userAgent != null)
+                request.UserAgent = userAgent;
+            if (headers != null)
+                request.Headers.Add(headers);
+            if (cookies != null)
+            {
+                request.CookieContainer = new CookieContainer();
+                request.CookieContainer.Add(cookies);
+            }
+            byte[] body = (requestEncoding ?? Encoding.UTF8).GetBytes(data ?? string.Empty);
+            request.ContentLength = body.Length;
+            using (Stream stream = request.GetRequestStream())
+            {
+                stream.Write(body, 0, body.Length);
+            }
+            return (HttpWebResponse)request.GetResponse();
+        }
+
+        /// <summary>
+        /// 以 POST 方式发送 JSON，返回响应文本
+        /// </summary>
+        public static string CreatePostHttpResponse2(string url, string json, int timeout)
+        {
+            using (HttpWebResponse response = CreatePostHttpResponse(url, json, timeout, "application/json;charset=utf-8", null, null, null, Encoding.UTF8))
+            {
+                return GetResponseString(response);
+            }
+        }
+
+        /// <summary>
+        /// 读出响应文本
+        /// </summary>
+        public static string GetResponseString(HttpWebResponse response)
+        {
+            using (Stream stream = response.GetResponseStream())
+            using (var reader = new StreamReader(stream, Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        /// <summary>
+        /// URL 编码
+        /// </summary>
+        public static string UrlEncode(string value, Encoding encoding)
+        {
+            return System.Web.HttpUtility.UrlEncode(value, encoding);
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System.Configuration;
+using TordeNia.Common.Data;
+
+namespace ALROREN.Center.Comm
+{
+    /// <summary>
+    /// 数据库中的系统设置 (表 Sys_InfoSet)，每次读取时查询
+    /// </summary>
+    public static class ReadDbSet
+    {
+        private static string Read(string sysType, string itemName)
+        {
+            using (var db = new DbContext(ConfigurationManager.AppSettings["DBConnection"]))
+            {
+                string value = db.GetSingle<string>(string.Format(
+                    "select ItemValue from Sys_InfoSet where SysType='{0}' and ItemName='{1}'", sysType, itemName));
+                return value == null ? string.Empty : value.Trim();
+            }
+        }
+
+        private static void Write(string sysType, string itemName, string value)
+        {
+            using (var db = new DbContext(ConfigurationManager.AppSettings["DBConnection"]))
+            {
+                string v = value == null ? string.Empty : value.Replace("'", "''");
+                if (db.Excute(string.Format("update Sys_InfoSet set ItemValue='{2}' where SysType='{0}' and ItemName='{1}'", sysType, itemName, v)) == 0)
+                    db.Excute(string.Format("insert into Sys_InfoSet(SysType,ItemName,ItemValue) values('{0}','{1}','{2}')", sysType, itemName, v));
+            }
+        }
+
+        private static bool IsTrue(string value)
+        {
+            return value == "1" || "true".Equals(value, System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// 客户代码
+        /// </summary>
+        public static string CustomerCode
+        {
+            get { return Read("System", "CustomerCode"); }
+        }
+
+        /// <summary>
+        /// 第三方平台的令牌
+        /// </summary>
+        public static string Token
+        {
+            get { return Read("System", "Token"); }
+            set { Write("System", "Token", value); }
+        }
+
+        /// <summary>
+        /// 商场编号 (积分)
+        /// </summary>
+        public static string PlazaId
+        {
+            get { return Read("System", "PlazaId"); }
+        }
+
+        /// <summary>
+        /// 商场系统 Web 服务地址
+        /// </summary>
+        public static string ParkWebService
+        {
+            get { return Read("System", "ParkWebService"); }
+        }
+
+        /// <summary>
+        /// 计费时不查临时表
+        /// </summary>
+        public static bool CalcChargeNoSearchTab
+        {
+            get { return IsTrue(Read("Parking", "CalcChargeNoSearchTab")); }
+        }
+
+        /// <summary>
+        /// 提交失败时自动退款
+        /// </summary>
+        public static bool AutoRefund
+        {
+            get { return IsTrue(Read("Pay", "AutoRefund")); }
+        }
+
+        /// <summary>
+        /// 充电车位占位费
+        /// </summary>
+        public static bool PlaceholderFee
+        {
+            get { return IsTrue(Read("Parking", "PlaceholderFee")); }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace ALROREN.Center.Notify
+{
+    /// <summary>
+    /// 门点故障报警 (通知服务中心)
+    /// </summary>
+    [Serializable]
+    public class AcssDoorFaultModel
+    {
+        public string deviceID { get; set; }
+        public string controllerNo { get; set; }
+        public string fullName { get; set; }
+        public int doorno { get; set; }
+        public int doorFault { get; set; }
+        public string time { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using TordeNia.Common.Data;
+
+namespace ALROREN.Pub.Card
+{
+    public class CardDaoCsSqlServer : CardDaoSqlServer
+    {
+        public CardDaoCsSqlServer(DbContext db) : base(db) { }
+    }
+}

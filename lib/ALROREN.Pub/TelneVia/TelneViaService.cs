@@ -1,0 +1,74 @@
+using System.IO;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+using tordenia.os.Util;
+
+namespace ALROREN.Pub.TelneVia
+{
+    /// <summary>
+    /// 会员积分平台接口: 应答为 JSON 文本 (shakeFlag 为 "1" 时成功，resultMessage 为说明)
+    /// </summary>
+    public class TelneViaService
+    {
+        private static string Post(string method, object body)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(Config.Get("TelneVia.server.url") + "/" + method);
+            request.Method = "POST";
+            request.Timeout = 10000;
+            request.ContentType = "application/json;charset=utf-8";
+            byte[] data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body));
+            request.ContentLength = data.Length;
+            using (Stream stream = request.GetRequestStream())
+            {
+                stream.Write(data, 0, data.Length);
+            }
+            using (var response = (HttpWebResponse)request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        /// <summary>
+        /// 积分抵扣停车费
+        /// </summary>
+        public string ProcParkingFee(string transType, string channel, string carNo, string plazaId, string cardId,
+            string cardType, string password, string storeId, int dayPayTime, int nightPayTime, string dayPaySum, string nightPaySum)
+        {
+            return Post("ProcParkingFee", new
+            {
+                transType,
+                channel,
+                carNo,
+                plazaId,
+                cardId,
+                cardType,
+                password,
+                storeId,
+                dayPayTime,
+                nightPayTime,
+                dayPaySum,
+                nightPaySum
+            });
+        }
+
+        /// <summary>
+        /// 撤销积分抵扣
+        /// </summary>
+        public string CancelParkingFee(string transType, string glideNo, string carNo, string plazaId, string cardId,
+            string orderNo, string storeId)
+        {
+            return Post("CancelParkingFee", new
+            {
+                transType,
+                glideNo,
+                carNo,
+                plazaId,
+                cardId,
+                orderNo,
+                storeId
+            });
+        }
+    }
+}

@@ -12,6 +12,7 @@ namespace ALROREN.Pub
     {
         private readonly string _conn;
         private DbContext _db;
+        private readonly int _systemType;
 
         public PubFactory()
             : this(ConfigurationManager.AppSettings["DBConnection"])
@@ -21,6 +22,15 @@ namespace ALROREN.Pub
         public PubFactory(string connectionString)
         {
             _conn = String.IsNullOrWhiteSpace(connectionString) ? ConfigurationManager.AppSettings["DBConnection"] : connectionString;
+        }
+
+        /// <summary>
+        /// 指定数据库与一卡通系统类型 (1: CS, 2: BS)，用于不读本程序配置的场合 (如配置工具)
+        /// </summary>
+        public PubFactory(string connectionString, int systemType)
+            : this(connectionString)
+        {
+            _systemType = systemType;
         }
 
         public PubFactory(DbContext db)

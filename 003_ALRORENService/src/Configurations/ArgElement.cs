@@ -7,7 +7,10 @@ namespace ALROREN.Service.Configurations
         [ConfigurationProperty("name", IsRequired = true)]
         public string Name { get { return (string)base["name"]; } set { base["name"] = value; } }
 
+        /// <summary>
+        /// 默认值; null when the attribute is absent (the request must then carry the arg)
+        /// </summary>
         [ConfigurationProperty("value", IsRequired = false)]
-        public string Value { get { return (string)base["value"]; } set { base["value"] = value; } }
+        public string Value { get { return ElementInformation.Properties["value"].ValueOrigin == PropertyValueOrigin.Default ? null : (string)base["value"]; } set { base["value"] = value; } }
     }
 }

@@ -62,8 +62,8 @@ namespace ALROREN.Service.Configurations
 
                 foreach (var arg in config.Args)
                 {
-                    //未设置，使用默认值
-                    if (!reqParams.Contains(arg.Name))
+                    //未设置，使用默认值 (a required arg has none)
+                    if (!reqParams.Contains(arg.Name) && arg.Value != null)
                     {
                         // A key sent with a null or empty value counts as present and keeps that
                         // value.
@@ -74,7 +74,7 @@ namespace ALROREN.Service.Configurations
             else if (config.Args != null && req.Data == null)
             {
                 req.Data = new JObject();
-                foreach (var arg in config.Args)
+                foreach (var arg in config.Args.Where(i => i.Value != null))
                 {
                     req.Data[arg.Name] = arg.Value;
                 }

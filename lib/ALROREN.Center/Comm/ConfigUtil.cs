@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
+using System.Linq;
+using System.Xml.Linq;
 
 namespace ALROREN.Center.Comm
 {
@@ -8,9 +11,28 @@ namespace ALROREN.Center.Comm
     /// </summary>
     public static class ConfigUtil
     {
-        private static string Get(string key)
+        /// <summary>
+        /// appSettings 中的配置项
+        /// </summary>
+        public static string Get(string key)
         {
             return ConfigurationManager.AppSettings[key];
+        }
+
+        /// <summary>
+        /// 车安通的车场编号 (CatAreaID)，未配置或非数字时为 0
+        /// </summary>
+        public static int CatAreaID
+        {
+            get { return GetInt("CatAreaID", 0); }
+        }
+
+        /// <summary>
+        /// 是否接入车安通 (CatEnabled)
+        /// </summary>
+        public static bool CatEnabled
+        {
+            get { return "true".Equals(Get("CatEnabled"), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get("CatEnabled")); }
         }
 
         private static int GetInt(string key, int defaultValue)
@@ -89,6 +111,50 @@ namespace ALROREN.Center.Comm
             }
             int next = System.Threading.Interlocked.Increment(ref _lastLocalPortOnSyncSend) & int.MaxValue;
             return first + next % (last - first + 1);
+        }
+
+        /// <summary>
+        /// 配置文件的 appSettings 中没有 key 时添加该项 (默认值), 说明作为注释写在它前面
+        /// </summary>
+        /// <param name="appSettings">appSettings 节点</param>
+        /// <param name="addNodes">appSettings 中已有的 add 节点</param>
+        /// <returns>是否添加了</returns>
+        public static bool ValidateItem(XElement appSettings, IEnumerable<XElement> addNodes, string key, string defaultValue, string description)
+        {
+            if (addNodes.Any(i => (string)i.Attribute("key") == key))
+            {
+                return false;
+            }
+            if (!string.IsNullOrEmpty(description))
+            {
+                appSettings.Add(new XComment(description));
+            }
+            appSettings.Add(new XElement("add", new XAttribute("key", key), new XAttribute("value", defaultValue ?? string.Empty)));
+            return true;
+        }
+
+        /// <summary>
+        /// 配置文件的 jobs 中没有名为 name 的计划任务时添加该任务, 说明作为注释写在它前面
+        /// </summary>
+        /// <param name="jobs">jobs 节点</param>
+        /// <param name="addNodes">jobs 中已有的 add 节点</param>
+        /// <param name="type">任务类 ("类全名,程序集")</param>
+        /// <param name="enable">"true" 或 "false"</param>
+        /// <param name="args">任务参数 (JSON)</param>
+        /// <returns>是否添加了</returns>
+        public static bool ValidateJob(XElement jobs, IEnumerable<XElement> addNodes, string name, string type, string enable, string args, string description)
+        {
+            if (addNodes.Any(i => (string)i.Attribute("name") == name))
+            {
+                return false;
+            }
+            if (!string.IsNullOrEmpty(description))
+            {
+                jobs.Add(new XComment(description));
+            }
+            jobs.Add(new XElement("add", new XAttribute("name", name), new XAttribute("type", type ?? string.Empty),
+                new XAttribute("enable", enable ?? "false"), new XAttribute("args", args ?? "{}")));
+            return true;
         }
     }
 }

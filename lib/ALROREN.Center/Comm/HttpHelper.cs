@@ -68,5 +68,24 @@ namespace ALROREN.Center.Comm
         {
             return System.Web.HttpUtility.UrlEncode(value, encoding);
         }
+
+        /// <summary>
+        /// 本机的 IPv4 地址 (第一个非回环地址)，没有时为 127.0.0.1
+        /// </summary>
+        public static string GetLocalHostAddress()
+        {
+            try
+            {
+                foreach (IPAddress address in Dns.GetHostAddresses(Dns.GetHostName()))
+                {
+                    if (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && !IPAddress.IsLoopback(address))
+                        return address.ToString();
+                }
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+            }
+            return IPAddress.Loopback.ToString();
+        }
     }
 }

@@ -82,6 +82,27 @@ namespace ALROREN.Center.Comm
             get { return IsTrue(Read("Pay", "AutoRefund")); }
         }
 
+        private static string _partnerCode;
+        private static string _partnerParkCode;
+
+        /// <summary>
+        /// 兼容系统 (合作伙伴) 代码; 本进程中设置过时为设置的值 (已写入数据库的值的副本)
+        /// </summary>
+        public static string PartnerCode
+        {
+            get { return _partnerCode ?? Read("System", "PartnerCode"); }
+            set { _partnerCode = value; }
+        }
+
+        /// <summary>
+        /// 兼容系统 (合作伙伴) 的停车场编号; 本进程中设置过时为设置的值 (已写入数据库的值的副本)
+        /// </summary>
+        public static string PartnerParkCode
+        {
+            get { return _partnerParkCode ?? Read("System", "PartnerParkCode"); }
+            set { _partnerParkCode = value; }
+        }
+
         /// <summary>
         /// 充电车位占位费
         /// </summary>

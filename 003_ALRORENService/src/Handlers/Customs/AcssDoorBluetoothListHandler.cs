@@ -1,19 +1,13 @@
-using tordenia.os.CATone.CardReader;
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Center.Configurations;
 using ALROREN.Center.WSProxy;
-using ALROREN.Center.WSProxy.CatOne;
 using ALROREN.Park.Car;
 using log4net;
 using ALROREN.Pub;
 using ALROREN.Pub.SysInfoSet;
-using ALROREN.Acss.Log;
 using ALROREN.Park;
 using ALROREN.Service.Configurations;
-using ALROREN.Overlap.Entity;
-using ALROREN.Overlap.BLL.InterfaceSet;
-using ALROREN.Overlap.Service.InOutProcess;
 using ALROREN.Center.WSModel;
 
 using Newtonsoft.Json.Linq;

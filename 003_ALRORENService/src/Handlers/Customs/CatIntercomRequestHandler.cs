@@ -1,7 +1,6 @@
 namespace ALROREN.Service.Handlers.Customs
 {
   using System;
-  using ALROREN.Op.Data.Dtos;
   using ALROREN.Service.Configurations;
   using ALROREN.Center.Comm;
   using ALROREN.Center.Comm.Packets;
@@ -9,6 +8,7 @@ namespace ALROREN.Service.Handlers.Customs
   using ALROREN.Center.WSProxy;
   using tordenia.os.Util;
   using Newtonsoft.Json.Linq;
+  using ResResult = ALROREN.Center.WSModel.ResResult;
 
   /// <summary>
   /// 车安通向设备发送对讲请求

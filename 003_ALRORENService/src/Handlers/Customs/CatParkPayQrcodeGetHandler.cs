@@ -38,10 +38,10 @@ namespace ALROREN.Service.Handlers.Customs
             string noticeDeviceID = null;
             string licensePlate = null;
 
-            if (!string.IsNullOrEmpty(Config.Get("CatParkPayUrl")))
+            if (!string.IsNullOrEmpty(tordenia.os.Util.Config.Get("CatParkPayUrl")))
             {
                 var jsonData = new JObject();
-                jsonData["qrcode"] = Config.Get("CatParkPayUrl");
+                jsonData["qrcode"] = tordenia.os.Util.Config.Get("CatParkPayUrl");
                 ret.Data = jsonData;
                 ret.Code = 200;//标识200的OK状态码
                 ret.Status = true;

@@ -1,7 +1,6 @@
 namespace ALROREN.Service.Handlers.Customs
 {
     using System;
-    using ALROREN.Op.Data.Dtos;
     using ALROREN.Service.Configurations;
     using ALROREN.Center.Comm;
     using ALROREN.Center.Comm.Packets;

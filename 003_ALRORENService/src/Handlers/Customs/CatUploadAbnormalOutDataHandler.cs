@@ -5,6 +5,7 @@ using ALROREN.Center.Comm.Packets;
 using ALROREN.Center.WSModel;
 using ALROREN.Center.WSProxy;
 using ALROREN.Service.Configurations;
+using ResResult = ALROREN.Center.WSModel.ResResult;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -4,7 +4,6 @@ using ALROREN.Service.Configurations;
 using ALROREN.Center.Comm.Packets;
 using tordenia.os.Util;
 using ALROREN.Pub.Card;
-using ALROREN.Pub.User;
 using ALROREN.Park.Car;
 using ALROREN.Park;
 

@@ -1,11 +1,7 @@
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Pub;
-using ALROREN.Pub.Account;
 using TordeNia.CardSystem.Server.Packages;
 using TordeNia.Common.Data;
-using CASB.Service.Config;
-using CASB.Service.Handlers;
-using CASB.Service.SqlResolver;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

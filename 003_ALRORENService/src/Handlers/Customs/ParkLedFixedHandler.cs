@@ -4,11 +4,8 @@ using ALROREN.Service.Packages;
 using ALROREN.Park;
 using ALROREN.Pub;
 using TordeNia.CardSystem.Server.Packages;
-using ALROREN.Service.JsonPackages;
 using ALROREN.Service.Configurations;
 using ALROREN.Center.Comm;
-using ALROREN.Park.Monitor;
-using ALROREN.Park.Device;
 using System.Net.Sockets;
 
 namespace ALROREN.Service.Handlers.Customs

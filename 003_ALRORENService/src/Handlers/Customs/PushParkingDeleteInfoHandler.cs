@@ -9,6 +9,7 @@ using ALROREN.Center.WSModel;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 using tordenia.os.Util;
+using ResResult = ALROREN.Center.WSModel.ResResult;
 
 namespace ALROREN.Service.Handlers.Customs
 {

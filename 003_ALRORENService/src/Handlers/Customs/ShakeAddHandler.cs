@@ -19,7 +19,7 @@ namespace ALROREN.Service.Handlers.Customs
             string shakeId = req.Data["shakeId"].ToString();
 
             ResJsonPacket packet = new ResJsonPacket();
-            ShakeWebService.ShakeSoapClient ws = WSProxyFactory.GetShakeWebService();
+            ALROREN.Center.WSProxy.ShakeWebService.ShakeSoapClient ws = WSProxyFactory.GetShakeWebService();
 
             if (ws.Add(mobile, shakeId))
             {

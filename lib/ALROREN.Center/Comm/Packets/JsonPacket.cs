@@ -14,10 +14,16 @@ namespace ALROREN.Center.Comm.Packets
             ContractResolver = new CamelCasePropertyNamesContractResolver()
         });
 
+        private JToken _data;
+
         /// <summary>
-        /// 数据
+        /// 数据 (a JSON null is no data)
         /// </summary>
-        public virtual JToken Data { get; set; }
+        public virtual JToken Data
+        {
+            get { return _data; }
+            set { _data = value == null || value.Type == JTokenType.Null ? null : value; }
+        }
 
         /// <summary>
         /// 结果编号 (written out by the packets that carry it)

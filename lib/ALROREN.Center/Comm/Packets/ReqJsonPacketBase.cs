@@ -7,6 +7,15 @@ namespace ALROREN.Center.Comm.Packets
     /// </summary>
     public class ReqJsonPacketBase : JsonPacket
     {
-        public JToken QueryFormat { get; set; }
+        private JToken _queryFormat;
+
+        /// <summary>
+        /// 分页参数 (a JSON null is none)
+        /// </summary>
+        public JToken QueryFormat
+        {
+            get { return _queryFormat; }
+            set { _queryFormat = value == null || value.Type == JTokenType.Null ? null : value; }
+        }
     }
 }

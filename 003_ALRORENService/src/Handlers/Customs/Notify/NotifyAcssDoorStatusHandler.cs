@@ -1,11 +1,9 @@
 using System;
 using ALROREN.Service.Configurations;
 using ALROREN.Center.Comm.Packets;
-using ALROREN.Center.Comm.Serializer;
 using ALROREN.Center.Comm;
 using ALROREN.Park.Order;
 using ALROREN.Park.Controller;
-using ALROREN.Park.Report;
 using ALROREN.Pub;
 using ALROREN.Park;
 using ALROREN.Park.Ralleren;

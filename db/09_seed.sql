@@ -1,0 +1,4 @@
+-- Seed rows. None are needed: every setting the code reads from Sys_InfoSet (MaxOrderNo,
+-- VoucherCount, EinvoiceExpirationData, AllowBooking..., MonthReserve, ParkLocationType) is
+-- optional, and the code falls back to a default or inserts the row itself (MaxOrderNo) when it
+-- is missing. Tests add the rows they need.

@@ -1,4 +1,3 @@
-using ALROREN.Client.Setup.Config.Comm;
 using TordeNia.Common;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

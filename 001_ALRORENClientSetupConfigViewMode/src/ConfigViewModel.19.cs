@@ -1,4 +1,3 @@
-using TordeNia.Common.Utils;
 using ALROREN.Center.Comm;
 using ALROREN.Center.WSProxy;
 using Newtonsoft.Json;

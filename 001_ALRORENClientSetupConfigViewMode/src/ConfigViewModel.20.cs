@@ -1,5 +1,3 @@
-using ALROREN.Center.WSProxy.API;
-using System.Configuration.Install;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

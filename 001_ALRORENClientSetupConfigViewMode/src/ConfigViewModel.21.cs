@@ -1,9 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Threading;
-using TordeNia.Common.Commands;
 using System.Windows;
-using ALROREN.Center.WSModel.Device;
-using ALROREN.Client.Setup.Config.Models.Config;
 
 namespace ALROREN.Client.Setup.Config.ViewModels
 {

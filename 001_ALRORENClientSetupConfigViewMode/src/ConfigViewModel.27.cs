@@ -1,5 +1,3 @@
-using ALROREN.Client.Setup.Config.Helpers;
-using ALROREN.Client.Setup.Config.Models;
 using Newtonsoft.Json;
 using System.ComponentModel;
 using System.Windows.Input;

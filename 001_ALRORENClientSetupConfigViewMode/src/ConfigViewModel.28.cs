@@ -3,12 +3,9 @@ using TordeNia.Common;
 using System.Windows;
 using ALROREN.Center.Comm;
 using System.ComponentModel;
-using ALROREN.Client.Setup.Config.Profile;
-using ALROREN.Client.Setup.Config.Configs;
 using ALROREN.Pub;
 using ALROREN.Pub.SysInfoSet;
 using TordeNia.Common.Configuration;
-using ALROREN.Pub.SysInfoSet.Impl;
 
 namespace ALROREN.Client.Setup.Config.ViewModels
 {
@@ -55,7 +52,7 @@ namespace ALROREN.Client.Setup.Config.ViewModels
             using (PubFactory pf = new PubFactory(_sb.ConnectionString, int.Parse(this.SystemType)))
             {
                 //save info to sysinfo
-                SysInfoSet.ISysInfoSetService svc = pf.GetService<SysInfoSet.ISysInfoSetService>();
+                ISysInfoSetService svc = pf.GetService<ISysInfoSetService>();
                 // The flag is stored as the text "1" or "0" under section "Parking". The same
                 // convention applies to the other boolean system values.
                 if (this.EnableCardSignNoJudgCarIn)
@@ -160,7 +157,7 @@ namespace ALROREN.Client.Setup.Config.ViewModels
                     // The mobile number is optional. It is checked only when it is non-empty.
                     if (string.IsNullOrEmpty(this.AutoRebootNoticeMobile) == false)
                     {
-                        if (!this.CheckMobile(this.AutoRebootNoticeMobile))
+                        if (!CheckMobile(this.AutoRebootNoticeMobile))
                         {
                             MessageBox.Show("请输入有效的通知手机号", "错误", MessageBoxButton.OK, MessageBoxImage.Hand);
                             return;
@@ -989,7 +986,7 @@ namespace ALROREN.Client.Setup.Config.ViewModels
                     // again, and the same connection string is used for the System item writes.
                     using (PubFactory pf = new PubFactory(_sb.ConnectionString, int.Parse(this.SystemType)))
                     {
-                        SysInfoSet.ISysInfoSetService svc = pf.GetService<SysInfoSet.ISysInfoSetService>();
+                        ISysInfoSetService svc = pf.GetService<ISysInfoSetService>();
 
                         //save info to sysinfo
                         string ipPort = HttpHelper.GetLocalHostAddress() + ":" + this.Port;

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Data.SqlClient;
 using System.Xml.Linq;
 using System.Windows;
-using ALROREN.Pub.SecurityCore;
 using TordeNia.Common;
 using ALROREN.Pub.SysInfoSet;
 using ALROREN.Center.WSModel;

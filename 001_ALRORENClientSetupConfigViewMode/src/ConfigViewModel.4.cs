@@ -1,4 +1,3 @@
-using TordeNia.Common.Methods;
 using Newtonsoft.Json.Linq;
 using System;
 using System.ComponentModel;

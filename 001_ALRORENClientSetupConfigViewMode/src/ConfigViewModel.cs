@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Configuration.Install;
 using System.Data.SqlClient;
 using System.IO.Compression;
 using System.Linq.Expressions;
@@ -16,18 +15,6 @@ namespace ALROREN.Client.Setup.Config.ViewModels
         /// </summary>
         private const string NUMBERS = "0,1,2,3,4,5,6,7,8,9,";
 
-        private object _config;
-        /// <summary>
-        /// Separate builders for the main, PLS and ACS database connections, so each connection
-        /// string is edited apart from the others.
-        /// </summary>
-        private SqlConnectionStringBuilder _sb;
-        private SqlConnectionStringBuilder _plsSb;
-        private SqlConnectionStringBuilder _acsSb;
-
-        private string _dir;
-        private XDocument _doc;
-
         /// <summary>
         /// Backing lists for the setup screens' bindable collections.
         /// </summary>
@@ -39,7 +26,5 @@ namespace ALROREN.Client.Setup.Config.ViewModels
         private List<object> _acssDoorOpenCmds;
         private List<object> _modes;
         private List<object> _workModes;
-
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Text;
 
@@ -16,26 +15,7 @@ namespace ALROREN.Center.Comm
         public static HttpWebResponse CreatePostHttpResponse(string url, string data, int timeout, string contentType,
             string userAgent, CookieCollection cookies, WebHeaderCollection headers, Encoding requestEncoding)
         {
-            var request = (HttpWebRequest)WebRequest.Create(url);
-            request.Method = "POST";
-            request.Timeout = timeout;
-            request.ContentType = contentType ?? "application/x-www-form-urlencoded";
-            if (userAgent != null)
-                request.UserAgent = userAgent;
-            if (headers != null)
-                request.Headers.Add(headers);
-            if (cookies != null)
-            {
-                request.CookieContainer = new CookieContainer();
-                request.CookieContainer.Add(cookies);
-            }
-            byte[] body = (requestEncoding ?? Encoding.UTF8).GetBytes(data ?? string.Empty);
-            request.ContentLength = body.Length;
-            using (Stream stream = request.GetRequestStream())
-            {
-                stream.Write(body, 0, body.Length);
-            }
-            return (HttpWebResponse)request.GetResponse();
+            return tordenia.os.Util.HttpHelper.CreatePostHttpResponse(url, data, timeout, contentType, userAgent, cookies, headers, requestEncoding);
         }
 
         /// <summary>
@@ -54,11 +34,7 @@ namespace ALROREN.Center.Comm
         /// </summary>
         public static string GetResponseString(HttpWebResponse response)
         {
-            using (Stream stream = response.GetResponseStream())
-            using (var reader = new StreamReader(stream, Encoding.UTF8))
-            {
-                return reader.ReadToEnd();
-            }
+            return tordenia.os.Util.HttpHelper.GetResponseString(response);
         }
 
         /// <summary>

@@ -1445,6 +1445,7 @@ CREATE TABLE Pay_Order (
   OperID INT NULL,
   OrderNo VARCHAR(32) NULL,
   OutDate DATETIME(3) NULL,
+  PayDateTime DATETIME(3) NULL,
   PaymentPlatformDiscountMoney DECIMAL(18,2) NULL DEFAULT 0,
   PayMonth INT NULL,
   PayRequestNum INT NULL,

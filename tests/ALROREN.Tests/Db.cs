@@ -19,5 +19,11 @@ namespace ALROREN.Tests
                     db.Excute(sql);
             }
         }
+
+        public static T Single<T>(string sql)
+        {
+            using (var db = new DbContext(ConfigurationManager.AppSettings["DBConnection"]))
+                return db.GetSingle<T>(sql);
+        }
     }
 }

@@ -113,6 +113,12 @@ namespace SqlServerStandIn
 
     public sealed class TSqlRewriter
     {
+        // Column names of this program that MariaDB reserves (SQL Server does not): quoted as identifiers.
+        private static readonly HashSet<string> MariaDbReserved = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "MaxValue"
+        };
+
         private static readonly HashSet<string> StatementStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "SELECT", "INSERT", "UPDATE", "DELETE", "EXEC", "EXECUTE", "IF", "BEGIN", "DECLARE", "PRINT", "RETURN",
@@ -290,7 +296,8 @@ namespace SqlServerStandIn
                     {
                         i++;
                     }
-                    flat.Add(new Node(NodeKind.Word, sql.Substring(start, i - start), space));
+                    string word = sql.Substring(start, i - start);
+                    flat.Add(new Node(MariaDbReserved.Contains(word) ? NodeKind.Ident : NodeKind.Word, word, space));
                 }
                 else
                 {

@@ -637,7 +637,7 @@ namespace ALROREN.Park.Charge
             //记录网脸
             DateTime calcEndTime = (p.CalcEndTime == CalcBase.UnixOrigin) ? DeMiSecond(context.CalcEndTime) : p.CalcEndTime;
             string sql;
-            if (Convert.ToDecimal(p.FreeMinutes.ToString()) > 0 || Convert.ToDecimal(p.FreeAmount.ToString()) > 0)
+            if (Convert.ToDecimal(p.FreeMinutes) > 0 || Convert.ToDecimal(p.FreeAmount) > 0)
             {
                 sql = "Insert into Park_OtherSysDiscount(CardInId, CardNo,  CardId, DiscountTime, DiscountMoney,  Used, ChargeDateTime, WorkstationNo, Remark) Values(" +
                                     context.CardInId.ToString() + ",'" + EscapeSql(context.CardNo) + "','" + EscapeSql(context.CardId) + "'" +

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using TordeNia.Common.Data;
 
 namespace ALROREN.AB.Recharge.Cards
@@ -22,7 +23,7 @@ namespace ALROREN.AB.Recharge.Cards
             Left Join Park_MonthTariff I on A.MonthTariff=I.TariffID
             Left Join Pub_HR_User J on B.UserNo=J.UserNo
             Left Join Park_RechargeBalance K on A.CardNo=K.CardNo
-            Where B.CardStatus<>6 and A.CardNo='{0}'";
+            Where B.CardStatus<>6 and A.CardNo=@CardNo";
 
         private readonly DbContext _db;
 
@@ -36,7 +37,7 @@ namespace ALROREN.AB.Recharge.Cards
         /// </summary>
         public Card CreateCard(string cardNo)
         {
-            DataTable dt = _db.QueryTable(string.Format(SQL_QUERY_CARD, cardNo.Replace("'", "''")));
+            DataTable dt = _db.QueryTable(SQL_QUERY_CARD, new SqlParameter("@CardNo", cardNo));
             if (dt.Rows.Count == 0)
                 return null;
             DataRow row = dt.Rows[0];

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using ALROREN.AB.Recharge.Cards;
 using TordeNia.Common.Data;
 
@@ -19,8 +20,9 @@ namespace ALROREN.AB.Recharge.Chargers
 
         protected override void UpdateExpiry(DateTime expiry)
         {
-            Db.Excute(string.Format(@"update Park_CardInfo set ExpiryDate={0}
-                where CardNo='{1}' or (CardGroupType=1 and UserGroupID={2})", Time(expiry), Text(_card.CardNo), _card.GroupID));
+            Db.Excute(@"update Park_CardInfo set ExpiryDate=@ExpiryDate
+                where CardNo=@CardNo or (CardGroupType=1 and UserGroupID=@GroupID)",
+                new SqlParameter("@ExpiryDate", expiry), new SqlParameter("@CardNo", _card.CardNo), new SqlParameter("@GroupID", _card.GroupID));
         }
     }
 }

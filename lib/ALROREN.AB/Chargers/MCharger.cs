@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using ALROREN.AB.Recharge.Cards;
 using TordeNia.Common.Data;
 
@@ -16,7 +17,8 @@ namespace ALROREN.AB.Recharge.Chargers
 
         protected override void UpdateExpiry(DateTime expiry)
         {
-            Db.Excute(string.Format("update Park_CardInfo set ExpiryDate={0} where CardNo='{1}'", Time(expiry), Text(Card.CardNo)));
+            Db.Excute("update Park_CardInfo set ExpiryDate=@ExpiryDate where CardNo=@CardNo",
+                new SqlParameter("@ExpiryDate", expiry), new SqlParameter("@CardNo", Card.CardNo));
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using System.Globalization;
+using System.Data.SqlClient;
 using ALROREN.AB.Recharge.Cards;
 using TordeNia.Common.Data;
 
@@ -13,7 +13,8 @@ namespace ALROREN.AB.Recharge.Chargers
         private const string SQL_INSERT_CHARGE = @"insert into Park_MonthlyCharge
                 (CardNo,ChargeType,PayDateTime,PayMonth,CurExpiry,Preferential,Receivable,Paicl,PreExpiry
                 ,Payer,Charger,Remark,Berth,Source,PayType,BillSN,HasSend,UploadStatus)
-            values('{0}',{1},{2},{3},{4},{5},{6},{7},{8},'{9}',0,'{10}',{11},'{12}',{13},{14},{15},0)";
+            values(@CardNo,@ChargeType,@PayDateTime,@PayMonth,@CurExpiry,@Preferential,@Receivable,@Paicl,@PreExpiry
+                ,@Payer,0,@Remark,@Berth,@Source,@PayType,@BillSN,@HasSend,0)";
 
         protected MChargerBase(MCard card, ChargeContext context, DbContext db)
         {
@@ -27,21 +28,6 @@ namespace ALROREN.AB.Recharge.Chargers
         protected ChargeContext Context { get; private set; }
 
         protected DbContext Db { get; private set; }
-
-        protected static string Text(string value)
-        {
-            return value == null ? string.Empty : value.Replace("'", "''");
-        }
-
-        protected static string Time(DateTime value)
-        {
-            return "'" + value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
-        }
-
-        protected static string Money(decimal value)
-        {
-            return value.ToString(CultureInfo.InvariantCulture);
-        }
 
         /// <summary>
         /// 续费
@@ -65,10 +51,14 @@ namespace ALROREN.AB.Recharge.Chargers
             record.PreExpiry = preExpiry;
             record.CurExpiry = preExpiry.AddMonths(months).AddDays(days);
 
-            Db.Excute(string.Format(SQL_INSERT_CHARGE, Text(Card.CardNo), chargeType, Time(record.ChargeTime), months,
-                Time(record.CurExpiry), Money(preferential), Money(receivable), Money(paid), Time(preExpiry),
-                Text(Context.InvoicePayer), Text(Context.Memo), Card.Berth <= 0 ? 1 : Card.Berth, Text(Context.Source), Context.PayType,
-                billSN == null ? "null" : "'" + Text(billSN) + "'", hasSend));
+            Db.Excute(SQL_INSERT_CHARGE, new SqlParameter("@CardNo", Card.CardNo), new SqlParameter("@ChargeType", chargeType),
+                new SqlParameter("@PayDateTime", record.ChargeTime), new SqlParameter("@PayMonth", months),
+                new SqlParameter("@CurExpiry", record.CurExpiry), new SqlParameter("@Preferential", preferential),
+                new SqlParameter("@Receivable", receivable), new SqlParameter("@Paicl", paid), new SqlParameter("@PreExpiry", preExpiry),
+                new SqlParameter("@Payer", Context.InvoicePayer ?? string.Empty), new SqlParameter("@Remark", Context.Memo ?? string.Empty),
+                new SqlParameter("@Berth", Card.Berth <= 0 ? 1 : Card.Berth), new SqlParameter("@Source", Context.Source ?? string.Empty),
+                new SqlParameter("@PayType", Context.PayType), new SqlParameter("@BillSN", (object)billSN ?? DBNull.Value),
+                new SqlParameter("@HasSend", hasSend));
             if (updateExpiry)
             {
                 UpdateExpiry(record.CurExpiry);

@@ -1,4 +1,4 @@
-using System.Globalization;
+using System.Data.SqlClient;
 using ALROREN.AB.Recharge.Cards;
 using TordeNia.Common.Data;
 
@@ -10,16 +10,16 @@ namespace ALROREN.AB.Recharge.Chargers
     public class SCharger
     {
         private const string SQL_INSERT_BALANCE = @"insert into Park_RechargeBalance(CardNo,Balance,BalanceDatetime)
-            select '{0}',0,GetDate() where not exists(select 1 from Park_RechargeBalance where CardNo='{0}')";
+            select @CardNo,0,GetDate() where not exists(select 1 from Park_RechargeBalance where CardNo=@CardNo)";
 
         private const string SQL_INSERT_RECHARGE = @"insert into Park_Recharge
                 (CardNo,BuildDateTime,BuildMoney,PresentMoney,ActualMoney,BeforeMoney,AfterMoney
                 ,Charger,ChargeWorkStationNo,RechargeMemo,BuildType,PaymentType)
-            select '{0}',GetDate(),{1},{2},{1},isnull(Balance,0),isnull(Balance,0)+{3},0,'','{4}',1,{5}
-            from Park_RechargeBalance where CardNo='{0}'";
+            select @CardNo,GetDate(),@Amount,@PresentMoney,@Amount,isnull(Balance,0),isnull(Balance,0)+@Total,0,'',@Memo,1,@PayType
+            from Park_RechargeBalance where CardNo=@CardNo";
 
-        private const string SQL_UPDATE_BALANCE = @"update Park_RechargeBalance set Balance=isnull(Balance,0)+{1},BalanceDatetime=GetDate()
-            where CardNo='{0}'";
+        private const string SQL_UPDATE_BALANCE = @"update Park_RechargeBalance set Balance=isnull(Balance,0)+@Total,BalanceDatetime=GetDate()
+            where CardNo=@CardNo";
 
         private readonly SCard _card;
         private readonly ChargeContext _context;
@@ -39,12 +39,12 @@ namespace ALROREN.AB.Recharge.Chargers
         /// <param name="presentMoney">赠送金额</param>
         public void Charge(decimal amount, int presentMoney)
         {
-            string cardNo = _card.CardNo.Replace("'", "''");
-            string memo = _context.Memo == null ? string.Empty : _context.Memo.Replace("'", "''");
-            string total = (amount + presentMoney).ToString(CultureInfo.InvariantCulture);
-            _db.Excute(string.Format(SQL_INSERT_BALANCE, cardNo));
-            _db.Excute(string.Format(SQL_INSERT_RECHARGE, cardNo, amount.ToString(CultureInfo.InvariantCulture), presentMoney, total, memo, _context.PayType));
-            _db.Excute(string.Format(SQL_UPDATE_BALANCE, cardNo, total));
+            decimal total = amount + presentMoney;
+            _db.Excute(SQL_INSERT_BALANCE, new SqlParameter("@CardNo", _card.CardNo));
+            _db.Excute(SQL_INSERT_RECHARGE, new SqlParameter("@CardNo", _card.CardNo), new SqlParameter("@Amount", amount),
+                new SqlParameter("@PresentMoney", presentMoney), new SqlParameter("@Total", total),
+                new SqlParameter("@Memo", _context.Memo ?? string.Empty), new SqlParameter("@PayType", _context.PayType));
+            _db.Excute(SQL_UPDATE_BALANCE, new SqlParameter("@CardNo", _card.CardNo), new SqlParameter("@Total", total));
             _card.Balance += amount + presentMoney;
         }
     }

@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Data.SqlClient;
 using TordeNia.Common.Data;
 
 namespace ALROREN.Center.Comm
@@ -12,8 +13,8 @@ namespace ALROREN.Center.Comm
         {
             using (var db = new DbContext(ConfigurationManager.AppSettings["DBConnection"]))
             {
-                string value = db.GetSingle<string>(string.Format(
-                    "select ItemValue from Sys_InfoSet where SysType='{0}' and ItemName='{1}'", sysType, itemName));
+                string value = db.GetSingle<string>("select ItemValue from Sys_InfoSet where SysType=@SysType and ItemName=@ItemName",
+                    new SqlParameter("@SysType", sysType), new SqlParameter("@ItemName", itemName));
                 return value == null ? string.Empty : value.Trim();
             }
         }
@@ -22,9 +23,11 @@ namespace ALROREN.Center.Comm
         {
             using (var db = new DbContext(ConfigurationManager.AppSettings["DBConnection"]))
             {
-                string v = value == null ? string.Empty : value.Replace("'", "''");
-                if (db.Excute(string.Format("update Sys_InfoSet set ItemValue='{2}' where SysType='{0}' and ItemName='{1}'", sysType, itemName, v)) == 0)
-                    db.Excute(string.Format("insert into Sys_InfoSet(SysType,ItemName,ItemValue) values('{0}','{1}','{2}')", sysType, itemName, v));
+                string v = value ?? string.Empty;
+                if (db.Excute("update Sys_InfoSet set ItemValue=@ItemValue where SysType=@SysType and ItemName=@ItemName",
+                    new SqlParameter("@SysType", sysType), new SqlParameter("@ItemName", itemName), new SqlParameter("@ItemValue", v)) == 0)
+                    db.Excute("insert into Sys_InfoSet(SysType,ItemName,ItemValue) values(@SysType,@ItemName,@ItemValue)",
+                        new SqlParameter("@SysType", sysType), new SqlParameter("@ItemName", itemName), new SqlParameter("@ItemValue", v));
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using TordeNia.Common.Data;
 
 namespace ALROREN.Pub.Card
@@ -20,9 +21,9 @@ namespace ALROREN.Pub.Card
             get { return _db; }
         }
 
-        private CardModel QueryCard(string where)
+        private CardModel QueryCard(string where, string value)
         {
-            DataTable dt = Db.QueryTable(string.Format(SQL_QUERY_CARD, where));
+            DataTable dt = Db.QueryTable(string.Format(SQL_QUERY_CARD, where), new SqlParameter("@Value", value ?? string.Empty));
             if (dt.Rows.Count == 0)
                 return null;
             DataRow row = dt.Rows[0];
@@ -35,24 +36,19 @@ namespace ALROREN.Pub.Card
             return card;
         }
 
-        private static string Sql(string value)
-        {
-            return value == null ? string.Empty : value.Replace("'", "''");
-        }
-
         public CardModel GetCardInfo(string cardNo)
         {
-            return QueryCard(string.Format("CardNo='{0}'", Sql(cardNo)));
+            return QueryCard("CardNo=@Value", cardNo);
         }
 
         public CardModel GetCardInfoByNumNo(string numNo)
         {
-            return QueryCard(string.Format("NumNo='{0}'", Sql(numNo)));
+            return QueryCard("NumNo=@Value", numNo);
         }
 
         public CardModel GetCardInfoByShortNumNo(string shortNumNo)
         {
-            return QueryCard(string.Format("NumNo like '%{0}'", Sql(shortNumNo)));
+            return QueryCard("NumNo like '%'+@Value", shortNumNo);
         }
     }
 }

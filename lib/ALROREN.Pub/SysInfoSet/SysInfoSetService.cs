@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Globalization;
 using ALROREN.Center.WSModel;
 using TordeNia.Common.Data;
@@ -22,25 +23,20 @@ namespace ALROREN.Pub.SysInfoSet
             _db = db;
         }
 
-        private static string Sql(string value)
-        {
-            return value == null ? string.Empty : value.Replace("'", "''");
-        }
-
         public string GetItemValue(string sysType, string itemName)
         {
-            return _db.GetSingle<string>(string.Format("select ItemValue from Sys_InfoSet where SysType='{0}' and ItemName='{1}'",
-                Sql(sysType), Sql(itemName)));
+            return _db.GetSingle<string>("select ItemValue from Sys_InfoSet where SysType=@SysType and ItemName=@ItemName",
+                new SqlParameter("@SysType", sysType), new SqlParameter("@ItemName", itemName));
         }
 
         public void SaveItemValue(string sysType, string itemName, string itemValue)
         {
-            int count = _db.Excute(string.Format("update Sys_InfoSet set ItemValue='{2}' where SysType='{0}' and ItemName='{1}'",
-                Sql(sysType), Sql(itemName), Sql(itemValue)));
+            int count = _db.Excute("update Sys_InfoSet set ItemValue=@ItemValue where SysType=@SysType and ItemName=@ItemName",
+                new SqlParameter("@SysType", sysType), new SqlParameter("@ItemName", itemName), new SqlParameter("@ItemValue", itemValue ?? string.Empty));
             if (count == 0)
             {
-                _db.Excute(string.Format("insert into Sys_InfoSet(SysType,ItemName,ItemValue) values('{0}','{1}','{2}')",
-                    Sql(sysType), Sql(itemName), Sql(itemValue)));
+                _db.Excute("insert into Sys_InfoSet(SysType,ItemName,ItemValue) values(@SysType,@ItemName,@ItemValue)",
+                    new SqlParameter("@SysType", sysType), new SqlParameter("@ItemName", itemName), new SqlParameter("@ItemValue", itemValue ?? string.Empty));
             }
         }
 
@@ -87,7 +83,8 @@ namespace ALROREN.Pub.SysInfoSet
 
         public void DeletePrintTime4Discount(string businessId)
         {
-            _db.Excute(string.Format("delete from Sys_InfoSet where SysType='{0}' and ItemName='{1}'", PRINT_TIME_SYS_TYPE, Sql(businessId)));
+            _db.Excute("delete from Sys_InfoSet where SysType=@SysType and ItemName=@ItemName",
+                new SqlParameter("@SysType", PRINT_TIME_SYS_TYPE), new SqlParameter("@ItemName", businessId));
         }
     }
 }

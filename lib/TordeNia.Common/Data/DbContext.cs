@@ -47,9 +47,9 @@ namespace TordeNia.Common.Data
         /// <summary>
         /// 执行语句，返回受影响的行数
         /// </summary>
-        public int Excute(string sql)
+        public int Excute(string sql, params SqlParameter[] parameters)
         {
-            using (var cmd = CreateCommand(sql))
+            using (var cmd = CreateCommand(sql, parameters))
             {
                 return cmd.ExecuteNonQuery();
             }
@@ -66,15 +66,15 @@ namespace TordeNia.Common.Data
             }
         }
 
-        public DataTable QueryTable(string sql)
+        public DataTable QueryTable(string sql, params SqlParameter[] parameters)
         {
-            var ds = QueryDataSet(sql);
+            var ds = QueryDataSet(sql, parameters);
             return ds.Tables.Count > 0 ? ds.Tables[0] : new DataTable();
         }
 
-        public DataSet QueryDataSet(string sql)
+        public DataSet QueryDataSet(string sql, params SqlParameter[] parameters)
         {
-            using (var cmd = CreateCommand(sql))
+            using (var cmd = CreateCommand(sql, parameters))
             using (var adapter = new SqlDataAdapter(cmd))
             {
                 var ds = new DataSet();
@@ -117,9 +117,9 @@ namespace TordeNia.Common.Data
         /// <summary>
         /// 返回第一行第一列，没有值时为 default(T)
         /// </summary>
-        public T GetSingle<T>(string sql)
+        public T GetSingle<T>(string sql, params SqlParameter[] parameters)
         {
-            using (var cmd = CreateCommand(sql))
+            using (var cmd = CreateCommand(sql, parameters))
             {
                 var value = cmd.ExecuteScalar();
                 if (value == null || value == DBNull.Value)

@@ -287,6 +287,19 @@ namespace ALROREN.Tests
         }
 
         [Fact]
+        public void FaceDistributedSendsTheUserAndModule()
+        {
+            Assert.True((bool)Service.Post("face/distributed", new { uuId = "U1", userNo = "P001", moduleType = "171", action = "人脸删除" })["status"]);
+            var args = Center.Received("FaceDistributed");
+            Assert.Equal("U1", (string)args["uuId"]);
+            Assert.Equal("P001", (string)args["userNo"]);
+            Assert.Equal("171", (string)args["moduleType"]);
+            Assert.Equal("人脸删除", (string)args["action"]);
+
+            AssertError(Service.Post("face/distributed", new { userNo = "P001", moduleType = "171" }), "用户注册号为空");
+        }
+
+        [Fact]
         public void ShakeResetSendsTheNewShakeId()
         {
             Assert.True((bool)Service.Post("shake/reset", new { mobile = "13800000000", newShakeId = "S2" })["status"]);

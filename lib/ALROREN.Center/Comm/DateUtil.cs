@@ -41,5 +41,21 @@ namespace ALROREN.Center.Comm
         {
             return (long)(date.ToUniversalTime() - UnixEpoch).TotalMilliseconds;
         }
+
+        /// <summary>
+        /// Unix 时间戳 (秒) 转为 UTC 时间
+        /// </summary>
+        public static DateTime GetUtcFromTimestamp(int timestamp)
+        {
+            return UnixEpoch.AddSeconds(timestamp);
+        }
+
+        /// <summary>
+        /// 时间 (UTC; 本地时间先转为 UTC) 转为 Unix 时间戳 (秒)
+        /// </summary>
+        public static int GetTimestampFromUtc(DateTime date)
+        {
+            return (int)(date.ToUniversalTime() - UnixEpoch).TotalSeconds;
+        }
     }
 }

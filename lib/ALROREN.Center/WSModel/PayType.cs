@@ -50,6 +50,10 @@ namespace ALROREN.Center.WSModel
         /// </summary>
         AlipayMicroPay = 12,
         /// <summary>
+        /// 支付宝 (同支付宝付款码)
+        /// </summary>
+        Alipay = 12,
+        /// <summary>
         /// 统一下单
         /// </summary>
         UnifiedOrder = 15,

@@ -4,30 +4,19 @@ using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
 
 using log4net;
-using ALROREN.Pub.Entity;
-using tordenia.os.CATone.CardReader;
 using ALROREN.Center.Configurations;
-using ALROREN.Center.WSProxy.CatOne;
 using ALROREN.Park.Car;
 using ALROREN.Pub;
 using ALROREN.Pub.SysInfoSet;
-using ALROREN.Acss.Log;
 using ALROREN.Park;
 using ALROREN.Service.Configurations;
 using TordeNia.CardSystem.Server.Packages;
 using ALROREN.Service.Packages;
-using ALROREN.Overlap.Entity;
-using ALROREN.Overlap;
-using ALROREN.Elev;
 using ALROREN.Park.Controller;
-using ALROREN.Overlap.Service.InOutProcess;
-using ALROREN.Overlap.BLL.InterfaceSet;
 using tordenia.os.Custom;
 using TordeNia.Common;
 using ALROREN.Center.WSProxy;
 using ALROREN.Center.WSModel;
-using ALROREN.Overlap.BLL.Gateway;
-using ALROREN.Park.Box;
 using Newtonsoft.Json.Linq;
 
 namespace ALROREN.Service.Handlers.Customs

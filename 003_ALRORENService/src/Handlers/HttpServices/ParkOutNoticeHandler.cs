@@ -1,21 +1,18 @@
 using System;
 using TordeNia.CardSystem.Server.Pkts;
-using ALROREN.Service.Comm.Packets;
 using ALROREN.Park.Car;
 using ALROREN.Service.Handlers;
+using ALROREN.Service.Handlers.Customs;
 using ALROREN.Service.Configurations;
 using ALROREN.Service.Packages;
 
 
 using ALROREN.Center.Comm.Packets;
-using ALROREN.Park.Device;
 using ALROREN.Center.WSModel;
 using ALROREN.Park.Charge;
 using ALROREN.Pub.SysInfoSet;
 using ALROREN.Pub;
 using ALROREN.Park;
-using ALROREN.Park.CouponSet;
-using TordeNia.DataService.Entities.DataClass;
 using Newtonsoft.Json.Linq;
 using tordenia.os.Util;
 

@@ -14,6 +14,11 @@ trap 'stop_devices; stop_center; stop_services' EXIT
 start_services
 start_center
 start_devices
+# the start's own data: a controller registered at 127.0.0.1 and a tariff (db/start/)
+for f in db/start/*.sql; do
+    mariadb --no-defaults --protocol=tcp -h127.0.0.1 -P"$MARIADB_PORT" -ualroren -palroren \
+        --default-character-set=utf8mb4 alroren <"$f"
+done
 
 dotnet build 003_ALRORENService/ALROREN.Service.csproj -c Debug -nologo -v q
 cd 003_ALRORENService/bin/Debug/net10.0

@@ -22,6 +22,9 @@ namespace ALROREN.Service
         public static void Main(string[] args)
         {
             var prefix = ConfigurationManager.AppSettings["HttpPrefix"];
+            // 绿灯停车的远程开闸连接 (hld.remoteOpenGate=1 时连接，否则 Start 不做任何事)
+            var lvDeng = new Handlers.Customs.LvDengConnecter();
+            lvDeng.Start();
             using (var listener = new HttpListener())
             {
                 listener.Prefixes.Add(prefix);
@@ -68,7 +71,7 @@ namespace ALROREN.Service
             try
             {
                 var element = ServiceUtil.GetElementByUrl(name);
-                JsonPacket req = element.Type == "Welvavel"
+                JsonPacket req = element.Type == "Welvavel" || (element.Class ?? "").Contains(".Welvavel.")
                     ? JsonConvert.DeserializeObject<WelvavelReqJsonPacket>(body ?? "")
                     : JsonConvert.DeserializeObject<ReqJsonPacket>(body ?? "");
                 req = req ?? new ReqJsonPacket();

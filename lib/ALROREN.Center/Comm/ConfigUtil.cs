@@ -35,6 +35,19 @@ namespace ALROREN.Center.Comm
             get { return "true".Equals(Get("CatEnabled"), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get("CatEnabled")); }
         }
 
+        /// <summary>
+        /// 停车场是否已升级为分组设备 (HasGroupDev = 1/true)
+        /// </summary>
+        public static bool HasGroupDev
+        {
+            get { return "true".Equals(Get("HasGroupDev"), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get("HasGroupDev")); }
+        }
+
+        /// <summary>
+        /// 内存溢出时的处理 (由程序的启动设置: 重启程序)
+        /// </summary>
+        public static EventHandler OutOfMemoryExceptionHandler { get; set; }
+
         private static int GetInt(string key, int defaultValue)
         {
             int value;

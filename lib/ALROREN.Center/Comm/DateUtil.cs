@@ -57,5 +57,29 @@ namespace ALROREN.Center.Comm
         {
             return (int)(date.ToUniversalTime() - UnixEpoch).TotalSeconds;
         }
+
+        /// <summary>
+        /// Unix 时间戳 (秒) 转为本地时间
+        /// </summary>
+        public static DateTime FromTimestamp(long timestamp)
+        {
+            return UnixEpoch.AddSeconds(timestamp).ToLocalTime();
+        }
+
+        /// <summary>
+        /// Unix 时间戳 (秒) 转为本地时间
+        /// </summary>
+        public static DateTime GetLocalFromTimestamp(long timestamp)
+        {
+            return FromTimestamp(timestamp);
+        }
+
+        /// <summary>
+        /// 时间 (本地时间) 转为 Unix 时间戳 (秒)
+        /// </summary>
+        public static long GetTimestamp(DateTime date)
+        {
+            return (long)(date.ToUniversalTime() - UnixEpoch).TotalSeconds;
+        }
     }
 }

@@ -113,5 +113,27 @@ namespace ALROREN.Center.Comm
         {
             get { return IsTrue(Read("Parking", "PlaceholderFee")); }
         }
+
+        /// <summary>
+        /// 满车位时车位指示灯的颜色 (0 红, 1 绿, 2 蓝, 3 黄; 默认红)
+        /// </summary>
+        public static int ParkingLightColorOnFullParking
+        {
+            get { return ReadInt("PLS", "ParkingLightColorOnFullParking", 0); }
+        }
+
+        /// <summary>
+        /// 空车位时车位指示灯的颜色 (0 红, 1 绿, 2 蓝, 3 黄; 默认绿)
+        /// </summary>
+        public static int ParkingLightColorOnUnfullParking
+        {
+            get { return ReadInt("PLS", "ParkingLightColorOnUnfullParking", 1); }
+        }
+
+        private static int ReadInt(string sysType, string itemName, int defaultValue)
+        {
+            int value;
+            return int.TryParse(Read(sysType, itemName), out value) ? value : defaultValue;
+        }
     }
 }

@@ -76,6 +76,54 @@ namespace ALROREN.Center.WSModel
         /// <summary>
         /// 扫码
         /// </summary>
-        Scan = 40
+        Scan = 40,
+        /// <summary>
+        /// 免费 (同无需支付)
+        /// </summary>
+        Free = NoPayment,
+        /// <summary>
+        /// 尚未确定 (计费时支付方式未知，同无需支付)
+        /// </summary>
+        Unknown = NoPayment,
+        /// <summary>
+        /// 尚未确定 (旧拼写)
+        /// </summary>
+        UnKonow = NoPayment,
+        /// <summary>
+        /// 现金 (旧名)
+        /// </summary>
+        CASH = Cash,
+        /// <summary>
+        /// 现金收费 (旧名)
+        /// </summary>
+        CashCharge = Cash,
+        /// <summary>
+        /// 微信 (旧名)
+        /// </summary>
+        WX = WxPay,
+        /// <summary>
+        /// 支付宝 (旧名)
+        /// </summary>
+        ZFB = Alipay,
+        /// <summary>
+        /// 支付宝手机支付
+        /// </summary>
+        AlipayMobile = Alipay,
+        /// <summary>
+        /// 付款码 (微信付款码)
+        /// </summary>
+        MicroPay = WxMicroPay,
+        /// <summary>
+        /// 第三方 APP 支付 (云平台)
+        /// </summary>
+        APP = CloudPay,
+        /// <summary>
+        /// 小程序支付 (云平台)
+        /// </summary>
+        MiniProgram = CloudPay,
+        /// <summary>
+        /// 第三方平台代收 (云平台)
+        /// </summary>
+        Spire = CloudPay
     }
 }

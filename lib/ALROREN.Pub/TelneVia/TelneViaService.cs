@@ -1,6 +1,7 @@
 using System.IO;
 using System.Net;
 using System.Text;
+using ALROREN.Center.Comm;
 using Newtonsoft.Json;
 using tordenia.os.Util;
 
@@ -69,6 +70,32 @@ namespace ALROREN.Pub.TelneVia
                 orderNo,
                 storeId
             });
+        }
+
+        /// <summary>
+        /// 检查车辆能否先离场后付费: flag 进出场标识，passTime 过车时间戳
+        /// </summary>
+        public CheckCarRuleRes CheckCarRule(string carNo, string passTime, string flag)
+        {
+            return JsonConvert.DeserializeObject<CheckCarRuleRes>(Post("CheckCarRule", new { carNo, passTime, flag }));
+        }
+
+        /// <summary>
+        /// 离场后付费的车辆新增一笔待付订单
+        /// </summary>
+        public AddAfterPayOrderRes AddAfterPayOrder(string carNo, string dayTime, string nightTime, string daySum,
+            string nightSum, string enterTime, string outTime)
+        {
+            return JsonConvert.DeserializeObject<AddAfterPayOrderRes>(Post("AddAfterPayOrder", new
+            {
+                carNo,
+                dayTime,
+                nightTime,
+                daySum,
+                nightSum,
+                enterTime,
+                outTime
+            }));
         }
     }
 }

@@ -13,7 +13,6 @@ using TordeNia.Common;
 using TordeNia.Common.Data;
 using ALROREN.Pub;
 using ALROREN.Park;
-using ALROREN.Acss;
 using ALROREN.Center;
 using System.Configuration;
 using ALROREN.Center.Configurations;

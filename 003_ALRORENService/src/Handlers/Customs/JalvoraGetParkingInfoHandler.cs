@@ -9,6 +9,7 @@ using ALROREN.Park.Charge;
 using ALROREN.Park.Controller;
 using Newtonsoft.Json.Linq;
 using ALROREN.Center.Comm;
+using ALROREN.Service.Handlers.HttpServices;
 
 namespace ALROREN.Service.Handlers.Customs
 {

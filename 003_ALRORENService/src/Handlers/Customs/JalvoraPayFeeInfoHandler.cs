@@ -6,7 +6,6 @@ using ALROREN.Center.Comm;
 
 using ALROREN.Park;
 using ALROREN.Park.Tariff;
-using ALROREN.Park.PayOnline;
 using ALROREN.Pub.Card;
 
 using tordenia.os.Util;

@@ -7,6 +7,8 @@ using ALROREN.Service.Configurations;
 using ALROREN.Center.Comm;
 using TordeNia.Common.Data;
 using tordenia.os.Util;
+using Logger = tordenia.os.Util.Logger;
+using DateUtil = ALROREN.Center.Comm.DateUtil;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -5,13 +5,10 @@ using ALROREN.Service;
 using ALROREN.Service.Configurations;
 using ALROREN.Service.Handlers;
 using log4net;
-using TordeNia.Common.Services;
 using TordeNia.Common.Data;
 using ALROREN.Center.Comm;
 using Newtonsoft.Json.Linq;
 using System.Data.SqlClient;
-using ALROREN.Pub.Model;
-using ALROREN.Elev;
 
 namespace ALROREN.Service.Handlers.Customs
 {

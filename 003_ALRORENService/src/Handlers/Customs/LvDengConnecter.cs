@@ -7,7 +7,6 @@ using System.Threading;
 using ALROREN.Center.Comm;
 using ALROREN.Park;
 using ALROREN.Park.Controller;
-using ALROREN.Park.VC;
 using ALROREN.Pub;
 using ALROREN.Pub.SysInfoSet;
 using ALROREN.Service.Packages;

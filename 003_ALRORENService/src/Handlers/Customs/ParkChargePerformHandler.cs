@@ -69,6 +69,7 @@ namespace ALROREN.Service.Handlers.Customs
                 }
 
                 res.Code = 200;
+                res.Status = true;
                 res.Message = "SUCCESS";
                 res.Data = data;
             }

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Remoting.Lifetime;
 using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,26 +1,14 @@
 using System;
-using tordenia.os.CATone;
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
-using ALROREN.Park.MobileUser;
 using ALROREN.Park.MCardCharge;
-using ALROREN.Park.Pass;
-using ALROREN.Park.ChargeRecord;
-using ALROREN.Park.Livedata;
 using ALROREN.Center.WSModel;
-using ALROREN.Center.WSModel.MobileUser;
-using ALROREN.Center.WSModel.Card;
-using ALROREN.Center.WSModel.Livedata;
-using ALROREN.Center.WSModel.Basic;
 using ALROREN.Pub;
 using ALROREN.Pub.SysInfoSet;
-using ALROREN.Pub.ExternalInterface;
-using ALROREN.Pub.DictionarySet;
 using TordeNia.CardSystem.Server;
 using ALROREN.Service.Packages;
 using TordeNia.Common;
-using ALROREN.Park.User;
 
 
 namespace ALROREN.Service.Handlers.Customs

@@ -1,7 +1,6 @@
 using System;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
-using ALROREN.Park.CarPower;
 using ALROREN.Park.Car;
 using ALROREN.Park.MCardCharge;
 using ALROREN.Service.Configurations;

@@ -1,6 +1,4 @@
 using ALROREN.Center.Comm;
-using ALROREN.Center.Comm.Agents;
-using ALROREN.Center.Comm.Configurations;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Car;
@@ -47,10 +45,10 @@ namespace ALROREN.Service.Handlers.Customs.Torrozo
             JObject data = null;
             {
                 data = new JObject();
-                data["parkname"] = Config.Get("torrozo.parkname");
-                data["parkadress"] = Config.Get("torrozo.parkadress");
-                data["coordx"] = Config.Get("torrozo.coordx");
-                data["coordy"] = Config.Get("torrozo.coordy");
+                data["parkname"] = tordenia.os.Util.Config.Get("torrozo.parkname");
+                data["parkadress"] = tordenia.os.Util.Config.Get("torrozo.parkadress");
+                data["coordx"] = tordenia.os.Util.Config.Get("torrozo.coordx");
+                data["coordy"] = tordenia.os.Util.Config.Get("torrozo.coordy");
                 if (srcObj == null)
                 {
                     data["parknum"] = 0;

@@ -10,7 +10,6 @@ using ALROREN.Park.Led;
 using Newtonsoft.Json.Linq;
 using ALROREN.Center.Comm;
 
-using ALROREN.Center.Comm.Property;
 using tordenia.os.Util;
 
 namespace ALROREN.Service.Handlers.Customs.Welvavel
@@ -18,7 +17,7 @@ namespace ALROREN.Service.Handlers.Customs.Welvavel
     /// <summary>
     /// 按车位统计类
     /// </summary>
-    public class GetGuideLedInfoListHandler : AibeeDefaultHandler
+    public class GetGuideLedInfoListHandler : WelvavelDefaultHandler
     {
         public GetGuideLedInfoListHandler(ServiceItemElement config)
             : base(config)
@@ -27,7 +26,7 @@ namespace ALROREN.Service.Handlers.Customs.Welvavel
         #region 重写基础方法
         protected override JsonPacket HandleCore(IEnumerable<object> list, JToken queryFormat = null)
         {
-            AibeeResJsonPacket jp = base.HandleCore(list, queryFormat) as AibeeResJsonPacket;
+            WelvavelResJsonPacket jp = base.HandleCore(list, queryFormat) as WelvavelResJsonPacket;
             JObject onj = new JObject();
             if (Pager != null)
             {

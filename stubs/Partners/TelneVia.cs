@@ -1,0 +1,46 @@
+// Stand-in for the TelneVia member-points platform (ALROREN.Pub.TelneVia.TelneViaService, setting TelneVia.server.url):
+// points against the parking fee, its cancel, the after-pay car rule and after-pay orders.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace PartnersStandIn
+{
+    public static class TelneVia
+    {
+        public static void Register(Dictionary<string, Func<string, string>> routes)
+        {
+            routes["/telnevia/CheckCarRule"] = CheckCarRule;
+            routes["/telnevia/AddAfterPayOrder"] = AddAfterPayOrder;
+            routes["/telnevia/ProcParkingFee"] = body => Reply(Program.Json(body), "ProcParkingFee");
+            routes["/telnevia/CancelParkingFee"] = body => Reply(Program.Json(body), "CancelParkingFee");
+        }
+
+        /// <summary>A car may leave first and pay after when its plate is known to the platform: here every plate but
+        /// one starting with "X" (an unknown car gets code 0).</summary>
+        private static string CheckCarRule(string body)
+        {
+            var req = Program.Json(body);
+            string carNo = Program.Text(req, "carNo");
+            if (carNo == "" || carNo.StartsWith("X"))
+                return new JsonObject { ["code"] = 0, ["msg"] = "车辆未登记:" + carNo }.ToJsonString(Program.JsonOptions);
+            return new JsonObject { ["code"] = 1, ["msg"] = "成功", ["afterPay"] = "1" }.ToJsonString(Program.JsonOptions);
+        }
+
+        private static string AddAfterPayOrder(string body)
+        {
+            var req = Program.Json(body);
+            string carNo = Program.Text(req, "carNo");
+            if (carNo == "" || carNo.StartsWith("X"))
+                return new JsonObject { ["code"] = 0, ["msg"] = "车辆未登记:" + carNo }.ToJsonString(Program.JsonOptions);
+            return new JsonObject { ["code"] = 1, ["msg"] = "成功", ["orderNo"] = "AP" + DateTime.Now.ToString("yyyyMMddHHmmssfff") }
+                .ToJsonString(Program.JsonOptions);
+        }
+
+        private static string Reply(JsonObject req, string method)
+        {
+            return new JsonObject { ["shakeFlag"] = "1", ["resultMessage"] = method + " 成功", ["carNo"] = Program.Text(req, "carNo") }
+                .ToJsonString(Program.JsonOptions);
+        }
+    }
+}

@@ -8,8 +8,17 @@
 -- MaxValue (Park_DiscountSet) is a reserved word in MariaDB and must be quoted `MaxValue` in SQL.
 SET NAMES utf8mb4;
 
+CREATE TABLE Acss_CardDoor (
+  CardNo VARCHAR(50) NULL,
+  ControllerNo VARCHAR(50) NULL,
+  DoorNo INT NULL
+);
+
 CREATE TABLE Acss_CardInfo (
-  CardNo VARCHAR(50) NULL
+  AllGrant TINYINT(1) NULL DEFAULT 0,
+  CardNo VARCHAR(50) NULL,
+  ExpiryDate DATETIME(3) NULL,
+  StartDate DATETIME(3) NULL
 );
 
 CREATE TABLE Acss_Controller (
@@ -27,9 +36,11 @@ CREATE TABLE Acss_DoorSet (
   ControllerNo VARCHAR(50) NULL,
   DoorName VARCHAR(50) NULL,
   DoorNo INT NULL,
+  DoorState INT NULL DEFAULT 0,
   EnableIBMS TINYINT(1) NULL DEFAULT 0,
   IOFlag INT NULL,
-  RoomID INT NULL
+  RoomID INT NULL,
+  VideoControllerNo VARCHAR(50) NULL
 );
 
 CREATE TABLE Acss_IORecord (
@@ -37,7 +48,10 @@ CREATE TABLE Acss_IORecord (
   ControllerNo VARCHAR(50) NULL,
   DoorNo VARCHAR(50) NULL,
   IODateTime DATETIME(3) NULL,
+  IOFlag INT NULL,
+  Memo VARCHAR(255) NULL,
   OpenMode INT NULL,
+  RoomID INT NULL,
   AutoID BIGINT NOT NULL AUTO_INCREMENT,
   PRIMARY KEY (AutoID)
 );
@@ -66,6 +80,35 @@ CREATE TABLE Coupon (
   Used TINYINT(1) NULL DEFAULT 0,
   UsedTime DATETIME(3) NULL,
   PRIMARY KEY (ID)
+);
+
+CREATE TABLE Elev_GrantD (
+  ControllerNo VARCHAR(50) NULL,
+  FloorNo INT NULL,
+  GrantID INT NULL,
+  TimeGroupID INT NULL
+);
+
+CREATE TABLE Elev_GrantM (
+  GrantID INT NOT NULL AUTO_INCREMENT,
+  GrantName VARCHAR(50) NULL,
+  Remark VARCHAR(255) NULL,
+  PRIMARY KEY (GrantID)
+);
+
+CREATE TABLE Elev_TimeSectD (
+  EndTime VARCHAR(10) NULL,
+  GroupID INT NULL,
+  SectNo INT NULL,
+  StartTime VARCHAR(10) NULL,
+  WeekDays VARCHAR(7) NULL
+);
+
+CREATE TABLE Elev_TimeSectM (
+  GroupID INT NOT NULL AUTO_INCREMENT,
+  GroupName VARCHAR(50) NULL,
+  Remark VARCHAR(255) NULL,
+  PRIMARY KEY (GroupID)
 );
 
 CREATE TABLE Park_AbnormalData (
@@ -550,11 +593,13 @@ CREATE TABLE Park_InOutBlackList (
   BlackHintID INT NULL,
   BlackType INT NULL,
   CDateTime DATETIME(3) NULL DEFAULT CURRENT_TIMESTAMP(3),
+  COperID INT NULL,
   DelDateTime DATETIME(3) NULL,
   DelOperID INT NULL,
   EndDateTime DATETIME(3) NULL,
   IsDelete TINYINT(1) NULL DEFAULT 0,
   LMDateTime DATETIME(3) NULL,
+  LMOperID INT NULL,
   PlateNo VARCHAR(50) NULL,
   Remark VARCHAR(255) NULL,
   StartDateTime DATETIME(3) NULL,
@@ -1733,12 +1778,46 @@ CREATE TABLE Pub_ExamineCompany (
 );
 
 CREATE TABLE Pub_FaceEnroll (
+  CardID VARCHAR(50) NULL,
+  CardType SMALLINT NULL,
+  CertificationType SMALLINT NULL,
+  FaceFeature LONGTEXT NULL,
+  FaceImgData LONGTEXT NULL,
+  Gender SMALLINT NULL,
+  IDCard VARCHAR(50) NULL,
+  IsBlack TINYINT(1) NULL DEFAULT 0,
+  MobileNo VARCHAR(50) NULL,
+  RegisterTime DATETIME(3) NULL,
+  Remark VARCHAR(255) NULL,
+  Status SMALLINT NULL,
+  UserName VARCHAR(50) NULL,
   UserNo VARCHAR(50) NULL,
   UUID VARCHAR(50) NULL
 );
 
+CREATE TABLE Pub_GuestInfo (
+  GuestName VARCHAR(50) NULL,
+  IdentityNo VARCHAR(50) NULL,
+  IdentityType INT NULL,
+  IsBlack TINYINT(1) NULL DEFAULT 0,
+  Mobile VARCHAR(50) NULL,
+  AutoID INT NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (AutoID)
+);
+
+CREATE TABLE Pub_GuestOrder (
+  CallBackStatus INT NULL DEFAULT 0,
+  CreateTime DATETIME(3) NULL DEFAULT CURRENT_TIMESTAMP(3),
+  LogoutTime DATETIME(3) NULL,
+  OrderNo VARCHAR(50) NOT NULL,
+  Status INT NULL DEFAULT 0,
+  UserID INT NULL,
+  PRIMARY KEY (OrderNo)
+);
+
 CREATE TABLE Pub_HR_Dept (
-  deptid INT NULL
+  deptid INT NULL,
+  deptname VARCHAR(50) NULL
 );
 
 CREATE TABLE Pub_HR_User (
@@ -1780,13 +1859,27 @@ CREATE TABLE Pub_UptownStruct (
 );
 
 CREATE TABLE Pub_VideoCtrl (
-  ControllerNo VARCHAR(50) NULL
+  Address VARCHAR(50) NULL,
+  ControllerNo VARCHAR(50) NULL,
+  DeviceID VARCHAR(50) NULL,
+  IOFlag INT NULL,
+  Password VARCHAR(50) NULL,
+  PortNo INT NULL,
+  Vendor VARCHAR(50) NULL
 );
 
 CREATE TABLE Pub_VIORecord (
+  capturedimg LONGTEXT NULL,
   comparedatetime DATETIME(3) NULL,
+  compareimg LONGTEXT NULL,
+  comparetype VARCHAR(50) NULL,
   controllerNo VARCHAR(50) NULL,
+  facecontrast VARCHAR(50) NULL,
+  moduletype VARCHAR(50) NULL,
   recordid BIGINT NOT NULL AUTO_INCREMENT,
+  similarity DECIMAL(18,2) NULL,
+  threshold DECIMAL(18,2) NULL,
+  username VARCHAR(50) NULL,
   UUID VARCHAR(50) NULL,
   PRIMARY KEY (recordid)
 );

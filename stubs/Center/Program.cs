@@ -7,6 +7,8 @@
 //   POST /test/bill?sktno=&jlbh=&amount=&type=, POST /test/carbill?carNo=&amount1=..: shopping bills the
 //                              mall system's IoWebService knows
 //   POST /test/reset           forgets received calls, paid orders and bills
+//   POST /face/callback        the car-park server's receiver of face-download results (JSON body, kept as
+//                              operation "FaceResultCallback")
 //   GET  /                     "ok" (health)
 using System;
 using System.Collections.Generic;
@@ -121,6 +123,16 @@ namespace CenterStandIn
                     Received.Clear();
                     Payments.Clear();
                     Reply(context, 200, "application/json; charset=utf-8", "{\"reset\":true}");
+                }
+                else if (request.HttpMethod == "POST" && path == "/face/callback")
+                {
+                    string json;
+                    using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                    {
+                        json = reader.ReadToEnd();
+                    }
+                    Received.Add(path, "FaceResultCallback", JsonNode.Parse(json) as JsonObject ?? new JsonObject());
+                    Reply(context, 200, "application/json; charset=utf-8", "{\"result\":true}");
                 }
                 else if (request.HttpMethod == "POST")
                 {

@@ -24,11 +24,22 @@ namespace CenterStandIn
             {
                 headers[h.Key] = h.Value;
             }
+            Add(path, call.Operation, headers, args);
+        }
+
+        /// <summary>A call that came as plain JSON (not SOAP): its body is the arguments.</summary>
+        public static void Add(string path, string operation, JsonObject args)
+        {
+            Add(path, operation, new JsonObject(), args);
+        }
+
+        private static void Add(string path, string operation, JsonObject headers, JsonObject args)
+        {
             var entry = new JsonObject
             {
                 ["time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"),
                 ["service"] = path,
-                ["op"] = call.Operation,
+                ["op"] = operation,
                 ["headers"] = headers,
                 ["args"] = args
             };
@@ -38,7 +49,7 @@ namespace CenterStandIn
                 Calls.Add(entry);
                 File.AppendAllText(Program.ReceivedFile, line + Environment.NewLine);
             }
-            Program.Log("received " + call.Operation + " " + args.ToJsonString(Program.JsonOptions));
+            Program.Log("received " + operation + " " + args.ToJsonString(Program.JsonOptions));
         }
 
         public static string ToJson(string op)

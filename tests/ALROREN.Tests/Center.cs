@@ -32,5 +32,12 @@ namespace ALROREN.Tests
             var calls = JArray.Parse(Http.GetStringAsync("/received?op=" + op).Result);
             return (JObject)calls.Single()["args"];
         }
+
+        /// <summary>The arguments of every call of operation op that the stand-in received.</summary>
+        public static System.Collections.Generic.List<JObject> ReceivedAll(string op)
+        {
+            var calls = JArray.Parse(Http.GetStringAsync("/received?op=" + op).Result);
+            return calls.Select(c => (JObject)c["args"]).ToList();
+        }
     }
 }

@@ -212,6 +212,10 @@ namespace ALROREN.Park.Tariff
             {
                 model.TariffName = row["TariffName"].ToString();
             }
+            if (row.Table.Columns.Contains("CarTypeID") && !(row["CarTypeID"] is DBNull))
+            {
+                model.CarTypeID = Convert.ToInt32(row["CarTypeID"]);
+            }
             if (row.Table.Columns.Contains("Charge") && !(row["Charge"] is DBNull))
             {
                 model.Charge = Convert.ToInt32(row["Charge"]);
@@ -346,7 +350,7 @@ namespace ALROREN.Park.Tariff
 
             DataTable dt = Db.QueryTable(sql);
 
-            MonthTariffModel model = new MonthTariffModel();
+            MonthTariffModel model = null;
 
             if (dt != null && dt.Rows.Count > 0)
             {
@@ -478,16 +482,16 @@ namespace ALROREN.Park.Tariff
 
             DataTable dt = Db.QueryTable(sql);
 
-            TemporaryTariffModel model = new TemporaryTariffModel();
+            TemporaryTariffModel model = null;
 
             if (dt != null && dt.Rows.Count > 0)
             {
                 model = ConvertToTemporaryTariffModel(dt.Rows[0]);
 
             }
-            model.ChargePeriod = new List<ParkChargePeriod>();
             if (dt != null && dt.Rows.Count > 0)
             {
+                model.ChargePeriod = new List<ParkChargePeriod>();
                 foreach (DataRow row in dt.Rows)
                 {
                     ParkChargePeriod parkChargePeriod = ConvertToParkChargePeriodModel(row);

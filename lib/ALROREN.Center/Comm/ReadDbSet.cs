@@ -135,5 +135,37 @@ namespace ALROREN.Center.Comm
             int value;
             return int.TryParse(Read(sysType, itemName), out value) ? value : defaultValue;
         }
+
+        /// <summary>
+        /// 门禁控制 (常开/常闭/IBMS) 命令: "0x2200" 为 X2200 包，否则为 X55AA 包
+        /// </summary>
+        public static string AcssDoorCtrlCmd
+        {
+            get { return Read("Acss", "AcssDoorCtrlCmd"); }
+        }
+
+        /// <summary>
+        /// 门禁远程开门命令 (十六进制，如 0x2100)
+        /// </summary>
+        public static string AcssDoorOpenCmd
+        {
+            get { return Read("Acss", "AcssDoorOpenCmd"); }
+        }
+
+        /// <summary>
+        /// 是否启用 IBMS 模式 ("1" 为启用)
+        /// </summary>
+        public static string EnableIBMS
+        {
+            get { return Read("Acss", "EnableIBMS"); }
+        }
+
+        /// <summary>
+        /// 远程开门时是否抓拍人脸
+        /// </summary>
+        public static bool SnapFaceOnRemoteOpen
+        {
+            get { return IsTrue(Read("Acss", "SnapFaceOnRemoteOpen")); }
+        }
     }
 }

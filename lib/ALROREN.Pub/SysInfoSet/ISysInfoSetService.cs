@@ -29,6 +29,11 @@ namespace ALROREN.Pub.SysInfoSet
         bool IsSamDiscountUseOnce();
 
         /// <summary>
+        /// 月卡一次最多可缴费的月数 (Parking/MaxMCardChargeMonths)，没有或无效时为 0 (不限)
+        /// </summary>
+        int GetMaxMCardChargeMonths();
+
+        /// <summary>
         /// 停车场参数
         /// </summary>
         ParkParamModel GetParkParam();

@@ -56,6 +56,12 @@ namespace ALROREN.Pub.SysInfoSet
             return IsTrue("Parking", "SamDiscountUseOnce");
         }
 
+        public int GetMaxMCardChargeMonths()
+        {
+            int months;
+            return int.TryParse(GetItemValue("Parking", "MaxMCardChargeMonths"), out months) && months > 0 ? months : 0;
+        }
+
         public ParkParamModel GetParkParam()
         {
             var param = new ParkParamModel();

@@ -9,7 +9,9 @@ using System.Text;
 namespace TordeNia.Common.Data
 {
     /// <summary>
-    /// 数据库访问上下文: one open connection, an optional transaction that every command joins
+    /// 数据库访问上下文: one connection, an optional transaction that every command joins; outside a
+    /// transaction the connection goes back to the pool after each command, since callers seldom dispose
+    /// the factories that hold a context
     /// </summary>
     public class DbContext : IDisposable
     {
@@ -33,6 +35,30 @@ namespace TordeNia.Common.Data
             return _conn;
         }
 
+        private void Release()
+        {
+            if (_tran == null)
+                _conn.Close();
+        }
+
+        /// <summary>
+        /// Runs one command; outside a transaction the connection is released afterwards.
+        /// </summary>
+        private T Run<T>(string sql, SqlParameter[] parameters, Func<SqlCommand, T> run)
+        {
+            try
+            {
+                using (var cmd = CreateCommand(sql, parameters))
+                {
+                    return run(cmd);
+                }
+            }
+            finally
+            {
+                Release();
+            }
+        }
+
         private SqlCommand CreateCommand(string sql, SqlParameter[] parameters = null)
         {
             var cmd = new SqlCommand(sql, Open(), _tran);
@@ -49,10 +75,7 @@ namespace TordeNia.Common.Data
         /// </summary>
         public int Excute(string sql, params SqlParameter[] parameters)
         {
-            using (var cmd = CreateCommand(sql, parameters))
-            {
-                return cmd.ExecuteNonQuery();
-            }
+            return Run(sql, parameters, cmd => cmd.ExecuteNonQuery());
         }
 
         /// <summary>
@@ -60,10 +83,7 @@ namespace TordeNia.Common.Data
         /// </summary>
         public long ExecuteIdentity(string sql)
         {
-            using (var cmd = CreateCommand(sql + ";select SCOPE_IDENTITY()"))
-            {
-                return Convert.ToInt64(cmd.ExecuteScalar());
-            }
+            return Run(sql + ";select SCOPE_IDENTITY()", null, cmd => Convert.ToInt64(cmd.ExecuteScalar()));
         }
 
         public DataTable QueryTable(string sql, params SqlParameter[] parameters)
@@ -74,13 +94,15 @@ namespace TordeNia.Common.Data
 
         public DataSet QueryDataSet(string sql, params SqlParameter[] parameters)
         {
-            using (var cmd = CreateCommand(sql, parameters))
-            using (var adapter = new SqlDataAdapter(cmd))
+            return Run(sql, parameters, cmd =>
             {
-                var ds = new DataSet();
-                adapter.Fill(ds);
-                return ds;
-            }
+                using (var adapter = new SqlDataAdapter(cmd))
+                {
+                    var ds = new DataSet();
+                    adapter.Fill(ds);
+                    return ds;
+                }
+            });
         }
 
         /// <summary>
@@ -96,22 +118,24 @@ namespace TordeNia.Common.Data
         /// </summary>
         public IEnumerable<dynamic> Query(string sql, SqlParameter[] parameters)
         {
-            var rows = new List<dynamic>();
-            using (var cmd = CreateCommand(sql, parameters))
-            using (var reader = cmd.ExecuteReader())
+            return Run(sql, parameters, cmd =>
             {
-                while (reader.Read())
+                var rows = new List<dynamic>();
+                using (var reader = cmd.ExecuteReader())
                 {
-                    IDictionary<string, object> row = new ExpandoObject();
-                    for (int i = 0; i < reader.FieldCount; i++)
+                    while (reader.Read())
                     {
-                        var value = reader.GetValue(i);
-                        row[reader.GetName(i)] = value == DBNull.Value ? null : value;
+                        IDictionary<string, object> row = new ExpandoObject();
+                        for (int i = 0; i < reader.FieldCount; i++)
+                        {
+                            var value = reader.GetValue(i);
+                            row[reader.GetName(i)] = value == DBNull.Value ? null : value;
+                        }
+                        rows.Add(row);
                     }
-                    rows.Add(row);
                 }
-            }
-            return rows;
+                return rows;
+            });
         }
 
         /// <summary>
@@ -119,16 +143,13 @@ namespace TordeNia.Common.Data
         /// </summary>
         public T GetSingle<T>(string sql, params SqlParameter[] parameters)
         {
-            using (var cmd = CreateCommand(sql, parameters))
-            {
-                var value = cmd.ExecuteScalar();
-                if (value == null || value == DBNull.Value)
-                    return default(T);
-                if (value is T)
-                    return (T)value;
-                var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-                return (T)Convert.ChangeType(value, type);
-            }
+            object value = Run(sql, parameters, cmd => cmd.ExecuteScalar());
+            if (value == null || value == DBNull.Value)
+                return default(T);
+            if (value is T)
+                return (T)value;
+            var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            return (T)Convert.ChangeType(value, type);
         }
 
         public DateTime GetNow()
@@ -167,12 +188,14 @@ namespace TordeNia.Common.Data
         {
             _tran.Commit();
             _tran = null;
+            Release();
         }
 
         public void Rollback()
         {
             _tran.Rollback();
             _tran = null;
+            Release();
         }
 
         public void Dispose()

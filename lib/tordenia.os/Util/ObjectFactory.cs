@@ -25,5 +25,13 @@ namespace tordenia.os.Util
         {
             return JsonConvert.SerializeObject(value);
         }
+
+        /// <summary>
+        /// 序列化，时间为 yyyy-MM-dd HH:mm:ss
+        /// </summary>
+        public static string JsonSerializeWithFormat(object value)
+        {
+            return JsonConvert.SerializeObject(value, new Newtonsoft.Json.Converters.IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd HH:mm:ss" });
+        }
     }
 }

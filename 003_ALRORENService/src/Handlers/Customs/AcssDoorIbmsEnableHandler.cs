@@ -2,25 +2,16 @@ namespace ALROREN.Service.Handlers.Customs
 {
   using System;
   using System.Configuration;
-  using Acss.Device.V26;
   using ALROREN.Acss;
-  using ALROREN.Acss.Device;
-  using ALROREN.Acss.Guard;
-  using ALROREN.Acss.Monitor;
   using ALROREN.Center.Comm;
   using ALROREN.Center.Comm.Packets;
   using ALROREN.Center.WSModel;
   using ALROREN.Center.WSProxy;
-  using ALROREN.Op.Biz;
-  using ALROREN.Op.Data;
-  using ALROREN.Op.Data.Dbos;
-  using ALROREN.Op.Data.Dtos;
   using ALROREN.Service.Configurations;
   using tordenia.os.Util;
   using TordeNia.Common.Data;
   using TordeNia.CardSystem.Server;
   using Newtonsoft.Json.Linq;
-  using WCFServices.Sender;
 
   /// <summary>
   /// 设置门点启用或禁用IBMS联动

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ALROREN.Service.Configurations.HandlerConfigs;
 using ALROREN.Service.Configurations;
 using ALROREN.Service.Utils;
 using Newtonsoft.Json.Linq;
-using ALROREN.Service.DataAccess;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Center.Comm;
 using ALROREN.Acss.Controller;
@@ -13,8 +11,6 @@ using TordeNia.CardSystem.Server.Packages;
 using ALROREN.Pub;
 using ALROREN.Pub.Face;
 using ALROREN.Pub.Card;
-using ALROREN.Center.Comm.Packets.SCPackets;
-using ALROREN.Center.Comm.Packets.ICDPackets;
 using Newtonsoft.Json;
 
 namespace ALROREN.Service.Handlers.Customs

@@ -43,8 +43,8 @@ namespace ALROREN.Service.Handlers.Customs
             var reqdata = req.Data as JObject;
             if (reqdata == null)
                 throw new Exception("req.data is not a json object");
-            if (!reqdata["meta"].HasValues || !reqdata["meta"]["type"].HasValues
-                || !reqdata["meta"]["tb"].HasValues || !reqdata["meta"]["keys"].HasValues || !reqdata["meta"]["method"].HasValues)
+            if (!reqdata["meta"].HasValues || string.IsNullOrEmpty((string)reqdata["meta"]["type"])
+                || string.IsNullOrEmpty((string)reqdata["meta"]["tb"]) || string.IsNullOrEmpty((string)reqdata["meta"]["keys"]) || string.IsNullOrEmpty((string)reqdata["meta"]["method"]))
                 throw new Exception("req.data.meta is illegal");
             var tbName = reqdata["meta"]["tb"].ToString();
             var keyFields = reqdata["meta"]["keys"].ToString();
@@ -79,7 +79,7 @@ namespace ALROREN.Service.Handlers.Customs
                 var newfld = item["mapfield"].ToString();
                 if (!IsSafeIdentifier(newfld))
                     throw new Exception(string.Format("分点{0}:req.data.imgs.mapfield is illegal", branch));
-                if (!item["imgdata"].HasValues || string.IsNullOrEmpty(item["imgdata"].ToString()))
+                if (string.IsNullOrEmpty(item["imgdata"].ToString()))
                 {
                     // An empty picture still sets the column, so the row records the absence
                     // instead of keeping its old path.

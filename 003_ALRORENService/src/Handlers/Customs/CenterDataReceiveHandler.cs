@@ -1,6 +1,5 @@
 using tordenia.os.Util;
 using ALROREN.Center.Comm;
-using ALROREN.Center.Comm.Configurations;
 using ALROREN.Center.Comm.Data;
 using ALROREN.Center.Configurations;
 using ALROREN.Center.Comm.Packets;
@@ -40,10 +39,10 @@ namespace ALROREN.Service.Handlers.Customs
             JObject json = req.Data as JObject;
             if (json == null) throw new Exception("req.data is not a json object");
             if (!json["meta"].HasValues ||
-                !json["meta"]["type"].HasValues ||
-                !json["meta"]["tb"].HasValues ||
-                !json["meta"]["keys"].HasValues ||
-                !json["meta"]["method"].HasValues) throw new Exception("req.data.meta is illegal");
+                string.IsNullOrEmpty((string)json["meta"]["type"]) ||
+                string.IsNullOrEmpty((string)json["meta"]["tb"]) ||
+                string.IsNullOrEmpty((string)json["meta"]["keys"]) ||
+                string.IsNullOrEmpty((string)json["meta"]["method"])) throw new Exception("req.data.meta is illegal");
             if (!json["data"].HasValues) throw new Exception("req.data.data is null");
 
             string branchNo = (req as ReqJsonPacket).BranchNo;

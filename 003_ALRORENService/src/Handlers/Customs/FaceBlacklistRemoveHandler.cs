@@ -60,9 +60,9 @@ namespace ALROREN.Service.Handlers.Customs
                 }
                 //判断人脸是否黑名单
                 bool isBlack = faceService.IsBlack(uuId);
-                // A true result from IsBlack is answered with the message that the entry is
+                // A face not on the blacklist is answered with the message that the entry is
                 // already lifted, and no remote call is made.
-                if (isBlack)
+                if (!isBlack)
                 {
                     return new ResJsonPacket(false, 500, "该黑名单已解除");
                 }

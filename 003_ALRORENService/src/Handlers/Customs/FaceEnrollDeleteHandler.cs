@@ -75,7 +75,7 @@ namespace ALROREN.Service.Handlers.Customs
                     // The external face system is notified only after the local unregister, so a
                     // failure here leaves the local record removed while the catch reports a 500.
                     if(isFace =="1"){
-                        ShakeWebService.ShakeSoapClient wsProxy = WSProxyFactory.GetShakeWebService();
+                        Center.WSProxy.ShakeWebService.ShakeSoapClient wsProxy = WSProxyFactory.GetShakeWebService();
                         wsProxy.DeleteFaceData(uuid);
                     }
     			}

@@ -109,5 +109,10 @@ namespace ALROREN.Service.Handlers.Customs
 
             return json;
         }
+
+        protected override JsonPacket HandleCore(IEnumerable<dynamic> list, JToken queryFormat = null)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -1,12 +1,10 @@
 using System;
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
-using ALROREN.Center.Comm.Sms;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 using ALROREN.Pub;
 using ALROREN.Pub.Face;
-using ALROREN.Pub.Illegal;
 using tordenia.os.Util;
 
 namespace ALROREN.Service.Handlers.Customs

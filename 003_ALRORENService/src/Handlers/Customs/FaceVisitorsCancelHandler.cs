@@ -1,5 +1,4 @@
 using ALROREN.Center.WSModel;
-using ALROREN.Service.Keys;
 using System;
 using g = System.Collections.Generic;
 using System.Configuration;

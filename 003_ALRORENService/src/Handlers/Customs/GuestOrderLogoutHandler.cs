@@ -3,14 +3,10 @@ using ALROREN.Center.Comm.Packets;
 using ALROREN.Center.WSProxy;
 using ALROREN.Center.WSProxy.ShakeWebService;
 using ALROREN.Pub;
-using ALROREN.Pub.Access;
 using ALROREN.Pub.Face;
 using ALROREN.Pub.Guest;
 using ALROREN.Service.Configurations;
 using TordeNia.Common.Data;
-using CASB.Service.Config;
-using CASB.Service.Handlers;
-using CASB.Service.SqlResolver;
 using Newtonsoft.Json.Linq;
 using System;
 

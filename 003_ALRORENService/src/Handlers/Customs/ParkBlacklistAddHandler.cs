@@ -18,7 +18,7 @@ namespace ALROREN.Service.Handlers.Customs
 
         }
 
-        private static  long AutoId =0;
+        private  long AutoId =0;
 
         /// <summary>
         /// 黑名单新增处理

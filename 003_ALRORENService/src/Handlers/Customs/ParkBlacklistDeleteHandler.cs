@@ -4,7 +4,6 @@ using TordeNia.CardSystem.Server;
 using TordeNia.Common;
 
 using ALROREN.Center.Comm;
-using ALROREN.Center.Exceptions;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Pub;

@@ -82,7 +82,7 @@ namespace ALROREN.Service.Handlers.Customs
                 parkBlackListModel = carServcie.GetBlackListByAutoID(autoId);
                 if (carServcie.ExistsPlateNo(plateNo, autoId))
                 {
-                    if (!CarUtil.CheckTimeValid(parkBlackListModel, startDateTime, endDateTime))
+                    if (!CarUtil.CheckTimeValid(carServcie.GetBlackListByPlateNo(plateNo, autoId), startDateTime, endDateTime))
                     {
                         throw new Exception("黑名单时段重复");
                     }

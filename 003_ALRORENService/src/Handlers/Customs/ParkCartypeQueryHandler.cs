@@ -1,7 +1,6 @@
 namespace ALROREN.Service.Handlers.Customs
 {
   using System;
-  using ALROREN.Op.Data.Dtos;
   using ALROREN.Service.Configurations;
   using ALROREN.Park;
   using ALROREN.Park.Car;
@@ -10,11 +9,8 @@ namespace ALROREN.Service.Handlers.Customs
   using ALROREN.Center.Comm.Packets;
   using Newtonsoft.Json;
   using TordeNia;
-  using ALROREN.Park.Ralleren.Alvebex;
   using Newtonsoft.Json.Linq;
-  using ALROREN.Acss.Person.Card;
   using ALROREN.Center.Comm;
-  using ALROREN.Service.Websocket;
 
   /// <summary>
   /// 收费车型查询处理器

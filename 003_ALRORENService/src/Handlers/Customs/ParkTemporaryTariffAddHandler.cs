@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using TordeNia.CardSystem.Server;
 using ALROREN.Pub;
 using ALROREN.Park;
-using ALROREN.Park.User;
 using ALROREN.Park.Tariff;
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;

@@ -42,9 +42,8 @@ namespace ALROREN.Service.Handlers.Customs
                 {
                     ParkFactory fac = new ParkFactory();
                     ITariffService tariffService = fac.GetService<ITariffService>();
-                    // A true result from IsExistsMonthTariff stops the delete with the message
-                    // shown.
-                    if (tariffService.IsExistsMonthTariff(tariffId))
+                    // A tariff missing from Park_TariffM stops the delete with the message shown.
+                    if (!tariffService.IsExistsTemporaryTariff(tariffId))
                     {
                         return new ResJsonPacket(false, 500, "该临时车收费规则不存在");
                     }

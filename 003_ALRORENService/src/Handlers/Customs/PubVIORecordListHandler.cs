@@ -1,8 +1,5 @@
 using ALROREN.Center.Comm.Packets;
 using TordeNia.Common.Data;
-using CASB.Service.Config;
-using CASB.Service.Handlers;
-using CASB.Service.SqlResolver;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

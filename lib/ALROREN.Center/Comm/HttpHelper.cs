@@ -63,5 +63,13 @@ namespace ALROREN.Center.Comm
             }
             return IPAddress.Loopback.ToString();
         }
+
+        /// <summary>
+        /// 本机的 IP 地址 (同 GetLocalHostAddress)
+        /// </summary>
+        public static string GetIPAddress()
+        {
+            return GetLocalHostAddress();
+        }
     }
 }

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using DateUtil = ALROREN.Center.Comm.DateUtil;
 
 namespace ALROREN.Service.Handlers.Customs
 {

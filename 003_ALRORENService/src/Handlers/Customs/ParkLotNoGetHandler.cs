@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Center.Comm;
 using ALROREN.Park.Car;
-using ALROREN.Service.Customs;
 
 namespace ALROREN.Service.Handlers.Customs
 {

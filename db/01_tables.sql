@@ -18,6 +18,9 @@ CREATE TABLE Acss_CardInfo (
   AllGrant TINYINT(1) NULL DEFAULT 0,
   CardNo VARCHAR(50) NULL,
   ExpiryDate DATETIME(3) NULL,
+  CardTypeID INT NULL,
+  GrantID INT NULL,
+  IssueDate DATETIME(3) NULL,
   StartDate DATETIME(3) NULL
 );
 
@@ -41,6 +44,12 @@ CREATE TABLE Acss_DoorSet (
   IOFlag INT NULL,
   RoomID INT NULL,
   VideoControllerNo VARCHAR(50) NULL
+);
+
+CREATE TABLE Acss_GrantM (
+  AutoID INT NOT NULL AUTO_INCREMENT,
+  GrantName VARCHAR(50) NULL,
+  PRIMARY KEY (AutoID)
 );
 
 CREATE TABLE Acss_IORecord (
@@ -109,6 +118,24 @@ CREATE TABLE Elev_TimeSectM (
   GroupName VARCHAR(50) NULL,
   Remark VARCHAR(255) NULL,
   PRIMARY KEY (GroupID)
+);
+
+CREATE TABLE Elev_CardInfo (
+  CardNo VARCHAR(50) NULL,
+  CardStatus INT NULL,
+  CardTypeID INT NULL,
+  ExpiryDate DATETIME(3) NULL,
+  GrantID1 INT NULL,
+  GrantID2 INT NULL,
+  GrantID3 INT NULL,
+  GrantID4 INT NULL,
+  GrantID5 INT NULL,
+  GrantID6 INT NULL,
+  GrantID7 INT NULL,
+  GrantID8 INT NULL,
+  IssueDate DATETIME(3) NULL,
+  StartDate DATETIME(3) NULL,
+  PRIMARY KEY (CardNo)
 );
 
 CREATE TABLE Park_AbnormalData (
@@ -235,18 +262,26 @@ CREATE TABLE Park_CarColor (
 );
 
 CREATE TABLE Park_CardInfo (
+  AllGrant TINYINT(1) NULL DEFAULT 0,
   BasementExpiry DATETIME(3) NULL,
   CardGroupType INT NULL,
   CardNo VARCHAR(50) NULL,
+  DiscountSetID INT NULL,
   ExpiryDate DATETIME(3) NULL,
   GrantID INT NULL,
   HasBasement TINYINT(1) NULL DEFAULT 0,
+  IssueDate DATETIME(3) NULL,
   MonthTariff INT NULL,
   ParkCardStatusID INT NULL,
   ParkCardTypeID INT NULL,
+  ParkingArea VARCHAR(50) NULL,
+  RelateCardID VARCHAR(50) NULL,
+  RelateCardNo VARCHAR(50) NULL,
   Reserved VARCHAR(50) NULL,
+  StartDate DATETIME(3) NULL,
   StoredLtdCarTypeID INT NULL,
   SuspendDateTime DATETIME(3) NULL,
+  TimeLtdCarTypeID INT NULL,
   UserGroupID INT NULL,
   PRIMARY KEY (CardNo)
 );
@@ -1327,6 +1362,9 @@ CREATE TABLE Park_UserGroupM (
   GroupBerth INT NULL,
   GroupID INT NULL,
   GroupName VARCHAR(50) NULL,
+  GroupTypeID INT NULL,
+  MaxChargeOfMonth INT NULL,
+  Remark VARCHAR(255) NULL,
   PRIMARY KEY (GroupID)
 );
 
@@ -1764,8 +1802,11 @@ CREATE TABLE Pub_CardInfo (
   CardMaterial INT NULL,
   CardNo VARCHAR(50) NULL,
   CardStatus INT NULL,
+  ExpiryDateTime DATETIME(3) NULL,
   IssueDateTime DATETIME(3) NULL,
   NumNo VARCHAR(50) NULL,
+  RelateCardID VARCHAR(50) NULL,
+  RelateCardNo VARCHAR(50) NULL,
   StartDateTime DATETIME(3) NULL,
   UserNo VARCHAR(50) NULL,
   PRIMARY KEY (CardNo)
@@ -1821,11 +1862,29 @@ CREATE TABLE Pub_HR_Dept (
 );
 
 CREATE TABLE Pub_HR_User (
+  Birthday DATETIME(3) NULL,
+  CompanyAddr VARCHAR(255) NULL,
   CompanyName VARCHAR(50) NULL,
+  CompanyPCode VARCHAR(50) NULL,
   deptid INT NULL,
+  DutyID INT NULL,
+  Email VARCHAR(50) NULL,
   FstName VARCHAR(50) NULL,
+  Gender INT NULL,
   HomeAddr VARCHAR(255) NULL,
+  HomePCode VARCHAR(50) NULL,
+  HomePhone VARCHAR(50) NULL,
+  IdentityNo VARCHAR(50) NULL,
+  IdentityTypeID INT NULL,
   Mobile VARCHAR(50) NULL,
+  OfficePhone VARCHAR(50) NULL,
+  PositionID INT NULL,
+  RoomID INT NULL,
+  SndName VARCHAR(50) NULL,
+  SOSAddr VARCHAR(255) NULL,
+  SOSName VARCHAR(50) NULL,
+  SOSPhone VARCHAR(50) NULL,
+  UpdateDate DATETIME(3) NULL,
   UserNo VARCHAR(50) NULL
 );
 
@@ -1854,7 +1913,9 @@ CREATE TABLE Pub_PCSet (
 
 CREATE TABLE Pub_UptownStruct (
   AutoID INT NOT NULL AUTO_INCREMENT,
+  CID INT NULL,
   FullName VARCHAR(50) NULL,
+  ParentID INT NULL,
   PRIMARY KEY (AutoID)
 );
 
@@ -1898,6 +1959,21 @@ CREATE TABLE Sys_InfoSet (
   ItemValue VARCHAR(500) NULL,
   SysType VARCHAR(50) NULL,
   PRIMARY KEY (SysType, ItemName)
+);
+
+CREATE TABLE Sys_OperLog (
+  AutoID BIGINT NOT NULL AUTO_INCREMENT,
+  Content VARCHAR(500) NULL,
+  FuncNo VARCHAR(50) NULL,
+  OperDateTime DATETIME(3) NULL DEFAULT CURRENT_TIMESTAMP(3),
+  OperID INT NULL,
+  OperName VARCHAR(50) NULL,
+  OperType INT NULL,
+  Remark VARCHAR(255) NULL,
+  Result INT NULL,
+  SubSystemID INT NULL,
+  WorkStationID INT NULL,
+  PRIMARY KEY (AutoID)
 );
 
 CREATE TABLE Sys_TypeList (

@@ -81,6 +81,14 @@ namespace ALROREN.Pub
         }
 
         /// <summary>
+        /// 车辆在场时是否允许修改其入场记录的车牌
+        /// </summary>
+        public static bool AllowChangeLPWhenCarIn
+        {
+            get { return GetFlag("AllowChangeLPWhenCarIn"); }
+        }
+
+        /// <summary>
         /// 创建服务: 接口 IXxxService 对应同一命名空间中的 XxxService(DbContext)
         /// </summary>
         public T GetService<T>()

@@ -182,7 +182,7 @@ namespace ALROREN.Tests
         public void ParamsGetReadsTheParkingParameters()
         {
             Db.Execute("insert into Sys_InfoSet(SysType, ItemName, ItemValue) values ('Parking', 'FreeLeaveMinute', '15')",
-                "insert into Sys_InfoSet(SysType, ItemName, ItemValue) values ('Parking', 'MaxMCardChargeMonths', '6')",
+                "insert into Sys_InfoSet(SysType, ItemName, ItemValue) values ('Parking', 'MaxMonthsForMonthCardExtension', '6')",
                 "insert into Sys_InfoSet(SysType, ItemName, ItemValue) values ('Parking', 'MaxNaturalDaysForMonthCardExtension', '90')");
 
             var data = (JObject)Service.Post("park/params/get", new { })["data"];

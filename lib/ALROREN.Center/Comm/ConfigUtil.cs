@@ -48,6 +48,14 @@ namespace ALROREN.Center.Comm
         /// </summary>
         public static EventHandler OutOfMemoryExceptionHandler { get; set; }
 
+        /// <summary>
+        /// 一卡通系统类型 (SystemType，1: CS，2: BS)，未配置或非数字时为 1
+        /// </summary>
+        public static int SystemType
+        {
+            get { return GetInt("SystemType", 1); }
+        }
+
         private static int GetInt(string key, int defaultValue)
         {
             int value;

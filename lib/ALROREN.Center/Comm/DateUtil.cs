@@ -19,6 +19,19 @@ namespace ALROREN.Center.Comm
         }
 
         /// <summary>
+        /// 加减自然月 (时刻不变)：月末日仍落在目标月的月末，其余日期落在目标月的同一日，目标月没有该日时取月末
+        /// </summary>
+        public static DateTime AddNaturalMonths(DateTime date, int months)
+        {
+            DateTime target = date.AddMonths(months);
+            if (date.Day == DateTime.DaysInMonth(date.Year, date.Month))
+            {
+                target = target.AddDays(DateTime.DaysInMonth(target.Year, target.Month) - target.Day);
+            }
+            return target;
+        }
+
+        /// <summary>
         /// 未设置的日期 (DateTime.MinValue 或 SQL Server 的 1900-01-01 之前)
         /// </summary>
         public static bool IsEmpty(DateTime date)

@@ -15,10 +15,14 @@ namespace ALROREN.Center.WSModel
         /// </summary>
         Paid = 1,
         Payed = Paid,
+        Done = Paid,
+        已支付 = Paid,
         /// <summary>
         /// 取消缴费
         /// </summary>
         Cancelled = 2,
+        Cancel = Cancelled,
+        超时 = Cancelled,
         /// <summary>
         /// 退款中
         /// </summary>

@@ -9,6 +9,7 @@ namespace ALROREN.Center.WSModel
         /// 无需支付
         /// </summary>
         NoPayment = 0,
+        nopay = NoPayment,
         /// <summary>
         /// 现金
         /// </summary>

@@ -29,7 +29,7 @@ namespace ALROREN.Pub.SysInfoSet
         bool IsSamDiscountUseOnce();
 
         /// <summary>
-        /// 月卡一次最多可缴费的月数 (Parking/MaxMCardChargeMonths)，没有或无效时为 0 (不限)
+        /// 月卡一次最多缴费月数 (Parking/MaxMonthsForMonthCardExtension)；未设置时为 0 (不限)
         /// </summary>
         int GetMaxMCardChargeMonths();
 

@@ -59,7 +59,7 @@ namespace ALROREN.Pub.SysInfoSet
         public int GetMaxMCardChargeMonths()
         {
             int months;
-            return int.TryParse(GetItemValue("Parking", "MaxMCardChargeMonths"), out months) && months > 0 ? months : 0;
+            return int.TryParse(GetItemValue("Parking", "MaxMonthsForMonthCardExtension"), out months) ? months : 0;
         }
 
         public ParkParamModel GetParkParam()

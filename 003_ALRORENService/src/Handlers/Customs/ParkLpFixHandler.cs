@@ -7,7 +7,6 @@ using ALROREN.Pub.Card;
 using ALROREN.Pub.User;
 using ALROREN.Pub;
 using ALROREN.Park;
-using ALROREN.Park.Parked;
 namespace ALROREN.Service.Handlers.Customs
 {
     /// <summary>

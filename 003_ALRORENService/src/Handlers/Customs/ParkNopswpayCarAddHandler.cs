@@ -1,11 +1,9 @@
 using System;
 using Newtonsoft.Json.Linq;
 using tordenia.os.Util;
-using tordenia.os.Custom.Aibee;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
 using ALROREN.Center.Comm;
-using ALROREN.Pub.Traffic;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 

@@ -1,6 +1,7 @@
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Order;
+using SCardCharge = ALROREN.Park.SCardCharge;
 using System;
 
 namespace ALROREN.Service.Handlers.Customs

@@ -7,7 +7,6 @@ using ALROREN.Center.WSModel;
 using ALROREN.Pub;
 using ALROREN.Pub.Card;
 using ALROREN.Pub.User;
-using ALROREN.Service.Types;
 using Newtonsoft.Json.Linq;
 
 namespace ALROREN.Service.Handlers.Customs

@@ -6,16 +6,12 @@ ROOT=$(cd "$(dirname "$0")/.." && pwd)
 cd "$ROOT"
 export LANG=zh_CN.UTF-8 DOTNET_NOLOGO=1 DOTNET_CLI_TELEMETRY_OPTOUT=1
 
-# MariaDB with the SQL Server stand-in in front of it, and the stand-ins of the center, the devices and the partners
+# MariaDB with the SQL Server stand-in in front of it, and the stand-ins of the center, the partners and the devices
 source scripts/services.sh
-source scripts/center.sh
-source scripts/partners.sh
-source scripts/devices.sh
-trap 'stop_partners; stop_devices; stop_center; stop_services' EXIT
+source scripts/stubs.sh
+trap 'stop_stubs; stop_services' EXIT
 start_services
-start_center
-start_partners
-start_devices
+start_stubs
 # the start's own data: a controller registered at 127.0.0.1 and a tariff (db/start/)
 for f in db/start/*.sql; do
     mariadb --no-defaults --protocol=tcp -h127.0.0.1 -P"$MARIADB_PORT" -ualroren -palroren \

@@ -6,16 +6,12 @@ ROOT=$(cd "$(dirname "$0")/.." && pwd)
 cd "$ROOT"
 export LANG=zh_CN.UTF-8 DOTNET_NOLOGO=1 DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_CLI_UI_LANGUAGE=en
 
-# MariaDB with the SQL Server stand-in in front of it, and the stand-ins of the center, the devices and the partners
+# MariaDB with the SQL Server stand-in in front of it, and the stand-ins of the center, the partners and the devices
 source scripts/services.sh
-source scripts/center.sh
-source scripts/partners.sh
-source scripts/devices.sh
-trap 'stop_partners; stop_devices; stop_center; stop_services' EXIT
+source scripts/stubs.sh
+trap 'stop_stubs; stop_services' EXIT
 start_services
-start_center
-start_partners
-start_devices
+start_stubs
 
 dotnet build ALROREN.sln -c Debug -nologo -v q
 rm -rf tests/ALROREN.Tests/TestResults

@@ -51,6 +51,9 @@ namespace PartnersStandIn
             TelneVia.Register(Routes);
             ZalreLin.Register(Routes);
             Eltaro.Register(Routes);
+            LvDeng.Register(Routes);
+            Xinghe.Register(Routes);
+            Ralleren.Register(Routes);
 
             var listener = new HttpListener();
             listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", Port));

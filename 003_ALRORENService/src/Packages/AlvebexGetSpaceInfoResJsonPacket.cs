@@ -10,7 +10,7 @@ namespace ALROREN.Service.Packages
     /// <summary>
     /// 实时泊车状态应答
     /// </summary>
-    public class AlvebexGetSpaceInfoResJsonPacket : AlvebexResJsonPacket
+    public class AlvebexGetSpaceInfoResJsonPacket : Handlers.Customs.AlvebexResJsonPacket
     {
         private List<ParkLotStatusInfo> parkLotStatusInfos;
 

@@ -44,6 +44,14 @@ namespace ALROREN.Center.Comm
         }
 
         /// <summary>
+        /// 有卡车辆 (月卡、储值卡) 不计临时停车费 (NotAllowChargeCarCalc = 1/true)
+        /// </summary>
+        public static bool NotAllowChargeCarCalc
+        {
+            get { return "true".Equals(Get("NotAllowChargeCarCalc"), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get("NotAllowChargeCarCalc")); }
+        }
+
+        /// <summary>
         /// 内存溢出时的处理 (由程序的启动设置: 重启程序)
         /// </summary>
         public static EventHandler OutOfMemoryExceptionHandler { get; set; }

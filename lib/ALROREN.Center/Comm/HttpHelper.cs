@@ -13,7 +13,7 @@ namespace ALROREN.Center.Comm
         /// 以 POST 方式发送数据，返回响应
         /// </summary>
         public static HttpWebResponse CreatePostHttpResponse(string url, string data, int timeout, string contentType,
-            string userAgent, CookieCollection cookies, WebHeaderCollection headers, Encoding requestEncoding)
+            string userAgent, CookieCollection cookies = null, WebHeaderCollection headers = null, Encoding requestEncoding = null)
         {
             return tordenia.os.Util.HttpHelper.CreatePostHttpResponse(url, data, timeout, contentType, userAgent, cookies, headers, requestEncoding);
         }

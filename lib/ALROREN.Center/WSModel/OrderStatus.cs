@@ -17,12 +17,14 @@ namespace ALROREN.Center.WSModel
         Payed = Paid,
         Done = Paid,
         已支付 = Paid,
+        HasPay = Paid,
         /// <summary>
         /// 取消缴费
         /// </summary>
         Cancelled = 2,
         Cancel = Cancelled,
         超时 = Cancelled,
+        TimeOut = Cancelled,
         /// <summary>
         /// 退款中
         /// </summary>

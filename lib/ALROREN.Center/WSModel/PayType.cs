@@ -91,6 +91,10 @@ namespace ALROREN.Center.WSModel
         /// </summary>
         UnKonow = NoPayment,
         /// <summary>
+        /// 尚未确定 (小写旧名)
+        /// </summary>
+        unknown = NoPayment,
+        /// <summary>
         /// 现金 (旧名)
         /// </summary>
         CASH = Cash,

@@ -117,6 +117,12 @@ namespace ALROREN.Pub.Card
             return QueryCard(WHERE_LICENSE_PLATE, licensePlate);
         }
 
+        public bool IsChargeCard(string licensePlate)
+        {
+            CardModel card = GetCardInfoByLicensePlate(licensePlate);
+            return card != null && card.ParkCardInfo != null;
+        }
+
         public bool Exists(string cardNo)
         {
             return Any("select count(1) from Pub_CardInfo where CardNo=@CardNo", P("@CardNo", cardNo));

@@ -23,6 +23,11 @@ namespace ALROREN.Pub.Card
         CardModel GetCardInfoByLicensePlate(string licensePlate);
 
         /// <summary>
+        /// 车牌是否有未注销的停车场卡 (月卡、储值卡等有卡车辆)
+        /// </summary>
+        bool IsChargeCard(string licensePlate);
+
+        /// <summary>
         /// 卡号是否已存在
         /// </summary>
         bool Exists(string cardNo);

@@ -31,5 +31,13 @@ namespace tordenia.os.Util
         {
             return !date.HasValue || IsEmpty(date.Value);
         }
+
+        /// <summary>
+        /// Unix 时间戳 (秒) 转为本地时间
+        /// </summary>
+        public static DateTime FromTimestampToLocal(long timestamp)
+        {
+            return DateTimeOffset.FromUnixTimeSeconds(timestamp).LocalDateTime;
+        }
     }
 }

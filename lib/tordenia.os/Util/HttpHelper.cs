@@ -40,7 +40,7 @@ namespace tordenia.os.Util
         /// <summary>
         /// 读出响应文本
         /// </summary>
-        public static string GetResponseString(HttpWebResponse response)
+        public static string GetResponseString(this HttpWebResponse response)
         {
             using (Stream stream = response.GetResponseStream())
             using (var reader = new StreamReader(stream, Encoding.UTF8))

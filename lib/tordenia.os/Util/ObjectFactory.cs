@@ -16,7 +16,7 @@ namespace tordenia.os.Util
             return (T)Services.GetOrAdd(typeof(T), t => Activator.CreateInstance(t));
         }
 
-        public static T JsonDeserialize<T>(string json)
+        public static T JsonDeserialize<T>(this string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
         }
@@ -29,7 +29,7 @@ namespace tordenia.os.Util
         /// <summary>
         /// 序列化，时间为 yyyy-MM-dd HH:mm:ss
         /// </summary>
-        public static string JsonSerializeWithFormat(object value)
+        public static string JsonSerializeWithFormat(this object value)
         {
             return JsonConvert.SerializeObject(value, new Newtonsoft.Json.Converters.IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd HH:mm:ss" });
         }

@@ -1,5 +1,3 @@
-using ALROREN.Service.NorretecBestPay.Request;
-using ALROREN.Service.NorretecBestPay.Response;
 using Newtonsoft.Json.Linq;
 using System;
 using g = System.Collections.Generic;

@@ -1,10 +1,7 @@
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
-using ALROREN.Center.Wisdom;
 using ALROREN.Park;
-using ALROREN.Park.Barrier;
 using ALROREN.Park.Car;
-using ALROREN.Park.Card;
 using ALROREN.Pub;
 using tordenia.os.Util;
 using System;

@@ -3,6 +3,7 @@ using ALROREN.Center.Comm.Packets;
 using ALROREN.Center.Configurations;
 using TordeNia.Common.Data;
 using tordenia.os.Util;
+using Logger = tordenia.os.Util.Logger;
 using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

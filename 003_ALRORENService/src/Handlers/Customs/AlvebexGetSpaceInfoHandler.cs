@@ -4,7 +4,6 @@ using System.Configuration;
 using ALROREN.Center.Configurations;
 using ALROREN.Park.Car;
 using ALROREN.Park;
-using TordeNia.Common.Ext;
 using TordeNia.Common.Data;
 using tordenia.os.Util;
 
@@ -37,7 +36,7 @@ namespace ALROREN.Service.Handlers.Customs
                 floorName = req.Data["floorName"].ToString();
             }
 
-            AlvebexGetSpaceInfoResJsonPacket jp = new AlvebexGetSpaceInfoResJsonPacket();
+            Packages.AlvebexGetSpaceInfoResJsonPacket jp = new Packages.AlvebexGetSpaceInfoResJsonPacket();
             jp.ParkId = parkId;
             jp.ParkName = centerSettings.Branch.Name;
 

@@ -1,5 +1,6 @@
 using tordenia.os.Util;
 using ALROREN.Center.Comm;
+using DateUtil = ALROREN.Center.Comm.DateUtil;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Car;

@@ -6,25 +6,13 @@ using TordeNia.Common;
 using tordenia.os.CATone;
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
-using ALROREN.Center.Exceptions;
 using ALROREN.Park;
 using ALROREN.Park.Car;
 using ALROREN.Service.Packages;
 using ALROREN.Park.MCardCharge;
-using ALROREN.Park.Pass;
 using ALROREN.Pub;
 using ALROREN.Pub.SysInfoSet;
-using ALROREN.Park.MobileUser;
 using ALROREN.Center.WSModel;
-using ALROREN.Center.WSModel.MobileUser;
-using ALROREN.Center.WSModel.PayQrcode;
-using ALROREN.Center.WSModel.Card;
-using ALROREN.Center.WSModel.Basic;
-using ALROREN.Pub.DictionarySet;
-using ALROREN.Pub.ExternalInterface;
-using ALROREN.Park.ChargeRecord;
-using ALROREN.Center.WSModel.Livedata;
-using ALROREN.Park.Livedata;
 
 namespace ALROREN.Service.Handlers.Customs
 {

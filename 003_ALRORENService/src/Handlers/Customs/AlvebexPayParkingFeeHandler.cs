@@ -3,18 +3,13 @@ using ALROREN.Service.Configurations;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Charge;
-using ALROREN.Center.WSModel.Financial;
 using ALROREN.Pub;
-using ALROREN.Pub.WSModel;
 using ALROREN.Center.Comm;
-using ALROREN.Park.JoinPark;
 using ALROREN.Pub.SysInfoSet;
 using tordenia.os.Util;
-using ALROREN.Park.SendMsg;
 using ALROREN.Service.Packages;
 using ALROREN.Center.WSModel;
 using ALROREN.Park.Order;
-using ALROREN.Park.RoadGate;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -7,7 +7,6 @@ using ALROREN.Center.Comm.Packets;
 using System;
 using System.Net;
 using System.Text;
-using ALROREN.Park.Util;
 
 namespace ALROREN.Service.Handlers.Customs
 {

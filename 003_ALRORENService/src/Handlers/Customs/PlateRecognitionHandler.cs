@@ -2,6 +2,8 @@ using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using tordenia.os.Util;
+using HttpHelper = tordenia.os.Util.HttpHelper;
+using Logger = tordenia.os.Util.Logger;
 using log4net;
 using System;
 using System.Net;

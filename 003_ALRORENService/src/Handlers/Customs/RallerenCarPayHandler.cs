@@ -7,6 +7,7 @@ namespace ALROREN.Service.Handlers.Customs
   using ALROREN.Park.Ralleren;
   using System.Net;
   using ALROREN.Center.Comm;
+  using HttpHelper = ALROREN.Center.Comm.HttpHelper;
   using System.Text;
 
   /// <summary>

@@ -1836,6 +1836,17 @@ CREATE TABLE Pub_FaceEnroll (
   UUID VARCHAR(50) NULL
 );
 
+CREATE TABLE Pub_FaceGrant (
+  AllGrant TINYINT(1) NULL DEFAULT 0,
+  ExpiryTime DATETIME(3) NULL,
+  GrantID INT NULL,
+  GrantStr VARCHAR(255) NULL,
+  IsDeliverToFace VARCHAR(10) NULL,
+  ModuleType VARCHAR(10) NULL,
+  StartTime DATETIME(3) NULL,
+  UUID VARCHAR(50) NULL
+);
+
 CREATE TABLE Pub_GuestInfo (
   GuestName VARCHAR(50) NULL,
   IdentityNo VARCHAR(50) NULL,
@@ -1866,6 +1877,7 @@ CREATE TABLE Pub_HR_User (
   CompanyAddr VARCHAR(255) NULL,
   CompanyName VARCHAR(50) NULL,
   CompanyPCode VARCHAR(50) NULL,
+  CreateDate DATETIME(3) NULL,
   deptid INT NULL,
   DutyID INT NULL,
   Email VARCHAR(50) NULL,
@@ -1875,15 +1887,18 @@ CREATE TABLE Pub_HR_User (
   HomePCode VARCHAR(50) NULL,
   HomePhone VARCHAR(50) NULL,
   IdentityNo VARCHAR(50) NULL,
+  IdentityType VARCHAR(50) NULL,
   IdentityTypeID INT NULL,
   Mobile VARCHAR(50) NULL,
   OfficePhone VARCHAR(50) NULL,
   PositionID INT NULL,
+  Remark VARCHAR(255) NULL,
   RoomID INT NULL,
   SndName VARCHAR(50) NULL,
   SOSAddr VARCHAR(255) NULL,
   SOSName VARCHAR(50) NULL,
   SOSPhone VARCHAR(50) NULL,
+  Status INT NULL,
   UpdateDate DATETIME(3) NULL,
   UserNo VARCHAR(50) NULL
 );

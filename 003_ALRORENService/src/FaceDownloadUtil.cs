@@ -1,5 +1,4 @@
 using ALROREN.Center.Comm.Packets;
-using ALROREN.Center.WSModel.ShakeWebService;
 using ALROREN.Center.WSProxy.ShakeWebService;
 using System;
 using ALROREN.Center.Comm;

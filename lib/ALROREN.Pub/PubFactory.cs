@@ -81,6 +81,14 @@ namespace ALROREN.Pub
         }
 
         /// <summary>
+        /// 访客登记时是否不使用人脸 (不下发访客人脸照片)
+        /// </summary>
+        public static bool DisableGuestFace
+        {
+            get { return GetFlag("DisableGuestFace"); }
+        }
+
+        /// <summary>
         /// 车辆在场时是否允许修改其入场记录的车牌
         /// </summary>
         public static bool AllowChangeLPWhenCarIn

@@ -1,6 +1,6 @@
 // Stand-in for the third-party platforms that the partner adapters call over HTTP, used because those
 // platforms can't be had here. Serves HTTP on 127.0.0.1 (port from appsettings.json, PARTNERS_PORT or --port):
-//   POST /<platform path>      a platform call; the platform's file (TelneVia.cs, ZalreLin.cs, Eltaro.cs ...)
+//   POST /<platform path>      a platform call; the platform's file (TelneVia.cs, ZalreLin.cs, Eltaro.cs, Sms.cs ...)
 //                              builds a well-formed reply from the request
 //   GET  /received[?path=/x]   every call received so far (JSON array of {path, body}), optionally of one path
 //   POST /test/paid?orderNo=X  a test marks order X paid: payment queries answer "not paid" until then
@@ -54,6 +54,7 @@ namespace PartnersStandIn
             LvDeng.Register(Routes);
             Xinghe.Register(Routes);
             Ralleren.Register(Routes);
+            Sms.Register(Routes);
 
             var listener = new HttpListener();
             listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", Port));

@@ -32,7 +32,7 @@ namespace ALROREN.Center.Comm
         /// </summary>
         public static bool CatEnabled
         {
-            get { return "true".Equals(Get("CatEnabled"), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get("CatEnabled")); }
+            get { return GetFlag("CatEnabled"); }
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace ALROREN.Center.Comm
         /// </summary>
         public static bool HasGroupDev
         {
-            get { return "true".Equals(Get("HasGroupDev"), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get("HasGroupDev")); }
+            get { return GetFlag("HasGroupDev"); }
         }
 
         /// <summary>
@@ -48,7 +48,31 @@ namespace ALROREN.Center.Comm
         /// </summary>
         public static bool NotAllowChargeCarCalc
         {
-            get { return "true".Equals(Get("NotAllowChargeCarCalc"), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get("NotAllowChargeCarCalc")); }
+            get { return GetFlag("NotAllowChargeCarCalc"); }
+        }
+
+        /// <summary>
+        /// 访客登记是否需要受访者审批 (NeedApproveOnRegisterGuest = 1/true)
+        /// </summary>
+        public static bool NeedApproveOnRegisterGuest
+        {
+            get { return GetFlag("NeedApproveOnRegisterGuest"); }
+        }
+
+        /// <summary>
+        /// 访客登记同时有人脸照片与证件照片时下发哪张 (0 证件照片，1 人脸照片)，未配置时为 1
+        /// </summary>
+        public static int DownloadPictureTypeOnRegisterGuest
+        {
+            get { return GetInt("DownloadPictureTypeOnRegisterGuest", 1); }
+        }
+
+        /// <summary>
+        /// 访客登记时是否以人脸照片作为证件照片 (FaceAsIdentityPhotoOnRegisterGuest = 1/true)
+        /// </summary>
+        public static bool FaceAsIdentityPhotoOnRegisterGuest
+        {
+            get { return GetFlag("FaceAsIdentityPhotoOnRegisterGuest"); }
         }
 
         /// <summary>
@@ -62,6 +86,11 @@ namespace ALROREN.Center.Comm
         public static int SystemType
         {
             get { return GetInt("SystemType", 1); }
+        }
+
+        private static bool GetFlag(string key)
+        {
+            return "true".Equals(Get(key), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get(key));
         }
 
         private static int GetInt(string key, int defaultValue)
@@ -88,7 +117,7 @@ namespace ALROREN.Center.Comm
         /// </summary>
         public static bool CheckRepeatParkPay
         {
-            get { return "true".Equals(Get("CheckRepeatParkPay"), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get("CheckRepeatParkPay")); }
+            get { return GetFlag("CheckRepeatParkPay"); }
         }
 
         /// <summary>

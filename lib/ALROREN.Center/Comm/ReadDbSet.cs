@@ -130,6 +130,14 @@ namespace ALROREN.Center.Comm
             get { return ReadInt("PLS", "ParkingLightColorOnUnfullParking", 1); }
         }
 
+        /// <summary>
+        /// 访客滞留时间 (小时，Guest/VisitorRetentionTime)；大于 0 时访客的截止时间须为启用时间加滞留时间，未设置时为 0
+        /// </summary>
+        public static int VisitorRetentionTime
+        {
+            get { return ReadInt("Guest", "VisitorRetentionTime", 0); }
+        }
+
         private static int ReadInt(string sysType, string itemName, int defaultValue)
         {
             int value;

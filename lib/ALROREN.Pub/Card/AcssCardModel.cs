@@ -33,5 +33,18 @@ namespace ALROREN.Pub.Card
         public DateTime IssueDate { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime ExpiryDate { get; set; }
-    }
+    
+        /// <summary>
+        /// 把本门禁子卡的卡类与授权复制给另一张子卡，有效期为 startDate 至 expiryDate
+        /// </summary>
+        public void CopyRightTo(AcssCardModel target, DateTime startDate, DateTime expiryDate)
+        {
+            target.CardTypeID = CardTypeID;
+            target.AllGrant = AllGrant;
+            target.GrantID = GrantID;
+            target.GrantStr = GrantStr;
+            target.StartDate = startDate;
+            target.ExpiryDate = expiryDate;
+        }
+}
 }

@@ -72,5 +72,15 @@ namespace ALROREN.Pub.Card
         /// 梯控子卡 (Elev_CardInfo)，没有时为 null
         /// </summary>
         public ElevCardModel ElevCardInfo { get; set; }
-    }
+    
+        /// <summary>
+        /// 把本卡的权限复制给另一张卡 (访客卡): 目标卡恢复正常状态，有效期为 startDate 至 expiryDate；子卡另行复制
+        /// </summary>
+        public void CopyRightTo(CardModel target, DateTime startDate, DateTime expiryDate)
+        {
+            target.Status = (int)CardStatus.Normal;
+            target.StartDate = startDate;
+            target.ExpiryDate = expiryDate;
+        }
+}
 }

@@ -160,23 +160,14 @@ namespace ALROREN.Pub.Card
             ParkCardModel park = card.ParkCardInfo;
             if (park != null)
             {
-                _db.Excute(@"insert into Park_CardInfo(CardNo,ParkCardTypeID,CardGroupType,UserGroupID,MonthTariff,StoredLtdCarTypeID,TimeLtdCarTypeID,DiscountSetID
-                    ,AllGrant,GrantID,ParkingArea,RelateCardID,RelateCardNo,IssueDate,StartDate,ExpiryDate)
-                    values(@CardNo,@ParkCardTypeID,@CardGroupType,@UserGroupID,@MonthTariff,@StoredLtdCarTypeID,@TimeLtdCarTypeID,@DiscountSetID
-                    ,@AllGrant,@GrantID,@ParkingArea,@RelateCardID,@RelateCardNo,@IssueDate,@StartDate,@ExpiryDate)",
-                    P("@CardNo", card.CardNo), P("@ParkCardTypeID", park.ParkCardTypeID), P("@CardGroupType", park.CardGroupTypeID), P("@UserGroupID", park.GroupID),
-                    P("@MonthTariff", park.MonthTariffID), P("@StoredLtdCarTypeID", park.StoredLtdCarTypeID), P("@TimeLtdCarTypeID", park.TimeLtdCarTypeID),
-                    P("@DiscountSetID", park.DiscountSetID), P("@AllGrant", park.AllGrant == true), P("@GrantID", park.GrantID), P("@ParkingArea", park.ParkingArea),
-                    P("@RelateCardID", park.RelateCardID), P("@RelateCardNo", park.RelateCardNo), P("@IssueDate", park.IssueDate), P("@StartDate", park.StartDate),
-                    P("@ExpiryDate", park.ExpiryDate));
+                park.CardNo = card.CardNo;
+                AddParkCardInfo(park);
             }
             AcssCardModel acss = card.AcssCardInfo;
             if (acss != null)
             {
-                _db.Excute(@"insert into Acss_CardInfo(CardNo,CardTypeID,AllGrant,GrantID,IssueDate,StartDate,ExpiryDate)
-                    values(@CardNo,@CardTypeID,@AllGrant,@GrantID,@IssueDate,@StartDate,@ExpiryDate)",
-                    P("@CardNo", card.CardNo), P("@CardTypeID", acss.CardTypeID), P("@AllGrant", acss.AllGrant == true), P("@GrantID", acss.GrantID),
-                    P("@IssueDate", acss.IssueDate), P("@StartDate", acss.StartDate), P("@ExpiryDate", acss.ExpiryDate));
+                acss.CardNo = card.CardNo;
+                AddAcssCardInfo(acss);
             }
             ElevCardModel elev = card.ElevCardInfo;
             if (elev != null)
@@ -190,6 +181,108 @@ namespace ALROREN.Pub.Card
                     P("@GrantID3", elev.GrantID3), P("@GrantID4", elev.GrantID4), P("@GrantID5", elev.GrantID5), P("@GrantID6", elev.GrantID6),
                     P("@GrantID7", elev.GrantID7), P("@GrantID8", elev.GrantID8));
             }
+        }
+
+        public void UpdateCardInfo(CardModel card)
+        {
+            _db.Excute("update Pub_CardInfo set CardStatus=@CardStatus,UserNo=@UserNo,StartDateTime=@StartDate,ExpiryDateTime=@ExpiryDate where CardNo=@CardNo",
+                P("@CardNo", card.CardNo), P("@CardStatus", card.Status), P("@UserNo", card.UserNo), P("@StartDate", card.StartDate), P("@ExpiryDate", card.ExpiryDate));
+        }
+
+        private const string PARK_COLUMNS = "CardNo,ParkCardTypeID,CardGroupType,UserGroupID,MonthTariff,StoredLtdCarTypeID,TimeLtdCarTypeID,DiscountSetID"
+            + ",AllGrant,GrantID,ParkingArea,RelateCardID,RelateCardNo,IssueDate,StartDate,ExpiryDate";
+
+        private const string ACSS_COLUMNS = "CardNo,CardTypeID,AllGrant,GrantID,IssueDate,StartDate,ExpiryDate";
+
+        private static SqlParameter[] ParkParameters(ParkCardModel park)
+        {
+            return new[]
+            {
+                P("@CardNo", park.CardNo), P("@ParkCardTypeID", park.ParkCardTypeID), P("@CardGroupType", park.CardGroupTypeID), P("@UserGroupID", park.GroupID),
+                P("@MonthTariff", park.MonthTariffID), P("@StoredLtdCarTypeID", park.StoredLtdCarTypeID), P("@TimeLtdCarTypeID", park.TimeLtdCarTypeID),
+                P("@DiscountSetID", park.DiscountSetID), P("@AllGrant", park.AllGrant == true), P("@GrantID", park.GrantID), P("@ParkingArea", park.ParkingArea),
+                P("@RelateCardID", park.RelateCardID), P("@RelateCardNo", park.RelateCardNo), P("@IssueDate", park.IssueDate), P("@StartDate", park.StartDate),
+                P("@ExpiryDate", park.ExpiryDate)
+            };
+        }
+
+        private static SqlParameter[] AcssParameters(AcssCardModel acss)
+        {
+            return new[]
+            {
+                P("@CardNo", acss.CardNo), P("@CardTypeID", acss.CardTypeID), P("@AllGrant", acss.AllGrant == true), P("@GrantID", acss.GrantID),
+                P("@IssueDate", acss.IssueDate), P("@StartDate", acss.StartDate), P("@ExpiryDate", acss.ExpiryDate)
+            };
+        }
+
+        private static string SetList(string columns)
+        {
+            return string.Join(",", Array.ConvertAll(columns.Substring("CardNo,".Length).Split(','), c => c + "=@" + c));
+        }
+
+        public ParkCardModel GetParkCardInfo(string cardNo)
+        {
+            DataTable dt = _db.QueryTable("select " + PARK_COLUMNS + " from Park_CardInfo where CardNo=@CardNo", P("@CardNo", cardNo));
+            if (dt.Rows.Count == 0)
+                return null;
+            DataRow row = dt.Rows[0];
+            return new ParkCardModel
+            {
+                CardNo = ToStr(row["CardNo"]),
+                ParkCardTypeID = ToInt(row["ParkCardTypeID"]),
+                CardGroupTypeID = ToInt(row["CardGroupType"]),
+                GroupID = ToInt(row["UserGroupID"]),
+                MonthTariffID = ToInt(row["MonthTariff"]),
+                StoredLtdCarTypeID = ToInt(row["StoredLtdCarTypeID"]),
+                TimeLtdCarTypeID = ToInt(row["TimeLtdCarTypeID"]),
+                DiscountSetID = ToInt(row["DiscountSetID"]),
+                AllGrant = DBNull.Value == row["AllGrant"] ? (bool?)null : Convert.ToBoolean(row["AllGrant"]),
+                GrantID = ToInt(row["GrantID"]),
+                ParkingArea = ToStr(row["ParkingArea"]),
+                RelateCardID = ToStr(row["RelateCardID"]),
+                RelateCardNo = ToStr(row["RelateCardNo"]),
+                IssueDate = ToDate(row["IssueDate"]),
+                StartDate = ToDate(row["StartDate"]),
+                ExpiryDate = ToDate(row["ExpiryDate"])
+            };
+        }
+
+        public void AddParkCardInfo(ParkCardModel park)
+        {
+            _db.Excute("insert into Park_CardInfo(" + PARK_COLUMNS + ") values(@" + PARK_COLUMNS.Replace(",", ",@") + ")", ParkParameters(park));
+        }
+
+        public void UpdateParkCardInfo(ParkCardModel park)
+        {
+            _db.Excute("update Park_CardInfo set " + SetList(PARK_COLUMNS) + " where CardNo=@CardNo", ParkParameters(park));
+        }
+
+        public AcssCardModel GetAcssCardInfo(string cardNo)
+        {
+            DataTable dt = _db.QueryTable("select " + ACSS_COLUMNS + " from Acss_CardInfo where CardNo=@CardNo", P("@CardNo", cardNo));
+            if (dt.Rows.Count == 0)
+                return null;
+            DataRow row = dt.Rows[0];
+            return new AcssCardModel
+            {
+                CardNo = ToStr(row["CardNo"]),
+                CardTypeID = ToInt(row["CardTypeID"]),
+                AllGrant = DBNull.Value == row["AllGrant"] ? (bool?)null : Convert.ToBoolean(row["AllGrant"]),
+                GrantID = ToInt(row["GrantID"]),
+                IssueDate = ToDate(row["IssueDate"]),
+                StartDate = ToDate(row["StartDate"]),
+                ExpiryDate = ToDate(row["ExpiryDate"])
+            };
+        }
+
+        public void AddAcssCardInfo(AcssCardModel acss)
+        {
+            _db.Excute("insert into Acss_CardInfo(" + ACSS_COLUMNS + ") values(@" + ACSS_COLUMNS.Replace(",", ",@") + ")", AcssParameters(acss));
+        }
+
+        public void UpdateAcssCardInfo(AcssCardModel acss)
+        {
+            _db.Excute("update Acss_CardInfo set " + SetList(ACSS_COLUMNS) + " where CardNo=@CardNo", AcssParameters(acss));
         }
 
         public void UpdateLicensePlate(string cardNo, string licensePlate)

@@ -53,6 +53,29 @@ namespace ALROREN.Pub.Card
         void AddCardInfo(CardModel card);
 
         /// <summary>
+        /// 修改卡片 (Pub_CardInfo) 的状态、持卡人与有效期，不含子卡
+        /// </summary>
+        void UpdateCardInfo(CardModel card);
+
+        /// <summary>
+        /// 卡片的停车场子卡；没有时为 null
+        /// </summary>
+        ParkCardModel GetParkCardInfo(string cardNo);
+
+        void AddParkCardInfo(ParkCardModel park);
+
+        void UpdateParkCardInfo(ParkCardModel park);
+
+        /// <summary>
+        /// 卡片的门禁子卡；没有时为 null
+        /// </summary>
+        AcssCardModel GetAcssCardInfo(string cardNo);
+
+        void AddAcssCardInfo(AcssCardModel acss);
+
+        void UpdateAcssCardInfo(AcssCardModel acss);
+
+        /// <summary>
         /// 更换车牌卡的车牌 (卡 ID 与表面号)
         /// </summary>
         void UpdateLicensePlate(string cardNo, string licensePlate);

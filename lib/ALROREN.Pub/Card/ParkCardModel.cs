@@ -79,5 +79,24 @@ namespace ALROREN.Pub.Card
         public DateTime IssueDate { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime ExpiryDate { get; set; }
-    }
+    
+        /// <summary>
+        /// 把本停车场子卡的卡类、卡组、计费与授权复制给另一张子卡，有效期为 startDate 至 expiryDate
+        /// </summary>
+        public void CopyRightTo(ParkCardModel target, DateTime startDate, DateTime expiryDate)
+        {
+            target.ParkCardTypeID = ParkCardTypeID;
+            target.CardGroupTypeID = CardGroupTypeID;
+            target.GroupID = GroupID;
+            target.MonthTariffID = MonthTariffID;
+            target.StoredLtdCarTypeID = StoredLtdCarTypeID;
+            target.TimeLtdCarTypeID = TimeLtdCarTypeID;
+            target.DiscountSetID = DiscountSetID;
+            target.ParkingArea = ParkingArea;
+            target.AllGrant = AllGrant;
+            target.GrantID = GrantID;
+            target.StartDate = startDate;
+            target.ExpiryDate = expiryDate;
+        }
+}
 }

@@ -33,9 +33,9 @@ namespace ALROREN.Pub.Face
         public string IDCard { get; set; }
 
         /// <summary>
-        /// 性别
+        /// 性别 (0 未知，1 男，2 女)
         /// </summary>
-        public short Gender { get; set; }
+        public short? Gender { get; set; }
 
         /// <summary>
         /// 状态
@@ -81,6 +81,16 @@ namespace ALROREN.Pub.Face
         /// 是否在人脸黑名单中
         /// </summary>
         public bool IsBlack { get; set; }
+
+        /// <summary>
+        /// 门禁授权
+        /// </summary>
+        public PubFaceGrantModel Access { get; set; }
+
+        /// <summary>
+        /// 通道闸机授权
+        /// </summary>
+        public PubFaceGrantModel Gate { get; set; }
 
         /// <summary>
         /// 梯控授权

@@ -78,6 +78,86 @@ namespace ALROREN.Pub.Face
             return _db.Excute("delete from Pub_FaceEnroll where UUID=@UUID", new SqlParameter("@UUID", uuid)) > 0;
         }
 
+        public bool AddFace(FaceEnrollModel model, out string faceDesc)
+        {
+            if (!ValidateFacePhoto(model.FaceImgData))
+            {
+                faceDesc = "人脸图片无效: 须为 JPEG、PNG 或 BMP 图片的 Base64 编码，不超过 2MB";
+                return false;
+            }
+            if (string.IsNullOrEmpty(model.UUID))
+            {
+                model.UUID = Guid.NewGuid().ToString("N");
+            }
+            _db.Excute("insert into Pub_FaceEnroll(" + Columns + ") values(@" + Columns.Replace(",", ",@") + ")", Parameters(model));
+            SaveGrants(model);
+            faceDesc = "人脸登记成功";
+            return true;
+        }
+
+        public bool UpdateFace(FaceEnrollModel model, ref string uuid)
+        {
+            if (!ValidateFacePhoto(model.FaceImgData))
+            {
+                return false;
+            }
+            model.UUID = uuid;
+            var set = new StringBuilder();
+            foreach (string column in Columns.Split(','))
+            {
+                if (column == "UUID" || column == "UserNo" || column == "IsBlack")
+                    continue;
+                set.Append(set.Length == 0 ? "" : ",").Append(column).Append("=@").Append(column);
+            }
+            if (_db.Excute("update Pub_FaceEnroll set " + set + " where UUID=@UUID and UserNo=@UserNo", Parameters(model)) == 0)
+            {
+                return false;
+            }
+            SaveGrants(model);
+            return true;
+        }
+
+        public bool DeleteFace(string uuid)
+        {
+            _db.Excute("delete from Pub_FaceGrant where UUID=@UUID", new SqlParameter("@UUID", uuid));
+            return _db.Excute("delete from Pub_FaceEnroll where UUID=@UUID", new SqlParameter("@UUID", uuid)) > 0;
+        }
+
+        private static SqlParameter P(string name, object value)
+        {
+            return new SqlParameter(name, value ?? DBNull.Value);
+        }
+
+        private static SqlParameter[] Parameters(FaceEnrollModel m)
+        {
+            return new[]
+            {
+                P("@UUID", m.UUID), P("@UserNo", m.UserNo), P("@UserName", m.UserName), P("@MobileNo", m.MobileNo), P("@IDCard", m.IDCard),
+                P("@Gender", m.Gender), P("@Status", m.Status), P("@CardID", m.CardID), P("@CardType", m.CardType),
+                P("@CertificationType", m.CertificationType), P("@FaceImgData", m.FaceImgData), P("@FaceFeature", m.FaceFeature),
+                P("@RegisterTime", m.RegisterTime), P("@Remark", m.Remark), P("@IsBlack", m.IsBlack)
+            };
+        }
+
+        /// <summary>
+        /// 写入人脸的门禁、通道闸机、梯控授权 (同一模块的旧授权被替换)
+        /// </summary>
+        private void SaveGrants(FaceEnrollModel model)
+        {
+            foreach (PubFaceGrantModel grant in new[] { model.Access, model.Gate, model.Elev })
+            {
+                if (grant == null)
+                    continue;
+                _db.Excute("delete from Pub_FaceGrant where UUID=@UUID and ModuleType=@ModuleType",
+                    P("@UUID", model.UUID), P("@ModuleType", grant.ModuleType));
+                _db.Excute(@"insert into Pub_FaceGrant(UUID,ModuleType,AllGrant,StartTime,ExpiryTime,IsDeliverToFace,GrantStr,GrantID)
+                    values(@UUID,@ModuleType,@AllGrant,@StartTime,@ExpiryTime,@IsDeliverToFace,@GrantStr,@GrantID)",
+                    P("@UUID", model.UUID), P("@ModuleType", grant.ModuleType), P("@AllGrant", grant.AllGrant), P("@StartTime", grant.StartTime),
+                    P("@ExpiryTime", grant.ExpiryTime), P("@IsDeliverToFace", grant.IsDeliverToFace), P("@GrantStr", grant.GrantStr),
+                    P("@GrantID", grant.GrantID));
+            }
+        }
+
         public bool ClearFace(string userNo)
         {
             _db.Excute("delete from Pub_FaceEnroll where UserNo=@UserNo", new SqlParameter("@UserNo", userNo));

@@ -28,6 +28,22 @@ namespace ALROREN.Pub.Face
         bool UnregisterFace(string uuid);
 
         /// <summary>
+        /// 登记人脸及其授权 (门禁、通道闸机、梯控)；未指定注册号时生成一个，写回 model.UUID。
+        /// 人脸图片不可用时不登记，返回 false，faceDesc 为原因
+        /// </summary>
+        bool AddFace(FaceEnrollModel model, out string faceDesc);
+
+        /// <summary>
+        /// 修改注册号为 uuid 且属于 model.UserNo 的人脸登记，并替换请求中带有的授权；没有这样的登记或人脸图片不可用时返回 false
+        /// </summary>
+        bool UpdateFace(FaceEnrollModel model, ref string uuid);
+
+        /// <summary>
+        /// 删除人脸登记及其授权
+        /// </summary>
+        bool DeleteFace(string uuid);
+
+        /// <summary>
         /// 清除人员的人脸登记 (没有登记时也为 true)
         /// </summary>
         bool ClearFace(string userNo);

@@ -11,6 +11,11 @@ namespace ALROREN.Pub.Room
         UptownStructModel GetUptownStructInfo(int id);
 
         /// <summary>
+        /// 取房间及其所在单元；没有时为 null
+        /// </summary>
+        RoomModel GetRoomInfo(int roomId);
+
+        /// <summary>
         /// 删除节点及其全部下级节点，返回删除的行数
         /// </summary>
         int DeleteUptownStructAndChildren(int id);

@@ -32,6 +32,14 @@ namespace ALROREN.Pub.Room
             return model;
         }
 
+        public RoomModel GetRoomInfo(int roomId)
+        {
+            UptownStructModel node = GetUptownStructInfo(roomId);
+            if (node == null)
+                return null;
+            return new RoomModel { RoomID = node.AutoID, RoomName = node.FullName, CellID = node.ParentID };
+        }
+
         public int DeleteUptownStructAndChildren(int id)
         {
             // 逐层收集下级节点，再一次删除

@@ -23,6 +23,10 @@ namespace ALROREN.Pub.User
         /// 证件类型
         /// </summary>
         public int IdentityTypeID { get; set; }
+        /// <summary>
+        /// 证件类型 (代码)
+        /// </summary>
+        public string IdentityType { get; set; }
         public string IdentityNo { get; set; }
         public string CompanyName { get; set; }
         public string OfficePhone { get; set; }
@@ -43,6 +47,15 @@ namespace ALROREN.Pub.User
         public string SOSName { get; set; }
         public string SOSPhone { get; set; }
         public string SOSAddr { get; set; }
+        public string Remark { get; set; }
+        /// <summary>
+        /// 状态 (1 有效)
+        /// </summary>
+        public int Status { get; set; }
+        /// <summary>
+        /// 创建时间
+        /// </summary>
+        public DateTime CreateDate { get; set; }
         /// <summary>
         /// 最后修改时间
         /// </summary>

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text;
 using TordeNia.Common.Data;
 
 namespace ALROREN.Pub.User
@@ -11,7 +13,8 @@ namespace ALROREN.Pub.User
     public class UserService : IUserService
     {
         private const string COLUMNS = "UserNo,FstName,SndName,Gender,Birthday,IdentityTypeID,IdentityNo,CompanyName,OfficePhone,CompanyAddr,CompanyPCode"
-            + ",DeptID,DutyID,PositionID,HomePhone,Mobile,HomeAddr,HomePCode,RoomID,Email,SOSName,SOSPhone,SOSAddr,UpdateDate";
+            + ",DeptID,DutyID,PositionID,HomePhone,Mobile,HomeAddr,HomePCode,RoomID,Email,SOSName,SOSPhone,SOSAddr,UpdateDate"
+            + ",IdentityType,Remark,Status,CreateDate";
 
         private readonly DbContext _db;
 
@@ -38,16 +41,60 @@ namespace ALROREN.Pub.User
                 P("@CompanyAddr", m.CompanyAddr), P("@CompanyPCode", m.CompanyPCode), P("@DeptID", m.DeptID), P("@DutyID", m.DutyID),
                 P("@PositionID", m.PositionID), P("@HomePhone", m.HomePhone), P("@Mobile", m.Mobile), P("@HomeAddr", m.HomeAddr),
                 P("@HomePCode", m.HomePCode), P("@RoomID", m.RoomID), P("@Email", m.Email), P("@SOSName", m.SOSName), P("@SOSPhone", m.SOSPhone),
-                P("@SOSAddr", m.SOSAddr), P("@UpdateDate", m.UpdateDate)
+                P("@SOSAddr", m.SOSAddr), P("@UpdateDate", m.UpdateDate), P("@IdentityType", m.IdentityType), P("@Remark", m.Remark),
+                P("@Status", m.Status), P("@CreateDate", m.CreateDate)
             };
         }
 
         public UserModel GetUser(string userNo)
         {
-            DataTable dt = _db.QueryTable("select " + COLUMNS + " from Pub_HR_User where UserNo=@UserNo", P("@UserNo", userNo ?? string.Empty));
+            return GetOne("UserNo", userNo);
+        }
+
+        public UserModel GetUserByIDCard(string idCard)
+        {
+            return GetOne("IdentityNo", idCard);
+        }
+
+        public UserModel GetUserByMobile(string mobile)
+        {
+            return GetOne("Mobile", mobile);
+        }
+
+        public List<UserModel> GetUserList(string mobile, string name, int deptId)
+        {
+            var where = new StringBuilder("1=1");
+            if (!string.IsNullOrEmpty(mobile))
+                where.Append(" and Mobile=@Mobile");
+            if (!string.IsNullOrEmpty(name))
+                where.Append(" and FstName=@FstName");
+            if (deptId > 0)
+                where.Append(" and DeptID=@DeptID");
+            var list = new List<UserModel>();
+            foreach (DataRow row in _db.QueryTable("select " + COLUMNS + " from Pub_HR_User where " + where,
+                P("@Mobile", mobile ?? string.Empty), P("@FstName", name ?? string.Empty), P("@DeptID", deptId)).Rows)
+            {
+                list.Add(ToModel(row));
+            }
+            return list;
+        }
+
+        public UserModel GetDefaultVisitedUser()
+        {
+            string userNo = _db.GetSingle<string>("select ItemValue from Sys_InfoSet where SysType='Guest' and ItemName='DefaultVisitedUserNo'");
+            return string.IsNullOrWhiteSpace(userNo) ? null : GetUser(userNo.Trim());
+        }
+
+        private UserModel GetOne(string column, string value)
+        {
+            DataTable dt = _db.QueryTable("select top 1 " + COLUMNS + " from Pub_HR_User where " + column + "=@Value", P("@Value", value ?? string.Empty));
             if (dt.Rows.Count == 0)
                 return null;
-            DataRow row = dt.Rows[0];
+            return ToModel(dt.Rows[0]);
+        }
+
+        private static UserModel ToModel(DataRow row)
+        {
             var m = new UserModel();
             m.UserNo = Str(row["UserNo"]);
             m.FstName = Str(row["FstName"]);
@@ -73,6 +120,10 @@ namespace ALROREN.Pub.User
             m.SOSPhone = Str(row["SOSPhone"]);
             m.SOSAddr = Str(row["SOSAddr"]);
             m.UpdateDate = Date(row["UpdateDate"]);
+            m.IdentityType = Str(row["IdentityType"]);
+            m.Remark = Str(row["Remark"]);
+            m.Status = Int(row["Status"]);
+            m.CreateDate = Date(row["CreateDate"]);
             return m;
         }
 

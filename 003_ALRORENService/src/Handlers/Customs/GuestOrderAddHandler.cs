@@ -5,7 +5,6 @@ using Newtonsoft.Json.Linq;
 using ALROREN.Pub;
 using ALROREN.Pub.User;
 using ALROREN.Pub.Card;
-using ALROREN.Service.Handlers.Shake;
 using ALROREN.Center.Comm;
 using ALROREN.Center.WSProxy;
 using tordenia.os.Util;

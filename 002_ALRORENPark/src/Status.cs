@@ -1,18 +1,24 @@
 namespace ALROREN.Park
 {
     /// <summary>
-    /// 计费结果状态 (Result.Status，即计费过程的 RtnCode) 中需要单独判断的值
+    /// 计费结果状态 (CalcResult.Status，计费过程的 RtnCode)
     /// </summary>
     public static class Status
     {
         /// <summary>
-        /// 收过费，不重新收费 (RtnCode 8)
+        /// 收费为0: 优惠已抵扣全部费用
         /// </summary>
-        public static int Finish { get { return 8; } }
+        public static int Finish
+        {
+            get { return 12; }
+        }
 
         /// <summary>
-        /// 进入费用全免区 (RtnCode 15)
+        /// 免费停车时长内
         /// </summary>
-        public static int Exempt { get { return 15; } }
+        public static int Exempt
+        {
+            get { return 7; }
+        }
     }
 }

@@ -16,6 +16,18 @@ namespace ALROREN.Tests
             BaseAddress = new Uri(new Uri(ConfigurationManager.AppSettings["CatWebServiceUrl"]).GetLeftPart(UriPartial.Authority))
         };
 
+        /// <summary>The stand-in's base address (http://127.0.0.1:port).</summary>
+        public static string Address
+        {
+            get { return Http.BaseAddress.GetLeftPart(UriPartial.Authority); }
+        }
+
+        /// <summary>A shopping bill the mall system's IoWebService knows.</summary>
+        public static void AddBill(string sktno, string jlbh, string amount, string type)
+        {
+            Http.PostAsync(string.Format("/test/bill?sktno={0}&jlbh={1}&amount={2}&type={3}", sktno, jlbh, amount, type), null).Result.EnsureSuccessStatusCode();
+        }
+
         public static void Reset()
         {
             Http.PostAsync("/test/reset", null).Result.EnsureSuccessStatusCode();

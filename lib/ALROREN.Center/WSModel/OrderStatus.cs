@@ -24,6 +24,11 @@ namespace ALROREN.Center.WSModel
         Cancelled = 2,
         Cancel = Cancelled,
         超时 = Cancelled,
+        CANCELLED = Cancelled,
+        /// <summary>
+        /// 超时未缴的订单被取消，与取消缴费同一状态
+        /// </summary>
+        Overdue = Cancelled,
         TimeOut = Cancelled,
         /// <summary>
         /// 退款中

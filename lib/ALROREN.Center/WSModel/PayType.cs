@@ -43,6 +43,10 @@ namespace ALROREN.Center.WSModel
         /// </summary>
         OfflinePayment = 8,
         /// <summary>
+        /// 系统免费
+        /// </summary>
+        SYSTEMFREE = 10,
+        /// <summary>
         /// 微信付款码
         /// </summary>
         WxMicroPay = 11,

@@ -325,6 +325,12 @@ namespace ALROREN.Pub.Card
             return Any("select count(1) from Park_DiscountSet where AutoID=@AutoID", P("@AutoID", discountSetId));
         }
 
+        public bool ExistsDiscountSet(int businessId, int discountId)
+        {
+            return Any("select count(1) from Park_DiscountSet where BusinessID=@BusinessID and DiscountID=@DiscountID",
+                P("@BusinessID", businessId), P("@DiscountID", discountId));
+        }
+
         public int GetDefaultMonthTariffID()
         {
             int tariffId;

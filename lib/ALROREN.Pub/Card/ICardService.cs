@@ -96,6 +96,11 @@ namespace ALROREN.Pub.Card
         bool ExistsDiscountSet(int discountSetId);
 
         /// <summary>
+        /// 商家是否有此优惠
+        /// </summary>
+        bool ExistsDiscountSet(int businessId, int discountId);
+
+        /// <summary>
         /// 默认月卡缴费类型 (系统参数 Parking/DefaultMonthTariffID)；未设置时为 0
         /// </summary>
         int GetDefaultMonthTariffID();

@@ -3,7 +3,6 @@ using ALROREN.Service.Configurations;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park.Order;
 using ALROREN.Park.Charge;
-using ALROREN.Park.Order.Mode;
 using ALROREN.Pub;
 using ALROREN.Pub.SysInfoSet;
 using ALROREN.Park;

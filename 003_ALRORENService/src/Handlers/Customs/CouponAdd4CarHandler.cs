@@ -1,19 +1,16 @@
 using System;
 using System.Text;
 using ALROREN.Center.Configurations;
-using ALROREN.Pub.DBOperator.Park.UserGroupDB;
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Service.Configurations;
 
 using ALROREN.Pub;
 using ALROREN.Pub.Card;
-using ALROREN.Pub.CarType;
 using ALROREN.Pub.SysInfoSet;
 
 using ALROREN.Park;
 using ALROREN.Park.BusinessSet;
-using ALROREN.Park.WorkConfig;
 using ALROREN.Park.Car;
 using ALROREN.Park.Coupon;
 using ALROREN.Park.DiscountSet;

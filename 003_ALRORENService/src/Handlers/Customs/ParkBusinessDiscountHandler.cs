@@ -2,7 +2,6 @@ using System;
 using ALROREN.Service.Configurations;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
-using ALROREN.Park.RoadGate;
 using ALROREN.Park.Order;
 using ALROREN.Center.Comm;
 using ALROREN.Park.TollData;

@@ -5,15 +5,7 @@ using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Controller;
-using ALROREN.Park.BillingRule;
-using ALROREN.Park.Cash;
-using ALROREN.Park.CashCard;
-using ALROREN.Park.CashCardChargeDetail;
-using ALROREN.Park.CashCardChargeMoneyDetail;
-using ALROREN.Park.CashCharge;
-using ALROREN.Park.Gate;
 using ALROREN.Park.Order;
-using ALROREN.Park.Screen;
 using ALROREN.Service.Configurations;
 using Newtonsoft.Json.Linq;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ALROREN.Center.Comm;
-using ALROREN.Service.Types;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Park;
 using ALROREN.Park.Order;

@@ -5,7 +5,6 @@ using ALROREN.Park.ShoppingBill;
 using ALROREN.Park;
 using ALROREN.Pub;
 using ALROREN.Center.Comm;
-using ALROREN.Park.Order.Mode;
 using Newtonsoft.Json.Linq;
 using ALROREN.Pub.SysInfoSet;
 using ALROREN.Park.Charge;

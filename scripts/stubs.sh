@@ -2,7 +2,9 @@
 # Builds and starts the stand-ins in stubs/ on 127.0.0.1 unless their port already answers; each runs from
 # its output folder under .run/ and logs to .run/<name>.log. stop_stubs stops only what start_stubs started.
 #   Center:   the center's SOAP web services, port $CENTER_PORT; what it received also in .run/center-received.jsonl
-#   Partners: the third-party platforms, port $PARTNERS_PORT
+#   Partners: the third-party platforms, port $PARTNERS_PORT; HTTPS on $PARTNERS_TLS_PORT (for the platforms the code
+#             calls over https://, e.g. Dralevio) with a certificate for 127.0.0.1 made here, which the service and
+#             the tests trust through SSL_CERT_FILE (the system's bundle plus this certificate)
 #   Devices:  lane controller UDP $DEVICES_LANE_PORT (the service's System/AppPort in Sys_InfoSet), door
 #             controllers UDP $DEVICES_DOOR_PORT (CardServer.Port, WG.Port), control channel TCP
 #             $DEVICES_CONTROL_PORT ("ping", "silent on|off", "busy on|off", ...); one line per device command
@@ -15,6 +17,23 @@ export DEVICES_LANE_PORT="${DEVICES_LANE_PORT:-13700}" DEVICES_DOOR_PORT="${DEVI
 export DEVICES_CONTROL_PORT="${DEVICES_CONTROL_PORT:-13701}"
 export DEVICES_COMMAND_LOG="${DEVICES_COMMAND_LOG:-$STUBS_RUN/devices-commands.log}"
 export CENTER_RECEIVED_FILE="$STUBS_RUN/center-received.jsonl"
+export PARTNERS_TLS_PORT="${PARTNERS_TLS_PORT:-18492}"
+export PARTNERS_TLS_CERT="$STUBS_RUN/partners-tls.crt" PARTNERS_TLS_KEY="$STUBS_RUN/partners-tls.key"
+
+partners_tls()
+{
+    mkdir -p "$STUBS_RUN"
+    if [ ! -s "$PARTNERS_TLS_CERT" ] || [ ! -s "$PARTNERS_TLS_KEY" ]; then
+        openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=127.0.0.1" -addext "subjectAltName=IP:127.0.0.1" \
+            -keyout "$PARTNERS_TLS_KEY" -out "$PARTNERS_TLS_CERT" >"$STUBS_RUN/partners-tls.log" 2>&1 \
+            || { cat "$STUBS_RUN/partners-tls.log" >&2; return 1; }
+    fi
+    local system_bundle="${SSL_CERT_FILE:-/etc/ssl/certs/ca-certificates.crt}"
+    if [ "$system_bundle" != "$STUBS_RUN/partners-ca.pem" ]; then
+        { [ -f "$system_bundle" ] && cat "$system_bundle"; cat "$PARTNERS_TLS_CERT"; } >"$STUBS_RUN/partners-ca.pem"
+    fi
+    export SSL_CERT_FILE="$STUBS_RUN/partners-ca.pem"
+}
 
 # start_stub NAME PORT: builds stubs/NAME and starts it unless PORT already answers
 start_stub()
@@ -38,7 +57,7 @@ start_stub()
 
 start_stubs()
 {
-    start_stub Center "$CENTER_PORT" && start_stub Partners "$PARTNERS_PORT" && start_stub Devices "$DEVICES_CONTROL_PORT"
+    partners_tls && start_stub Center "$CENTER_PORT" && start_stub Partners "$PARTNERS_PORT" && start_stub Devices "$DEVICES_CONTROL_PORT"
 }
 
 stop_stubs()

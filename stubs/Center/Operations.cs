@@ -23,7 +23,6 @@ namespace CenterStandIn
             {
                 // ParkService (车安通云平台)
                 case "HeartBeat2":
-                case "UploadInData4":
                 case "UploadOutData2":
                 case "UploadAbnormalOutData":
                 case "UploadParkLotInfo":
@@ -44,6 +43,14 @@ namespace CenterStandIn
                 case "NotifyAcssDoorFault":
                 case "PushParkingDeleteInfos":
                     return Result(op, ResResult(0, "成功"));
+                case "UploadInData4":
+                    // the cloud answers its view of the car in ErrMsg (JSON): no password-free payment here
+                    return Result(op, ResResult(0, new JsonObject
+                    {
+                        ["cardInId"] = call.Text("cardInId"),
+                        ["payNoPsw"] = "0",
+                        ["payNoPswStatus"] = "0"
+                    }.ToJsonString(Program.JsonOptions)));
                 case "GetDynamicInQrcode":
                     return Qrcode(op, "/qr/in", call, "areaId", "deviceId");
                 case "GetDynamicOutQrcode":

@@ -55,6 +55,18 @@ namespace PartnersStandIn
             Xinghe.Register(Routes);
             Ralleren.Register(Routes);
             Sms.Register(Routes);
+            Velvinia.Register(Routes);
+            Yg.Register(Routes);
+            Midevel.Register(Routes);
+            Welvavel.Register(Routes);
+            Aibee.Register(Routes);
+            BaiduMap.Register(Routes);
+            Fenvelor.Register(Routes);
+            SanDing.Register(Routes);
+            JalneRel.Register(Routes);
+            Alrator.Register(Routes);
+            CustomerPlatforms.Register(Routes);
+            Dralevio.Register(Routes);
 
             var listener = new HttpListener();
             listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", Port));

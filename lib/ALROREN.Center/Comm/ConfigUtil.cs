@@ -88,6 +88,53 @@ namespace ALROREN.Center.Comm
             get { return GetInt("SystemType", 1); }
         }
 
+        /// <summary>
+        /// 是否推送车位占用信息到百度地图 (EnableBaiduMap = 1/true)
+        /// </summary>
+        public static bool EnableBaiduMap
+        {
+            get { return GetFlag("EnableBaiduMap"); }
+        }
+
+        /// <summary>
+        /// 订单号前缀 (OrderPre，未配置时为 ALROREN；订单号的前两位与其前两位比较)
+        /// </summary>
+        public static string OrderPre
+        {
+            get
+            {
+                string value = Get("OrderPre");
+                value = string.IsNullOrEmpty(value) ? "ALROREN" : value;
+                return value.Length > 2 ? value.Substring(0, 2) : value;
+            }
+        }
+
+        /// <summary>
+        /// 是否只上传本车场前缀 (OrderPre) 的订单 (OnlyUploadSpecificOrderPre = 1/true)
+        /// </summary>
+        public static bool OnlyUploadSpecificOrderPre
+        {
+            get { return GetFlag("OnlyUploadSpecificOrderPre"); }
+        }
+
+        /// <summary>
+        /// 请求流水号: 当前时间 (yyyyMMddHHmmss) 接本进程内的 4 位序号
+        /// </summary>
+        public static long GenerateRequestSn()
+        {
+            return long.Parse(DateTime.Now.ToString("yyyyMMddHHmmss") + SeqNo);
+        }
+
+        private static int _seqNo;
+
+        /// <summary>
+        /// 本进程内递增的 4 位序号 (0000-9999 循环)，用于拼接请求流水号
+        /// </summary>
+        public static string SeqNo
+        {
+            get { return ((System.Threading.Interlocked.Increment(ref _seqNo) & int.MaxValue) % 10000).ToString("D4"); }
+        }
+
         private static bool GetFlag(string key)
         {
             return "true".Equals(Get(key), StringComparison.OrdinalIgnoreCase) || "1".Equals(Get(key));

@@ -94,5 +94,21 @@ namespace ALROREN.Center.Comm
         {
             return (long)(date.ToUniversalTime() - UnixEpoch).TotalSeconds;
         }
+
+        /// <summary>
+        /// 当前时间的 Unix 时间戳 (秒)
+        /// </summary>
+        public static long CreateTimestamp()
+        {
+            return GetTimestamp(DateTime.Now);
+        }
+
+        /// <summary>
+        /// 当前时间的时间戳 (毫秒)
+        /// </summary>
+        public static long CreateLocalTimestamp()
+        {
+            return DateTimeToLongTimeStamp(DateTime.Now);
+        }
     }
 }

@@ -138,6 +138,22 @@ namespace ALROREN.Center.Comm
             get { return ReadInt("Guest", "VisitorRetentionTime", 0); }
         }
 
+        /// <summary>
+        /// 默认免费停车时间 (分钟，上传入场记录时交给平台；未设置时为 0)
+        /// </summary>
+        public static int DefaultChargeFreeTime
+        {
+            get { return ReadInt("Parking", "DefaultChargeFreeTime", 0); }
+        }
+
+        /// <summary>
+        /// 是否启用预约 (先离场后付费): 入场时向平台检查车辆规则
+        /// </summary>
+        public static bool EnabledAfterPay
+        {
+            get { return IsTrue(Read("System", "EnabledAfterPay")); }
+        }
+
         private static int ReadInt(string sysType, string itemName, int defaultValue)
         {
             int value;

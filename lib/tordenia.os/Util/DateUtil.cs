@@ -39,5 +39,21 @@ namespace tordenia.os.Util
         {
             return DateTimeOffset.FromUnixTimeSeconds(timestamp).LocalDateTime;
         }
+
+        /// <summary>
+        /// 由 yyyyMMddHHmmss 形式的串得到时间
+        /// </summary>
+        public static DateTime FromLong(string value)
+        {
+            return DateTime.ParseExact(value.Trim(), "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// 时间 (本地时间) 转为 Unix 时间戳 (秒)
+        /// </summary>
+        public static long GetTimestamp(DateTime date)
+        {
+            return (long)(date.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+        }
     }
 }

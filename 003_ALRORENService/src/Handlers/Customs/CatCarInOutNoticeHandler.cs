@@ -4,13 +4,13 @@ using System.Configuration;
 using System.Threading;
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
-using ALROREN.Center.Comm.WS;
 using ALROREN.Center.Configurations;
 using tordenia.os.Custom.Alrator;
 using tordenia.os.Custom.JalneRel;
 using tordenia.os.Util;
 using Newtonsoft.Json.Linq;
 using AlratorCarRecord = tordenia.os.Custom.Alrator.AlratorCarRecord;
+using Logger = ALROREN.Center.Comm.Logger;
 
 namespace ALROREN.Service.Handlers.Customs
 {    

@@ -8,7 +8,6 @@ using ALROREN.Center;
 using ALROREN.Center.Comm.Data;
 using ALROREN.Center.Comm.Packets;
 using ALROREN.Center.Comm;
-using ALROREN.Center.Comm.BaseModel;
 using ALROREN.Center.WSProxy;
 
 using tordenia.os.Util;
@@ -19,17 +18,14 @@ using ALROREN.Park;
 using ALROREN.Park.Car;
 using tordenia.os;
 using ALROREN.Acss;
-using ALROREN.Service.Core;
 using TordeNia.CardSystem.Server;
-using ALROREN.Park.Settlement;
 using tordenia.os.Custom.Yg;
 using TordeNia.Common.Data;
 using System.Data;
 using tordenia.os.Custom.Sztttf;
-using ALROREN.Park.Card;
-using ALROREN.Pub.AG;
 using Logger = tordenia.os.Util.Logger;
 using DateUtil = tordenia.os.Util.DateUtil;
+using HttpHelper = ALROREN.Center.Comm.HttpHelper;
 
 namespace ALROREN.Service.Handlers.Customs
 {
@@ -39,7 +35,7 @@ namespace ALROREN.Service.Handlers.Customs
         public CatUploadInDataHandler(ALROREN.Service.Configurations.ServiceItemElement config)
             : base(config)
         {
-            _payChannel = Config.Get("pay.unified.type");
+            _payChannel = tordenia.os.Util.Config.Get("pay.unified.type");
         }
 
         /// <summary>
@@ -758,7 +754,7 @@ namespace ALROREN.Service.Handlers.Customs
             PubFactory pf2 = new PubFactory();
             ICarService s = pf.GetService<ICarService>();
             ALROREN.Pub.Card.ICardService cs = pf2.GetService<ALROREN.Pub.Card.ICardService>();
-            string appKey = Config.Get("system.appKey");
+            string appKey = tordenia.os.Util.Config.Get("system.appKey");
             string privateKey = section.Branch.PrivateKey;
             int merchantID = 0;
             string partnerID = section.Branch.No;
@@ -778,11 +774,11 @@ namespace ALROREN.Service.Handlers.Customs
             {
                 throw new Exception("需要配置左邻提供的应用Key");
             }
-            if (string.IsNullOrEmpty(Config.Get("system.merchantID")))
+            if (string.IsNullOrEmpty(tordenia.os.Util.Config.Get("system.merchantID")))
             {
                 throw new Exception("需要配置左邻提供的域空间id");
             }
-            if (!int.TryParse(Config.Get("system.merchantID"), out merchantID))
+            if (!int.TryParse(tordenia.os.Util.Config.Get("system.merchantID"), out merchantID))
             {
                 throw new Exception("左邻提供的域空间id无效");
             }
@@ -927,7 +923,7 @@ namespace ALROREN.Service.Handlers.Customs
                 // With URL mode on, each stored photo path is replaced by a file-server URL. A
                 // path that does not resolve aborts the upload through the catch with code 521,
                 // while an empty path keeps the raw value.
-                bool EnableUrlForPhotoAddress = "true".Equals(Config.Get("EnableUrlForPhotoAddress"));
+                bool EnableUrlForPhotoAddress = "true".Equals(tordenia.os.Util.Config.Get("EnableUrlForPhotoAddress"));
 
                 if (EnableUrlForPhotoAddress && !string.IsNullOrEmpty(model.InPhoto))
                 {

@@ -24,6 +24,8 @@ using ALROREN.Pub;
 using TordeNia.Common.Data;
 using System.Configuration;
 using ALROREN.Center.Configurations;
+using Logger = ALROREN.Center.Comm.Logger;
+using DateUtil = ALROREN.Center.Comm.DateUtil;
 
 namespace ALROREN.Service.Handlers.Customs
 {

@@ -14,6 +14,7 @@ using ALROREN.Park.Car;
 using ALROREN.Park.TollDevice;
 
 using ALROREN.Center.Configurations;
+using Logger = ALROREN.Center.Comm.Logger;
 
 namespace ALROREN.Service.Handlers.Customs
 {

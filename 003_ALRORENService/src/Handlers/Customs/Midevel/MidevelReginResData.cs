@@ -1,11 +1,7 @@
 using ALROREN.Center.Comm;
 using ALROREN.Center.Comm.Packets;
-using ALROREN.Service.Authentications;
 using ALROREN.Service.Configurations;
 using TordeNia.Common.Data;
-using CASB.Service.Config;
-using CASB.Service.Handlers;
-using CASB.Service.SqlResolver;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Security.Policy;

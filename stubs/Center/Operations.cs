@@ -238,12 +238,14 @@ namespace CenterStandIn
             return ResResult(0, "支付成功", data);
         }
 
+        /// <summary>The invoice asked for, issued (Status 1) with a code and a number.</summary>
         private static object[] EInvoice(XElement invoice)
         {
             XElement data = CopyAs(invoice, "Data", "EInvoiceModel");
             string stamp = DateTime.Now.ToString("MMddHHmmss");
             SetChild(data, "EInvoiceCode", "044001900111");
             SetChild(data, "EInvoiceNumber", stamp.Substring(2));
+            SetChild(data, "Status", "1");
             return ResResult(0, "开票成功", data);
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for the third-party platforms that the partner adapters call over HTTP, used because those
 // platforms can't be had here. Serves HTTP on 127.0.0.1 (port from appsettings.json, PARTNERS_PORT or --port):
 //   POST /<platform path>      a platform call; the platform's file (TelneVia.cs, ZalreLin.cs, Eltaro.cs, Sms.cs ...)
-//                              builds a well-formed reply from the request
+//                              builds a well-formed reply from the request (of a GET, from its query string)
 //   GET  /received[?path=/x]   every call received so far (JSON array of {path, body}), optionally of one path
 //   POST /test/paid?orderNo=X  a test marks order X paid: payment queries answer "not paid" until then
 //   POST /test/reset           forgets received calls and paid orders
@@ -67,6 +67,7 @@ namespace PartnersStandIn
             Alrator.Register(Routes);
             CustomerPlatforms.Register(Routes);
             Dralevio.Register(Routes);
+            Alipay.Register(Routes);
 
             var listener = new HttpListener();
             listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", Port));
@@ -126,7 +127,7 @@ namespace PartnersStandIn
                     Func<string, string> route;
                     if (Routes.TryGetValue(path, out route))
                     {
-                        reply = route(body);
+                        reply = route(body.Length > 0 ? body : context.Request.Url.Query.TrimStart('?'));
                     }
                     else
                     {

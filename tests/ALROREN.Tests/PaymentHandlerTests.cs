@@ -1,5 +1,13 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Xml.Linq;
+using ALROREN.Center.Configurations;
 using ALROREN.Center.WSModel;
 using ALROREN.Park;
 using ALROREN.Park.Charge;
@@ -12,16 +20,23 @@ namespace ALROREN.Tests
     /// Parking-fee, payment, order and e-invoice handlers (area B). A car of tariff 1 (5 yuan for the first
     /// hour, then 2 yuan per started half hour) has been in for 110 minutes: 9 yuan. Its pending charge and order
     /// are made by the calculator, as the booth's fee query does; payments go through the center stand-in,
-    /// which answers "not paid" until the test marks the order paid.
+    /// which answers "not paid" until the test marks the order paid; the Alipay WAP gateway is stubs/Partners.
     /// </summary>
     public class PaymentHandlerTests
     {
         const string Plate = "粤B12345";
+        const string GatewayPath = "/alipay/wappay/rest.htm";
+
+        static readonly HttpClient Partners = new HttpClient
+        {
+            BaseAddress = new Uri(new Uri(ConfigurationManager.AppSettings["alipay.gateway"]).GetLeftPart(UriPartial.Authority))
+        };
 
         public PaymentHandlerTests()
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Center.Reset();
+            Partners.PostAsync("/test/reset", null).Result.EnsureSuccessStatusCode();
             Db.Execute("delete from Park_InData", "delete from Park_InDataDetail", "delete from Park_WaitPost",
                 "delete from Pay_Order", "delete from Park_TollData", "delete from Park_DiscountSet",
                 "delete from Park_OtherSysDiscount", "delete from Park_TariffM", "delete from Park_ChargePeriod",
@@ -44,6 +59,13 @@ namespace ALROREN.Tests
             Assert.True(result.Success, result.Message);
             Assert.Equal(9m, result.Amount);
             return result;
+        }
+
+        /// <summary>The req_data of the trade the Alipay gateway was asked to create.</summary>
+        static XElement CreatedTrade()
+        {
+            var calls = JArray.Parse(Partners.GetStringAsync("/received?path=" + GatewayPath).Result);
+            return XElement.Parse(HttpUtility.ParseQueryString((string)calls.Single()["body"])["req_data"]);
         }
 
         static int OrderStatusOf(string orderNo)
@@ -153,6 +175,59 @@ namespace ALROREN.Tests
             Assert.Equal(1, Db.Single<int>("select count(*) from Park_LcdRedEnvelope"));
 
             Assert.Equal("此控制机未登记", (string)Service.Post("park/redenvelope/url", new { orderNo = "R2", amount = "3", controllerNo = "NOPE" })["message"]);
+        }
+
+        [Fact]
+        public void AlipayWapPayCreatesTheTradeAtTheGatewayAndGivesItsPayPage()
+        {
+            var calc = Calc();
+            var res = Service.Post("alipay/wappay", new { orderNo = calc.OrderNo, payRequestSource = "0" });
+            Assert.True((bool)res["status"], (string)res["message"]);
+
+            // The trade: this order and its amount; the gateway's notices go to the branch's remoteIp:port.
+            var branch = ((CenterSection)ConfigurationManager.GetSection("c")).Branch;
+            XElement trade = CreatedTrade();
+            Assert.Equal(calc.OrderNo, (string)trade.Element("out_trade_no"));
+            Assert.Equal("9.00", (string)trade.Element("total_fee"));
+            Assert.Equal(branch.RemoteIp + ":" + branch.Port + "/alipay.wappay.aspx/notify", (string)trade.Element("notify_url"));
+            Assert.Equal(branch.RemoteIp + ":" + branch.Port + "/alipay.wappay.aspx/callback", (string)trade.Element("call_back_url"));
+            Assert.Equal(ConfigurationManager.AppSettings["alipay.merchant_url"], (string)trade.Element("merchant_url"));
+
+            // The pay page is a signed form the gateway takes for that trade (a GET form is sent as the action's path and
+            // the fields), which stays unpaid until the buyer pays.
+            string page = (string)res["data"]["payPage"];
+            string action = WebUtility.HtmlDecode(Regex.Match(page, "action='([^']*)'").Groups[1].Value);
+            string query = string.Join("&", Regex.Matches(page, "name='([^']*)' value='([^']*)'")
+                .Select(m => m.Groups[1].Value + "=" + Uri.EscapeDataString(WebUtility.HtmlDecode(m.Groups[2].Value))));
+            var status = JObject.Parse(Partners.GetStringAsync(action.Split('?')[0] + "?" + query).Result);
+            Assert.Equal(calc.OrderNo, (string)status["out_trade_no"]);
+            Assert.Equal("WAIT_BUYER_PAY", (string)status["trade_status"]);
+            Assert.Equal(0, OrderStatusOf(calc.OrderNo));
+        }
+
+        [Fact]
+        public void AlipayWapPayTakesGivenNoticeUrlsTheClientsBackUrlAndOnlyUnpaidOrders()
+        {
+            var calc = Calc();
+            var res = Service.Post("alipay/wappay", new { orderNo = calc.OrderNo, payRequestSource = "2", callbackUrl = "http://m.example/cb", notifyUrl = "http://m.example/nf" });
+            Assert.True((bool)res["status"], (string)res["message"]);
+            XElement trade = CreatedTrade();
+            Assert.Equal("http://m.example/nf", (string)trade.Element("notify_url"));
+            Assert.Equal("http://m.example/cb", (string)trade.Element("call_back_url"));
+            // A client's request returns to the cloud's pay page; the order keeps where its request came from.
+            Assert.Equal(ConfigurationManager.AppSettings["CatPayBackUrl"], (string)trade.Element("merchant_url"));
+            Assert.Equal(2, Db.Single<int>("select PayRequestSource from Pay_Order where OrderNo = '" + calc.OrderNo + "'"));
+
+            // A paid or unknown order gets no trade.
+            Db.Execute("update Pay_Order set Status = 1 where OrderNo = '" + calc.OrderNo + "'");
+            foreach (string orderNo in new[] { calc.OrderNo, "NOPE" })
+            {
+                var refused = Service.Post("alipay/wappay", new { orderNo, payRequestSource = "0" });
+                Assert.False((bool)refused["status"]);
+                Assert.Equal(1, (int)refused["code"]);
+                Assert.Equal("订单已在别处取消", (string)refused["message"]);
+            }
+            Assert.Single(JArray.Parse(Partners.GetStringAsync("/received?path=" + GatewayPath).Result));
         }
     }
 }

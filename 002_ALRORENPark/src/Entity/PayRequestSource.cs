@@ -14,5 +14,10 @@ namespace ALROREN.Park.Entity
         /// Request coming from a third party.
         /// </summary>
         Third = 1,
+
+        /// <summary>
+        /// Request coming from the client's own pay page (its merchant URL is the CatPayBackUrl setting).
+        /// </summary>
+        Client = 2,
     }
 }

@@ -10,6 +10,7 @@ namespace ALROREN.Center.WSModel
         /// </summary>
         Pending = 0,
         WaitPay = Pending,
+        Unpaid = Pending,
         /// <summary>
         /// 缴费成功
         /// </summary>

@@ -6,7 +6,6 @@ using ALROREN.Park;
 using ALROREN.Park.Charge;
 using ALROREN.Park.Entity;
 using ALROREN.Park.Order;
-using ALROREN.Pub.Data;
 using ALROREN.Service.Configurations;
 using log4net;
 using ALROREN.Center.WSModel;
@@ -129,7 +128,7 @@ namespace ALROREN.Service.Handlers.Customs
 
             this.ReCalc(payOrder);
             
-            string gateway = "http://wappaygw.alipay.com/service/rest.htm?";
+            string gateway = ConfigurationManager.AppSettings["alipay.gateway"];
 
             //2、构造要请求的参数数组，无需改动
             string format = "xml";

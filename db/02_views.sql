@@ -22,6 +22,7 @@ SELECT a.CardInOutID, a.CardNo, a.LicensePlate, a.AreaID, a.InDateTime, a.LeaveD
   LEFT JOIN Park_InOutDataDetail b ON b.CardInOutID = a.CardInOutID;
 
 -- Card register. Read: a.CardNo, a.Cardstatus, a.CardId (joined to Park_CardInfo on CardNo).
-CREATE VIEW vw_Pub_CardInfo AS
+-- TEMPTABLE: MariaDB then names the result columns as the reader writes them (a.Cardstatus), as SQL Server does.
+CREATE ALGORITHM=TEMPTABLE VIEW vw_Pub_CardInfo AS
 SELECT CardID, CardNo, NumNo, CardMaterial, CardStatus, UserNo, StartDateTime, IssueDateTime
   FROM Pub_CardInfo;

@@ -616,7 +616,7 @@ BEGIN
     SELECT 1 AS RtnCode, '未找到计费记录' AS RtnMsg;
   ELSE
     SELECT w.PayType INTO v_PayType FROM Park_InChargeTemp w WHERE w.AutoID = CalcId;
-    CALL Park_PostChargeCore(2, CarNo, 2, v_PayType, CalcId, NULL, NULL,
+    CALL Park_PostChargeCore(2, CarNo, 2, v_PayType, CalcId, GlideNo, NULL,
                              IFNULL(DayPaySum, 0) + IFNULL(NightPaySum, 0), GlideNo, ChargeDateTime,
                              DayPayTime, NightPayTime, DayPaySum, NightPaySum,
                              CONCAT('LormeTo PayNo=', IFNULL(PayNo, ''), ' CompanyNo=', IFNULL(CompanyNo, '')),

@@ -2,7 +2,7 @@
  * Stand-in for a lane controller / booth PC (车道控制机, 岗亭电脑), see Program.cs.
  * The service sends it X5001..X5015 and X5100 request packets (lib/TordeNia.CardSystem framing)
  * on the System/AppPort port. It answers each with the response packet of the same command and
- * serial number, execute status 0, and the response fields the service's X5xxxResPackage classes
+ * serial number, execute status 0 (X5003: 1, paid), and the response fields the service's X5xxxResPackage classes
  * read; it logs what it was asked to do. Payload layouts are those of
  * 003_ALRORENService/src/Packages/X5xxx*.cs.
  * What it answers can be changed through the control channel (ControlChannel.cs): "silent"
@@ -107,7 +107,7 @@ namespace Devices
                         "billSN", req.GetString(12, 32), "plate", plate, "remark", remark);
                     byte[] remarkBytes = Encoding.Default.GetBytes(remark);
                     byte[] data = new byte[33 + remarkBytes.Length];
-                    data[0] = 0;
+                    data[0] = 1;
                     PutInt(data, 1, deviceId);
                     PutString(data, 5, 12, plate);
                     int now = (int)DateTimeOffset.Now.ToUnixTimeSeconds();

@@ -20,7 +20,7 @@ namespace ALROREN.Tests
     {
         static readonly int LanePort = Port("DEVICES_LANE_PORT", 13700);
         static readonly int ControlPort = Port("DEVICES_CONTROL_PORT", 13701);
-        static readonly string CommandLog = Environment.GetEnvironmentVariable("DEVICES_COMMAND_LOG") ?? Path.Combine(Root(), ".run", "devices-commands.log");
+        internal static readonly string CommandLog = Environment.GetEnvironmentVariable("DEVICES_COMMAND_LOG") ?? Path.Combine(Root(), ".run", "devices-commands.log");
 
         public GateHandlerTests()
         {

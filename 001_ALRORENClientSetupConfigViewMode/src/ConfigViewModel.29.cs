@@ -198,7 +198,7 @@ namespace ALROREN.Client.Setup.Config.ViewModels
                 {
                     // Any failure reading the system setting is swallowed, and the default minutes
                     // are kept.
-                    var factory = new PubFactory();
+                    var factory = new PubFactory(_sb.ConnectionString);
                     var sysInfoService = factory.GetService<ISysInfoSetService>();
                     var fmStr = sysInfoService.GetItemValue("Parking", "FreeLeaveMinute");
                     if (!string.IsNullOrEmpty(fmStr))

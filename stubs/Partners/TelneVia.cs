@@ -12,7 +12,7 @@ namespace PartnersStandIn
         {
             routes["/telnevia/CheckCarRule"] = CheckCarRule;
             routes["/telnevia/AddAfterPayOrder"] = AddAfterPayOrder;
-            routes["/telnevia/ProcParkingFee"] = body => Reply(Program.Json(body), "ProcParkingFee");
+            routes["/telnevia/ProcParkingFee"] = ProcParkingFee;
             routes["/telnevia/CancelParkingFee"] = body => Reply(Program.Json(body), "CancelParkingFee");
         }
 
@@ -35,6 +35,22 @@ namespace PartnersStandIn
                 return new JsonObject { ["code"] = 0, ["msg"] = "车辆未登记:" + carNo }.ToJsonString(Program.JsonOptions);
             return new JsonObject { ["code"] = 1, ["msg"] = "成功", ["orderNo"] = "AP" + DateTime.Now.ToString("yyyyMMddHHmmssfff") }
                 .ToJsonString(Program.JsonOptions);
+        }
+
+        /// <summary>Points pay the day and night fees asked, under a new glide number of the plaza.</summary>
+        private static string ProcParkingFee(string body)
+        {
+            var req = Program.Json(body);
+            var reply = JsonNode.Parse(Reply(req, "ProcParkingFee")).AsObject();
+            string now = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+            reply["glideNo"] = "TV" + now;
+            reply["payNo"] = "PN" + now;
+            reply["companyNo"] = Program.Text(req, "plazaId");
+            reply["inputStr"] = Program.Text(req, "cardId");
+            reply["orderTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            foreach (string name in new[] { "dayPaySum", "nightPaySum", "dayPayTime", "nightPayTime" })
+                reply[name] = Program.Text(req, name);
+            return reply.ToJsonString(Program.JsonOptions);
         }
 
         private static string Reply(JsonObject req, string method)

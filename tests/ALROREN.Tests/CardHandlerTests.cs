@@ -53,14 +53,14 @@ namespace ALROREN.Tests
         [Fact]
         public void MonthCardChargeExtendsTheCardAndSettlesItsOrder()
         {
-            MonthCard("M001", "苏M00001", "2030-01-15 23:59:59");
+            MonthCard("M001", "苏M00001", "2030-02-28 23:59:59");
             Db.Execute("insert into Pay_Order(OrderNo, Status, Amount, CardNo) values ('MO1', 0, 600, 'M001')");
 
             var res = Service.Post("park/mcard/charge", new { credential = "苏M00001", credentialtype = 1, number = 2, paytype = 2, orderNo = "MO1" });
 
             Assert.True((bool)res["status"], (string)res["message"]);
             Assert.Equal("600.00", (string)res["data"]["receivable"]);
-            Assert.Equal(new DateTime(2030, 3, 15, 23, 59, 59), Db.Single<DateTime>("select ExpiryDate from Park_CardInfo where CardNo = 'M001'"));
+            Assert.Equal(new DateTime(2030, 4, 30, 23, 59, 59), Db.Single<DateTime>("select ExpiryDate from Park_CardInfo where CardNo = 'M001'"));
             Assert.Equal(1, Db.Single<int>("select Status from Pay_Order where OrderNo = 'MO1'"));
         }
 

@@ -35,6 +35,9 @@ namespace ALROREN.Tests
             Assert.Equal(3, Db.Single<int>("select count(1) from Center_Sample"));
             Assert.Equal("甲", Db.Single<string>("select Name from Center_Sample where Id=1 and BranchNo='B1'"));
             Assert.Equal("丁", Db.Single<string>("select Name from Center_Sample where Id=1 and BranchNo='B2'"));
+            // IU updates the branch's row by its keys, and inserts the row that is not there yet
+            Post("center/data/receive", "B1", new { meta = new { type = "1", tb = "Center_Sample", keys = "Id", method = "IU" }, data = new[] { new { Id = 1, Name = "戊" }, new { Id = 4, Name = "己" } } });
+            Assert.Equal("戊|丁|己", Db.Single<string>("select concat((select Name from Center_Sample where Id=1 and BranchNo='B1'), '|', (select Name from Center_Sample where Id=1 and BranchNo='B2'), '|', (select Name from Center_Sample where Id=4 and BranchNo='B1'))"));
 
             var reply = Post("center/data/receive", "B1", new { meta = new { type = "1", tb = "Center_Sample", keys = "Id" }, data = new[] { new { Id = 3 } } });
             Assert.Equal("req.data.meta is illegal", (string)reply["message"]);

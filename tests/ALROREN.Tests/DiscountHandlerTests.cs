@@ -123,9 +123,13 @@ namespace ALROREN.Tests
         [Fact]
         public void CouponIssueWritesTheCouponsOfTheMerchantsDiscount()
         {
+            Db.Execute("delete from Park_PrintBarcodeDiscount");
             var res = Service.Post("park/coupon/issue", new { businessID = 1, discountID = 1, issueNum = 3, header = "欢迎", expireDate = "2049-01-01 00:00:00" });
             Assert.True((bool)res["status"], (string)res["message"]);
             Assert.Equal(3, Db.Single<int>("select count(*) from Coupon where BusinessID = 1 and CouponType = 1 and CouponNumber <> 'C001'"));
+            // the day's serial goes on from the first batch
+            Service.Post("park/coupon/issue", new { businessID = 1, discountID = 1, issueNum = 2, expireDate = "2049-01-01 00:00:00" });
+            Assert.Equal(5, Db.Single<int>("select max(EveryDayMaxNo) from Park_PrintBarcodeDiscount"));
 
             Assert.Equal("无效的发行数量", Message("park/coupon/issue", new { businessID = 1, discountID = 1, issueNum = 0 }));
         }

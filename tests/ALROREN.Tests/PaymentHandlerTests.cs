@@ -74,7 +74,7 @@ namespace ALROREN.Tests
         }
 
         [Fact]
-        public void ChargeCancelCancelsTheOrderAndDropsItsCoupons()
+        public void ChargeCancelCancelsTheOrderAndKeepsTheCarsCoupons()
         {
             var calc = Calc();
             Db.Execute("insert into Park_TollData(CardID, CardNo, CardInID, BusinessID, DiscountID, TollDateTime) values ('" + Plate + "', '" + Plate + "', 501, 1, 1, now())");
@@ -83,7 +83,8 @@ namespace ALROREN.Tests
             Assert.True((bool)res["status"], (string)res["message"]);
             Assert.Equal((int)OrderStatus.Cancelled, OrderStatusOf(calc.OrderNo));
             Assert.Equal(0, Db.Single<int>("select count(*) from Park_WaitPost where OrderNo = '" + calc.OrderNo + "'"));
-            Assert.Equal(0, Db.Single<int>("select count(*) from Park_TollData where CardID = '" + Plate + "'"));
+            // KeepTollData (App.config) keeps the coupons given to the car for its next calculation.
+            Assert.Equal(1, Db.Single<int>("select count(*) from Park_TollData where CardID = '" + Plate + "'"));
 
             // Cancelling again: the entry is found through its pending charge, which is gone.
             var again = Service.Post("park/charge/cancel", new { credential = Plate, credentialtype = 1, orderno = calc.OrderNo });

@@ -147,6 +147,25 @@ namespace ALROREN.Tests
         }
 
         [Fact]
+        public void BookingCreateAddsAnOrderForANewPlateOnly()
+        {
+            Db.Execute("delete from Park_BookingOrder where Credential like '粤K%'", "delete from Park_InData where LicensePlate = '粤K2'",
+                "delete from Park_CardInfo where CardNo = 'BK3'", "delete from Park_CarInfo where CardNo = 'BK3'",
+                "insert into Park_InData(CardInID, CardNo, LicensePlate, InDateTime, AreaID) values (701, '粤K2', '粤K2', '2024-05-01 08:00:00', 1)",
+                "insert into Park_CardInfo(CardNo, ParkCardTypeID, ExpiryDate) values ('BK3', 26, '2099-01-01')",
+                "insert into Park_CarInfo(CardNo, LicensePlateNo) values ('BK3', '粤K3')");
+
+            var res = Service.Post("park/booking/create", new { licenseplate = "粤K1", starttime = "2030-05-01 08:00:00", endtime = "2030-05-01 18:00:00" });
+            Assert.Equal("1|2030-05-01 08:00:00.000|2030-05-01 18:00:00.000", Db.Single<string>("select concat(Status, '|', StartTime, '|', EndTime) from Park_BookingOrder where OrderNo = '" + res["data"] + "'"));
+
+            var again = new { licenseplate = "粤K1", starttime = "2030-05-01 09:00:00", endtime = "2030-05-01 18:00:00" };
+            AssertError(Service.Post("park/booking/create", again), "该车辆已存在未使用的预约");
+            AssertError(Service.Post("park/booking/create", new { licenseplate = "粤K2", starttime = "2030-05-01 08:00:00", endtime = "2030-05-01 18:00:00" }), "该车辆已在场内");
+            AssertError(Service.Post("park/booking/create", new { licenseplate = "粤K3", starttime = "2030-05-01 08:00:00", endtime = "2030-05-01 18:00:00" }), "该车辆为月租车，无需预约");
+            AssertError(Service.Post("park/booking/create", new { licenseplate = "", starttime = "2030-05-01 08:00:00", endtime = "2030-05-01 18:00:00" }), "车牌号码为空");
+        }
+
+        [Fact]
         public void InInfoListsTheCarsInThePark()
         {
             Db.Execute("delete from Park_InData", "delete from Park_InDataDetail",

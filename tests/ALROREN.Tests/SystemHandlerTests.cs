@@ -56,6 +56,7 @@ namespace ALROREN.Tests
             Assert.Equal("", (string)list[1]["LogDirectory"]);
             Assert.Equal("Y", (string)list[2]["LogType"]);
             Assert.Equal(Environment.MachineName, (string)list[2]["WorkstationNo"]);
+            Assert.Equal(Path.Combine(AppContext.BaseDirectory, "log"), (string)list[2]["LogDirectory"]);
 
             Db.Execute("delete from Park_WorkStation");
             var none = Service.Post("pub/workstation/get", new { });

@@ -42,10 +42,12 @@ namespace ALROREN.Tests
             var all = Service.Post("park/cartype/query", new { });
             Assert.Equal(new[] { "小型车", "大型车" }, all["data"].Select(t => (string)t["carTypeName"]));
             Assert.Equal(30, (int)all["data"][1]["freeMin"]);
+            Assert.Equal("False|2", all["data"][1]["defaultCharge"] + "|" + all["data"][1]["eTCCarType"]);
 
             var one = Service.Post("park/cartype/query", new { carTypeID = 2 });
             Assert.Equal("大型车", (string)one["data"]["carTypeName"]);
             Assert.Null(one["data"]["freeMin"]);
+            Assert.Equal("False|2", one["data"]["defaultCharge"] + "|" + one["data"]["eTCCarType"]);
             Assert.Equal(30, (int)Service.Post("park/cartype/query", new { carTypeID = 2, isDetails = true })["data"]["freeMin"]);
             Assert.Equal("查询收费车型为空", (string)Service.Post("park/cartype/query", new { carTypeID = 9 })["message"]);
         }

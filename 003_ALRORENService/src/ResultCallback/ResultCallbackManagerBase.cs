@@ -4,7 +4,6 @@ using System.Linq;
 using ALROREN.Center.WSModel;
 using System.Collections.Concurrent;
 using tordenia.os.Util;
-using ALROREN.Center.WSModel.CallBack;
 using ALROREN.Service.ResultCallback;
 
 namespace ALROREN.Service.ResultCallback

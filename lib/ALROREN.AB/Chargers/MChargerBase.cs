@@ -49,7 +49,7 @@ namespace ALROREN.AB.Recharge.Chargers
             record.CardNo = Card.CardNo;
             record.ChargeTime = Db.GetNow();
             record.PreExpiry = preExpiry;
-            record.CurExpiry = preExpiry.AddMonths(months).AddDays(days);
+            record.CurExpiry = ALROREN.Center.Comm.DateUtil.AddNaturalMonths(preExpiry, months).AddDays(days);
 
             Db.Excute(SQL_INSERT_CHARGE, new SqlParameter("@CardNo", Card.CardNo), new SqlParameter("@ChargeType", chargeType),
                 new SqlParameter("@PayDateTime", record.ChargeTime), new SqlParameter("@PayMonth", months),

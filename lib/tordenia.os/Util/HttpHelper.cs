@@ -12,8 +12,8 @@ namespace tordenia.os.Util
         /// <summary>
         /// 以 POST 方式发送数据，返回响应
         /// </summary>
-        public static HttpWebResponse CreatePostHttpResponse(string url, string data, int timeout, string contentType,
-            string userAgent, CookieCollection cookies, WebHeaderCollection headers, Encoding requestEncoding)
+        public static HttpWebResponse CreatePostHttpResponse(string url, string data, int timeout, string contentType = null,
+            string userAgent = null, CookieCollection cookies = null, WebHeaderCollection headers = null, Encoding requestEncoding = null)
         {
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";

@@ -61,23 +61,24 @@ namespace ALROREN.Service.Handlers.Customs
 
             keys = string.Join(",", keys, _section.Center.BranchField);
 
-            foreach (JObject jObject in jArray)
-            {
-                jObject[_section.Center.BranchField] = branchNo;
-                var obj = JsonUtility.ConvertTo(jObject);
-                if (method == "I")
-                {
-                    ret.Append(sb.BuildInsertWhenNotExist(obj, keys, tbName));
-                }
-                else if (method == "IU" || method == "UI")
-                {
-                    ret.Append(sb.BuildInsertWhenNotExist(obj, keys, tbName));
-                }
-                ret.Append(";");
-            }
-
             using (var dbContext = new DbContext(Conn))
             {
+                foreach (JObject jObject in jArray)
+                {
+                    jObject[_section.Center.BranchField] = branchNo;
+                    var obj = JsonUtility.ConvertTo(jObject);
+                    if (method == "I")
+                    {
+                        ret.Append(sb.BuildInsertWhenNotExist(obj, keys, tbName));
+                    }
+                    else if (method == "IU" || method == "UI")
+                    {
+                        ret.Append(dbContext.BuildUpdateSql(obj, keys.Split(','), tbName)).Append(";");
+                        ret.Append(sb.BuildInsertWhenNotExist(obj, keys, tbName));
+                    }
+                    ret.Append(";");
+                }
+
                 dbContext.Query(ret.ToString());
             }
 

@@ -72,9 +72,7 @@ namespace ALROREN.Service.Handlers.Customs
               jCt["height"] = ctm.Height;//车型的高
               jCt["weight"] = ctm.Weight;//车型的宽
               jCt["defaultCharge"] = ctm.DefaultCharge;//车型的默认收费值
-              // This writes defaultCharge a second time, so the key ends up holding ETCCarType and
-              // the DefaultCharge value is not in the output.
-              jCt["defaultCharge"] = ctm.ETCCarType;//ETC车型
+              jCt["eTCCarType"] = ctm.ETCCarType;//ETC车型
               jCt["auoIdentify"] = ctm.AuoIdentify;//相同车型标识
               jCt["timeLtd"] = ctm.TimeLtd;//时间限制
               jCt["freeMin"] = ctm.FreeMin;//免费时长
@@ -108,7 +106,7 @@ namespace ALROREN.Service.Handlers.Customs
               jCt["height"] = ctm.Height;//车型的高
               jCt["weight"] = ctm.Weight;//车型的宽
               jCt["defaultCharge"] = ctm.DefaultCharge;//车型的默认收费值
-              jCt["defaultCharge"] = ctm.ETCCarType;//ETC车型
+              jCt["eTCCarType"] = ctm.ETCCarType;//ETC车型
               jCt["auoIdentify"] = ctm.AuoIdentify;//相同车型标识
               jCt["timeLtd"] = ctm.TimeLtd;//时间限制
               jCt["freeMin"] = ctm.FreeMin;//免费时长
@@ -122,9 +120,8 @@ namespace ALROREN.Service.Handlers.Customs
             {
               jCt["CarTypeID"] = ctm.CarTypeID;
               jCt["carTypeName"] = ctm.CarTypeName;
-              // The short form also fills defaultCharge from ETCCarType, which matches the key the
-              // detailed form ends up with.
-              jCt["defaultCharge"] = ctm.ETCCarType;
+              jCt["defaultCharge"] = ctm.DefaultCharge;
+              jCt["eTCCarType"] = ctm.ETCCarType;
             }
             res.Data = jCt;
             res.Status = true;

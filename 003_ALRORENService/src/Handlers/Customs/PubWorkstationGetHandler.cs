@@ -66,9 +66,8 @@ namespace ALROREN.Service.Handlers.Customs
                 // both come from Environment.MachineName.
                 sysItemSp["WorkstationName"] = sysItemSp["WorkstationNo"];
                 sysItemSp["WorkstationIP"] = HttpHelper.GetIPAddress();
-                // ApplicationBase ends with a directory separator, so appending "Log" gives the
-                // Log folder under the service's install directory without adding a separator.
-                sysItemSp["LogDirectory"] = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "Log";
+                // The service's own log folder: log/ under its current directory, where the log is written.
+                sysItemSp["LogDirectory"] = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "log");
                 sys.Add(sysItemSp);
 
                 resPacket.Data = sys;

@@ -51,11 +51,11 @@ namespace ALROREN.Center.Comm.Data
         }
 
         /// <summary>
-        /// 时间 (不含秒): 带引号的完整常量
+        /// 时间 (不含毫秒): 带引号的完整常量
         /// </summary>
         public static string GetValue4SqlServerNoSS(DateTime value)
         {
-            return "'" + value.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) + "'";
+            return "'" + value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
         }
     
 

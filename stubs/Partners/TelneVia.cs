@@ -13,7 +13,7 @@ namespace PartnersStandIn
             routes["/telnevia/CheckCarRule"] = CheckCarRule;
             routes["/telnevia/AddAfterPayOrder"] = AddAfterPayOrder;
             routes["/telnevia/ProcParkingFee"] = ProcParkingFee;
-            routes["/telnevia/CancelParkingFee"] = body => Reply(Program.Json(body), "CancelParkingFee");
+            routes["/telnevia/CancelParkingFee"] = body => Reply(Program.Json(body), "CancelParkingFee").ToJsonString(Program.JsonOptions);
         }
 
         /// <summary>A car may leave first and pay after when its plate is known to the platform: here every plate but
@@ -41,7 +41,7 @@ namespace PartnersStandIn
         private static string ProcParkingFee(string body)
         {
             var req = Program.Json(body);
-            var reply = JsonNode.Parse(Reply(req, "ProcParkingFee")).AsObject();
+            var reply = Reply(req, "ProcParkingFee");
             string now = DateTime.Now.ToString("yyyyMMddHHmmssfff");
             reply["glideNo"] = "TV" + now;
             reply["payNo"] = "PN" + now;
@@ -53,10 +53,9 @@ namespace PartnersStandIn
             return reply.ToJsonString(Program.JsonOptions);
         }
 
-        private static string Reply(JsonObject req, string method)
+        private static JsonObject Reply(JsonObject req, string method)
         {
-            return new JsonObject { ["shakeFlag"] = "1", ["resultMessage"] = method + " 成功", ["carNo"] = Program.Text(req, "carNo") }
-                .ToJsonString(Program.JsonOptions);
+            return new JsonObject { ["shakeFlag"] = "1", ["resultMessage"] = method + " 成功", ["carNo"] = Program.Text(req, "carNo") };
         }
     }
 }

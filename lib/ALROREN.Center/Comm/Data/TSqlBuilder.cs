@@ -55,7 +55,7 @@ namespace ALROREN.Center.Comm.Data
         /// </summary>
         public static string GetValue4SqlServerNoSS(DateTime value)
         {
-            return "'" + value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
+            return GetValue4SqlServer(value);
         }
     
 

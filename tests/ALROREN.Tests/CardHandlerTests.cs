@@ -135,18 +135,22 @@ namespace ALROREN.Tests
         }
 
         [Fact]
-        public void StoredValueCardChargeRefusesAMonthCardAndAPaidOrder()
+        public void StoredValueCardChargeSettlesItsOrderOnceAndRefusesAMonthCard()
         {
             MonthCard("M001", "苏M00001", "2030-01-15 23:59:59");
             StoredCard("V001", "苏V00001");
-            Db.Execute("insert into Pay_Order(OrderNo, Status, Amount, CardNo) values ('SO1', 1, 50, 'V001')");
+            Db.Execute("insert into Pay_Order(OrderNo, Status, Aeceivable, Amount, CardNo) values ('SO1', 0, 50, 50, 'V001')");
 
             var month = Service.Post("park/scard/charge", new { credential = "苏M00001", credentialtype = 1, payamount = 50 });
-            var paid = Service.Post("park/scard/charge", new { credential = "苏V00001", credentialtype = 1, payamount = 50, orderNo = "SO1" });
+            var first = Service.Post("park/scard/charge", new { credential = "苏V00001", credentialtype = 1, payamount = 50, orderNo = "SO1" });
+            var again = Service.Post("park/scard/charge", new { credential = "苏V00001", credentialtype = 1, payamount = 50, orderNo = "SO1" });
 
             Assert.False((bool)month["status"]);
-            Assert.Equal("订单已支付", (string)paid["message"]);
-            Assert.Equal(0, Db.Single<int>("select count(*) from Park_Recharge"));
+            Assert.True((bool)first["status"], (string)first["message"]);
+            Assert.Equal(1, Db.Single<int>("select Status from Pay_Order where OrderNo = 'SO1'"));
+            Assert.Equal("订单已支付", (string)again["message"]);
+            Assert.Equal(1, Db.Single<int>("select count(*) from Park_Recharge"));
+            Assert.Equal(50m, Db.Single<decimal>("select Balance from Park_RechargeBalance where CardNo = 'V001'"));
         }
 
         [Fact]
@@ -176,6 +180,11 @@ namespace ALROREN.Tests
             Assert.Equal("M001", (string)card["CardNo"]);
             Assert.Equal("一号楼", (string)card["GroupName"]);
             Assert.Equal("1", (string)card["UsedBerthNum"]);
+
+            var added = Service.Post("pub/card/add", new { NumNo = "苏A12345", Park = new { FuncType = "26", TariffID = "1", StartDate = "2030-01-01", ExpiryDate = "2030-06-30" } });
+            Assert.True((bool)added["status"], (string)added["message"]);
+            var ungrouped = (JObject)((JArray)Service.Post("park/cards/get", new { licensePlate = "苏A12345", includeBerthState = "true" })["data"]).Single();
+            Assert.Null(ungrouped["UsedBerthNum"]);
         }
 
         [Fact]
@@ -339,6 +348,15 @@ namespace ALROREN.Tests
             Assert.Equal("苏M00009", Db.Single<string>("select CardID from Pub_CardInfo where CardNo = 'M001'"));
             Assert.Equal("苏M00009", Db.Single<string>("select NumNo from Pub_CardInfo where CardNo = 'M001'"));
             Assert.Equal("苏M00009", Db.Single<string>("select LicensePlateNo from Park_CarInfo where CardNo = 'M001'"));
+
+            // A car row without a plate card: one with no card at all, and an IC card's car onto a plate that has a car row.
+            Db.Execute("insert into Pub_CardInfo(CardNo, CardID, NumNo, CardMaterial, CardStatus) values ('I001', 'IC01', 'IC01', 1, 3)",
+                "insert into Park_CarInfo(CardNo, LicensePlateNo) values (NULL, '苏L00001'), ('I001', '苏L00002'), (NULL, '苏L00009')");
+            Assert.True((bool)Service.Post("park/lp/change", new { old = "苏L00001", @new = "苏L00008" })["status"]);
+            Assert.True((bool)Service.Post("park/lp/change", new { old = "苏L00002", @new = "苏L00009" })["status"]);
+            Assert.Equal(1L, Db.Single<long>("select count(*) from Park_CarInfo where LicensePlateNo = '苏L00008' and CardNo is null"));
+            Assert.Equal("I001", Db.Single<string>("select CardNo from Park_CarInfo where LicensePlateNo = '苏L00009'"));
+            Assert.Equal(0L, Db.Single<long>("select count(*) from Park_CarInfo where LicensePlateNo in ('苏L00001', '苏L00002')"));
         }
 
         [Fact]

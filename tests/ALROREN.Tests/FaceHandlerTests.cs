@@ -85,6 +85,8 @@ namespace ALROREN.Tests
             var rows = (JArray)page["data"];
             Assert.Single(rows);
             Assert.Equal("FG2", (string)rows[0]["UUID"]);
+            Assert.Equal(1, (int)page["rowIndex"]);
+            Assert.Equal(2, (int)page["total"]);
 
             Assert.Equal("FG3", (string)Service.Post("face/enroll/get", new { userNo = "7303" })["data"].Single()["UUID"]);
             AssertError(Service.Post("face/enroll/get", new { userNo = "7303" }, new { rowindex = "x", pagesize = 1 }), 500, "开始行索引无效:x");

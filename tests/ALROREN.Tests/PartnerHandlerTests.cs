@@ -254,6 +254,7 @@ namespace ALROREN.Tests
         {
             var res = Service.Post("eltaro/parking/enter", new { carPlate = "粤B10005", inTime = "2024-01-01 08:00:00", orderId = "E1", laneId = "2", ID = "7" });
             Assert.Equal(200, (int)res["code"]);
+            Assert.True((bool)res["status"]);
             Assert.Equal(0, (int)res["data"]["code"]);
 
             var sent = EltaroSent("/EltaRo/client/enterParking");
@@ -469,28 +470,41 @@ namespace ALROREN.Tests
         // ---------- Zaltavo ----------
 
         [Fact]
-        public void ZaltavoLockCarAnswersByLockStatus()
+        public void ZaltavoLockCarLocksAndUnlocksThePlate()
         {
+            Db.Execute("delete from Park_LockCar");
             var locked = Service.Post("zaltavo/car/lock", new { smallarea_number = "A", plate_number = "粤B10006", lock_status = 1 });
             Assert.Equal(1, (int)locked["status"]);
             Assert.Equal("锁车成功", (string)locked["msg"]);
+            Assert.Equal(1, Db.Single<int>("select Status from Park_LockCar where LicensePlate = '粤B10006'"));
             Assert.Equal("解锁成功", (string)Service.Post("zaltavo/car/lock", new { smallarea_number = "A", plate_number = "粤B10006", lock_status = 2 })["msg"]);
+            Assert.Equal(1L, Db.Single<long>("select count(*) from Park_LockCar where LicensePlate = '粤B10006' and Status = 2 and UnlockDate is not null"));
             var other = Service.Post("zaltavo/car/lock", new { smallarea_number = "A", plate_number = "粤B10006", lock_status = 3 });
             Assert.Equal(0, (int)other["status"]);
+            Assert.Equal(1L, Db.Single<long>("select count(*) from Park_LockCar"));
         }
 
         [Fact]
-        public void ZaltavoCarInfoAndRateInfoAnswerTheirSampleData()
+        public void ZaltavoCarInfoAndRateInfoAnswerTheMonthCardOfThePlate()
         {
+            MonthCard("M1", "粤B10019", 3);
+            Db.Execute("delete from Park_LockCar", "insert into Park_MonthlyCharge(CardNo, PreExpiry, PayDateTime) values ('M1', '2029-12-31 23:59:59', '2029-12-20 10:00:00')");
+            Service.Post("zaltavo/car/lock", new { smallarea_number = "A", plate_number = "粤B10019", lock_status = 1 });
+
             var info = Service.Post("zaltavo/carinfo/get", new { smallarea_number = "A", plate_number = "粤B10019", parking_place = "P1", identify_type = "1" });
             Assert.Equal(1, (int)info["status"]);
-            Assert.Equal(2, (int)info["data"]["lock_status"]);
-            Assert.Equal(1497252589L, (long)info["data"]["begin_time"]);
+            Assert.Equal(1, (int)info["data"]["lock_status"]);
+            Assert.Equal(new DateTimeOffset(new DateTime(2029, 12, 31, 23, 59, 59, DateTimeKind.Local)).ToUnixTimeSeconds(), (long)info["data"]["begin_time"]);
+            Assert.Equal(new DateTimeOffset(new DateTime(2030, 1, 31, 23, 59, 59, DateTimeKind.Local)).ToUnixTimeSeconds(), (long)info["data"]["end_time"]);
 
             var rate = Service.Post("zaltavo/carrateinfo/get", new { smallarea_number = "A", plate_number = "粤B10019", parking_place = "P1", identify_type = 1 });
             Assert.Equal("成功", (string)rate["msg"]);
-            Assert.Equal(150, (int)rate["data"]["currency_amount"]);
+            Assert.Equal(300m, (decimal)rate["data"]["currency_amount"]);
             Assert.Equal("M", (string)rate["data"]["duration_unit"]);
+
+            var none = Service.Post("zaltavo/carinfo/get", new { smallarea_number = "A", plate_number = "粤B19999", parking_place = "P1", identify_type = "1" });
+            Assert.Equal(0, (int)none["status"]);
+            Assert.Equal("找不到车牌", (string)none["msg"]);
         }
 
         // ---------- Welvavel (guidance screens and parking lights) ----------

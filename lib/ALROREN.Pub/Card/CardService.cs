@@ -198,7 +198,7 @@ namespace ALROREN.Pub.Card
         {
             return new[]
             {
-                P("@CardNo", park.CardNo), P("@ParkCardTypeID", park.ParkCardTypeID), P("@CardGroupType", park.CardGroupTypeID), P("@UserGroupID", park.GroupID),
+                P("@CardNo", park.CardNo), P("@ParkCardTypeID", park.ParkCardTypeID), P("@CardGroupType", park.CardGroupTypeID), P("@UserGroupID", park.GroupID > 0 ? (object)park.GroupID : null),
                 P("@MonthTariff", park.MonthTariffID), P("@StoredLtdCarTypeID", park.StoredLtdCarTypeID), P("@TimeLtdCarTypeID", park.TimeLtdCarTypeID),
                 P("@DiscountSetID", park.DiscountSetID), P("@AllGrant", park.AllGrant == true), P("@GrantID", park.GrantID), P("@ParkingArea", park.ParkingArea),
                 P("@RelateCardID", park.RelateCardID), P("@RelateCardNo", park.RelateCardNo), P("@IssueDate", park.IssueDate), P("@StartDate", park.StartDate),

@@ -65,7 +65,7 @@ namespace ALROREN.Service.Handlers.Customs
                     post = JObject.Parse(retData.ToString());
                     reData.Data = post;
                     reData.Code = 200;
-                    reData.Status = false;
+                    reData.Status = true;
                 }
                 else //测试环境
                 {
@@ -85,7 +85,7 @@ namespace ALROREN.Service.Handlers.Customs
                     post = JObject.Parse(retData.ToString());
                     reData.Data = post;
                     reData.Code = 200;
-                    reData.Status = false;
+                    reData.Status = true;
                 }
             }
             catch (Exception ex)

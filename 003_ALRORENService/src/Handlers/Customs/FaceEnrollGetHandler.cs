@@ -97,6 +97,11 @@ namespace ALROREN.Service.Handlers.Customs
             {
                 var result = faceService.GetFaceEnrollList(sql);
                 json.Data = ConvertTo(result,reqBase.QueryFormat);
+                if (reqBase.QueryFormat != null && reqBase.QueryFormat["total"] != null)
+                {
+                    json.RowIndex = int.Parse(reqBase.QueryFormat["rowindex"].ToString());
+                    json.Total = int.Parse(reqBase.QueryFormat["total"].ToString());
+                }
                 json.Status = true;
                 json.Code = 200;
             }

@@ -97,17 +97,17 @@ namespace ALROREN.Service.Handlers.Customs
 
                     if (string.IsNullOrEmpty(newCar.CardNo))//新车档案没有绑定卡片
                     {
-                        carService.UpdateCardNoByLicensePlate(newCar.LicensePlate, oldCard.CardNo);
+                        carService.UpdateCardNoByLicensePlate(newCar.LicensePlate, oldCard != null ? oldCard.CardNo : oldCar.CardNo);
                     }
                     else
                     {
-                        carService.UpdateCardNo(newCar.CardNo, oldCard.CardNo);
+                        carService.UpdateCardNo(newCar.CardNo, oldCard != null ? oldCard.CardNo : oldCar.CardNo);
                     }
 
                 }
                 else if (oldCar != null)//新车无档案，则更换档案上的车牌
                 {
-                    if (string.IsNullOrEmpty(oldCar.CardNo))
+                    if (string.IsNullOrEmpty(oldCar.CardNo) && oldCard != null)
                     {
                         carService.ChangeCar(old, newl, oldCard.CardNo);
                     }

@@ -51,10 +51,11 @@ namespace ALROREN.Service.Handlers.Customs
             {
                 using (ParkFactory pfactory = new ParkFactory(Conn))
                 {
+                    Center.WSModel.OrderModel order = null;
                     if (!string.IsNullOrEmpty(param.OrderNo))
                     {
                         IOrderService iorder = pfactory.GetService<IOrderService>();
-                        var order = iorder.GetOrder(param.OrderNo);
+                        order = iorder.GetOrder(param.OrderNo);
                         if (order == null)
                         {
                             throw new Exception("订单不存在");
@@ -70,6 +71,10 @@ namespace ALROREN.Service.Handlers.Customs
                     }
                     SCardCharge.ICharger charger = pfactory.CreateSCardCharger();
                     result = charger.Charge(param);
+                    if (order != null && result != null && result.Success)
+                    {
+                        pfactory.GetService<IOrderService>().SubmitOrder(param.PayType, param.OrderNo, (double)order.Receivable, (double)order.Amount);
+                    }
                 }
                 if (result == null) throw new Exception("充值失败");
                 if (!result.Success) throw new Exception(result.Message);

@@ -14,8 +14,7 @@ using TordeNia.Common;
 namespace ALROREN.Service.Handlers.Customs
 {
     /// <summary>
-    /// Fills the request fields from the input but answers with fixed lock data; infoResult and
-    /// para are never used.
+    /// Answers the monthly card of the plate: its lock status and the period last paid for.
     /// </summary>
     public class ZaltavoGetCarInfoHandler : HandlerBase
     {
@@ -55,12 +54,13 @@ namespace ALROREN.Service.Handlers.Customs
                 resPacket.Status = 1;
                 resPacket.Msg = "成功";
 
+                infoResult = new ParkFactory(Conn).CreateMCardCharger().GetCardInfo(para);
+                if (!infoResult.Success) throw new Exception(infoResult.Message);
 
                 Newtonsoft.Json.Linq.JObject o = new Newtonsoft.Json.Linq.JObject();
-                o["lock_status"] = 2;
-                // These are fixed timestamps; begin_time is later than end_time.
-                o["begin_time"] = 1497252589;
-                o["end_time"] = 1494660589;
+                o["lock_status"] = infoResult.LockStatus == "1" ? 1 : 2;
+                o["begin_time"] = DateUtil.GetTimestampFromUtc(infoResult.PreExpiry);
+                o["end_time"] = DateUtil.GetTimestampFromUtc(infoResult.ExpiryDate);
                 resPacket.Data = o;
             }
             catch (Exception e)

@@ -46,8 +46,10 @@ namespace ALROREN.Service.Handlers.Customs
             {
                 resRet.Status = 1;
                 resRet.Msg = "成功";
+                canShu = new ParkFactory(Conn).CreateMCardCharger().GetCardInfo(chargeParam);
+                if (!canShu.Success) throw new Exception(canShu.Message);
                 var d = new JObject();
-                d["currency_amount"] = 150;
+                d["currency_amount"] = canShu.MonthlyRent;
                 d["car_status"] = "A";
                 d["duration_unit"] = "M";
 

@@ -5,6 +5,8 @@ using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json.Linq;
 using ALROREN.Park.Car;
 using ALROREN.Park;
+using System.Data.SqlClient;
+using TordeNia.Common.Data;
 
 
 namespace ALROREN.Service.Handlers.Customs
@@ -36,11 +38,13 @@ namespace ALROREN.Service.Handlers.Customs
             {
                 if(req2.Data["lock_status"].ToString()=="1")
                 {
+                    new DbContext(Conn).Excute("insert into Park_LockCar(LicensePlate,LockDate,Status) values (@LicensePlate,GETDATE(),1)", new SqlParameter("@LicensePlate", req2.PlateNo));
                     json.Status = 1;
                     json.Msg = "锁车成功";
                 }
                 else if (req2.Data["lock_status"].ToString() == "2")
                 {
+                    new DbContext(Conn).Excute("update Park_LockCar set Status=2,UnlockDate=GETDATE() where LicensePlate=@LicensePlate and Status=1", new SqlParameter("@LicensePlate", req2.PlateNo));
                     json.Status = 1;
                     json.Msg = "解锁成功";
                 }

@@ -69,7 +69,8 @@ namespace ALROREN.Client.Setup.Config.ViewModels
                 // Writes {interval:N} with an unquoted key, which JObject.Parse still accepts. It
                 // replaces the whole args value, so any other key stored there is dropped. An
                 // empty entry falls back to 5000, so clearing the box stores {interval:5000}.
-                row.Attribute("args").Value = "{" + string.Format("interval:{0}", string.IsNullOrEmpty(value) ? "5000" : value) + "}";
+                int num;
+                row.Attribute("args").Value = "{" + string.Format("interval:{0}", int.TryParse(value, out num) ? num.ToString() : "5000") + "}";
                 OnPropertyChanged("CatMCardChargeUploadInterval");
             }
         }
@@ -125,7 +126,8 @@ namespace ALROREN.Client.Setup.Config.ViewModels
 
                 // Same rewrite as the card-payment job, but the fallback for an empty entry is
                 // 500. This replaces every other key in args.
-                row.Attribute("args").Value = "{" + string.Format("interval:{0}", string.IsNullOrEmpty(value) ? "500" : value) + "}";
+                int num;
+                row.Attribute("args").Value = "{" + string.Format("interval:{0}", int.TryParse(value, out num) ? num.ToString() : "500") + "}";
                 OnPropertyChanged("StrangerFaceSyncJobInterval");
             }
         }
@@ -181,7 +183,8 @@ namespace ALROREN.Client.Setup.Config.ViewModels
 
                 // The fallback for an empty entry here is 300. The whole args string is replaced
                 // with only the interval key.
-                row.Attribute("args").Value = "{" + string.Format("interval:{0}", string.IsNullOrEmpty(value) ? "300" : value) + "}";
+                int num;
+                row.Attribute("args").Value = "{" + string.Format("interval:{0}", int.TryParse(value, out num) ? num.ToString() : "300") + "}";
                 OnPropertyChanged("OtherUserFaceSyncJobInterval");
             }
         }

@@ -173,9 +173,9 @@ namespace ALROREN.Park.AbnormalData
             // The language id comes from the global Config.LangID, not from a parameter.
             sql.AppendFormat(GetQuerySQL(tordenia.os.Util.Config.LangID, 0));
 
-            // The window ends at the database clock, getdate(), but starts from the local clock.
-            // For example, seconds = 30 gives a window from local now minus 30 s to server now.
-            sql.AppendFormat(" WHERE a.OccurDateTime between '{0}' and getdate() and a.AbnormalType = b.ItemID and b.ItemName='手工开闸' and c.address =a.ControlAddr", DateTime.Now.AddSeconds(-1 * seconds).ToString());
+            // Both ends of the window come from the database clock; for example, seconds = 30
+            // gives a window from getdate() minus 30 s to getdate().
+            sql.AppendFormat(" WHERE a.OccurDateTime between dateadd(second, {0}, getdate()) and getdate() and exists (select 1 from Sys_TypeList b where b.SysType = 'AbnormalType' and a.AbnormalType = b.ItemID and b.ItemName='手工开闸') and c.address =a.ControlAddr", -seconds);
 
             DataTable table = Db.QueryTable(sql.ToString());
 
@@ -198,9 +198,9 @@ namespace ALROREN.Park.AbnormalData
         {
             StringBuilder sql = new StringBuilder(GetQuerySQL(tordenia.os.Util.Config.LangID, dataCount));
 
-            // Covers the last 24 hours from the local clock. dataCount caps the rows, and 0
+            // Covers the last 24 hours of the database clock. dataCount caps the rows, and 0
             // returns them all.
-            sql.AppendFormat(" WHERE a.OccurDateTime between '{0}' and getdate() and a.AbnormalType = b.ItemID and b.ItemID in(1,2,3,4,16) and c.address =a.ControlAddr ", DateTime.Now.AddDays(-1));
+            sql.AppendFormat(" WHERE a.OccurDateTime between dateadd(day, -1, getdate()) and getdate() and exists (select 1 from Sys_TypeList b where b.SysType = 'AbnormalType' and a.AbnormalType = b.ItemID and b.ItemID in(1,2,3,4,16)) and c.address =a.ControlAddr ");
 
             // Ascending order means that when a TOP cap applies it keeps the oldest events in the
             // window.

@@ -357,7 +357,7 @@ namespace ALROREN.Park.BLL
                 Entity.Pay_Order payOrder = Pay_Order.Instance().Get(OrderNo);
 
                 //2、计算停车费
-                ExecCalcParkingCharge(ref calcParkingCharge, ParkInData.CardID, ParkInData.CardMaterial, ParkInData.InTime1, payOrder.InDate, WSNo, CtrlAddr, OperID);
+                ExecCalcParkingCharge(ref calcParkingCharge, ParkInData.CardID, ParkInData.CardMaterial, ParkInData.InTime1, dt, WSNo, CtrlAddr, OperID);
                 calcParkingCharge.LicensePlate =ParkInData.LicensePlate;
                 calcParkingCharge.CardNo = ParkInData.CardNo;
                 calcParkingCharge.NumNo = ParkInData.NumNo;
@@ -376,7 +376,7 @@ namespace ALROREN.Park.BLL
                 {
                     //修改订单
                     calcParkingCharge.OrderNo = OrderNo;
-                    payOrder.OutDate = payOrder.InDate;
+                    payOrder.OutDate = dt;
                     payOrder.ChargeSeqNo = calcParkingCharge.ChargeSeqNo;
                     payOrder.CardID = ParkInData.CardID;
                     payOrder.CardMaterial = ParkInData.CardMaterial;

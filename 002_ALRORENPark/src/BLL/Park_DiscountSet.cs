@@ -101,7 +101,7 @@ namespace ALROREN.Park.BLL
                 }
 
                 //新增缴费记录
-                if (OrderModel != null && OrderModel.CardInId > 0)
+                if (TollInfo.Result == 0 && OrderModel != null && OrderModel.CardInId > 0)
                 {
                     Entity.Park_InData InData = new Entity.Park_InData();
                     Calc_ParkingCharge.Instance().GetCardID(OrderModel.BarCode, OrderModel.VoucherType, ref InData);
@@ -111,7 +111,8 @@ namespace ALROREN.Park.BLL
             }
             catch (Exception)
             {
-
+                TollInfo.Result = 4;
+                TollInfo.Money = 0;
             }
 
             TollInfo.Msg = Park_ShoppingBill.Instance().GetResultMsg(TollInfo.Result);

@@ -58,9 +58,9 @@ namespace ALROREN.Park.BLL
                 item.DiscountID = discountID;
                 // Every record written through this overload gets record type 1.
                 item.RecordType = 1;
-                // A null inTime1 converts to DateTime.MinValue; otherwise the toll time is the
+                // A null inTime1 uses the current time; otherwise the toll time is the
                 // entry time plus 10 seconds, e.g. 08:00:00 becomes 08:00:10.
-                item.TollDateTime = Convert.ToDateTime(inTime1).AddSeconds(10);
+                item.TollDateTime = inTime1.HasValue ? inTime1.Value.AddSeconds(10) : DateTime.Now;
                 item.TollDevID = d.TollDevID;
                 item.BarCode = barCode;
 

@@ -862,9 +862,18 @@ order by InDate desc", TSqlBuilder.GetValue4SqlServer(parkLotNo), updateDate.ToS
 
 
             // Runs the INSERT built in the try block, or the fallback INSERT from the catch block
-            // when a lookup threw. A failure here exits before Commit, so the transaction opened
-            // above is left open for the caller's DbContext to deal with.
-            bool ret= (Db.Excute(result) > 0);
+            // when a lookup threw. A failure here rolls back the transaction opened above and
+            // rethrows.
+            bool ret;
+            try
+            {
+                ret = (Db.Excute(result) > 0);
+            }
+            catch
+            {
+                Db.Rollback();
+                throw;
+            }
 
             Db.Commit();
 

@@ -35,7 +35,11 @@ namespace ALROREN.Park.Car
                 ,(select Count(CardinOutId) from vw_Park_InOutData
 		                    where LeaveDateTime>='{0}'
 			                and LeaveDateTime<='{1}'
-                ) as OutNum"
+                ) as OutNum
+                ,(select Count(CardinOutId) from vw_Park_InOutData
+		                    where InDateTime>='{0}'
+			                and InDateTime<='{1}'
+                ) as InOutNum"
                 , DateUtil.Format(startTime)
                 , DateUtil.Format(endTime)
                 );
@@ -49,9 +53,10 @@ namespace ALROREN.Park.Car
                 }
                 if (!DBNull.Value.Equals(dt.Rows[0]["InNum"]))
                 {
-                    // InNum adds the departed vehicles, so it counts all entries in the period;
-                    // example: 40 still inside and 25 departed gives 65.
-                    model.InNum = Convert.ToInt32(dt.Rows[0]["InNum"]) + model.OutNum;
+                    // InNum adds the departed vehicles that entered in the period, so it counts all entries in the period;
+                    // example: 40 still inside and 25 entered and departed gives 65.
+                    model.InNum = Convert.ToInt32(dt.Rows[0]["InNum"])
+                        + (DBNull.Value.Equals(dt.Rows[0]["InOutNum"]) ? 0 : Convert.ToInt32(dt.Rows[0]["InOutNum"]));
                 }
             }
             return model;

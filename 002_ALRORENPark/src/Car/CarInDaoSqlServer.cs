@@ -707,7 +707,7 @@ namespace ALROREN.Park.Car
                     model.TempNumber += info.TempNumber;
                     model.ReservUse += info.ReservUse;
                     model.UseLotNow += info.UseLotNow;
-                    model.Used = info.Used;
+                    model.Used += info.Used;
                 }
             }
             return model;

@@ -153,8 +153,8 @@ namespace ALROREN.Park.Car
         /// </summary> 
         private const string SQL_GET_CAR_OUT_DETAIL_HISTORY =
             @"
-        select * from (
-            SELECT {1} a.AutoID,a.CardInOutId,isnull(a.Park_InDataDetailID,a.CardInOutId) AS CardInID,a.ChargeSeqNo,a.InDateTime,a.InControlAddr
+        select {1} * from (
+            SELECT a.AutoID,a.CardInOutId,isnull(a.Park_InDataDetailID,a.CardInOutId) AS CardInID,a.ChargeSeqNo,a.InDateTime,a.InControlAddr
                   ,a.Photo_In,a.InCanvas_In,a.InLicensePlate,a.Watch_In,a.InRemark
                   ,a.OutDateTime,a.OutControlAddr,a.Photo_Out,a.InCanvas_Out,a.OutLicensePlate
                   ,a.Watch_Out,a.OutRemark,a.OutRemarkID,a.Photo_Certificate,a.AreaID
@@ -178,7 +178,7 @@ namespace ALROREN.Park.Car
                   ,hasSend
               FROM Park_InOutDataDetail2 a WHERE 1=1 {2} 
             UNION ALL
-            SELECT {1} a.AutoID,a.CardInOutId,isnull(a.Park_InDataDetailID,a.CardInOutId) AS CardInID,a.ChargeSeqNo,a.InDateTime,a.InControlAddr
+            SELECT a.AutoID,a.CardInOutId,isnull(a.Park_InDataDetailID,a.CardInOutId) AS CardInID,a.ChargeSeqNo,a.InDateTime,a.InControlAddr
                   ,a.Photo_In,a.InCanvas_In,a.InLicensePlate,a.Watch_In,a.InRemark
                   ,a.OutDateTime,a.OutControlAddr,a.Photo_Out,a.InCanvas_Out,a.OutLicensePlate
                   ,a.Watch_Out,a.OutRemark,a.OutRemarkID,a.Photo_Certificate,a.AreaID

@@ -57,9 +57,10 @@ namespace ALROREN.Park.Charge
         protected override void BeforeCalc(CalcParameter p, IOContext context)
         {
             // Only barcode credentials carry a shopping receipt. For other credentials the method
-            // returns early and _hasCarShoppingBill keeps its value from the previous calculation.
+            // clears _hasCarShoppingBill and returns early.
             if (p.CredentialType != (int)Center.WSModel.CredentialType.Barcode)
             {
+                _hasCarShoppingBill = false;
                 return;
             }
             // Reset per barcode calculation, so a receipt found on an earlier run does not carry

@@ -22,8 +22,8 @@ namespace ALROREN.Park.Charge
         /// </summary>
         private static bool _threadExit = false;
         /// <summary>
-        /// Shared by the intake thread and the batching thread with no lock, so adds and the
-        /// copy-then-clear cycle can interleave.
+        /// Shared by the intake thread and the batching thread; adds and the copy-then-clear
+        /// cycle lock the list itself.
         /// </summary>
         private static List<OrderModel> _waitList = new List<OrderModel>();
         private static DateTime _beginTime = DateTime.Now;
@@ -73,7 +73,10 @@ namespace ALROREN.Park.Charge
         }
         private void HandleOrder(OrderModel order)
         {
-            _waitList.Add(order);
+            lock (_waitList)
+            {
+                _waitList.Add(order);
+            }
             // Starts the batching thread on the first order, and again if the earlier one has
             // stopped.
             if (!_threadExit || !_theadWx.IsAlive)
@@ -99,8 +102,12 @@ namespace ALROREN.Park.Charge
                 {
                     // Copies the waiting orders before clearing so the poller owns its own list
                     // while new orders keep arriving.
-                    List<OrderModel> waitList = _waitList.GetRange(0, _waitList.Count);
-                    _waitList.Clear();
+                    List<OrderModel> waitList;
+                    lock (_waitList)
+                    {
+                        waitList = _waitList.GetRange(0, _waitList.Count);
+                        _waitList.Clear();
+                    }
                     _beginTime = DateTime.Now;//此处要清零etc上传订单秒表
                     //启动线程轮询上传微信支付订单
                     Thread upThread = new Thread(() =>

@@ -183,6 +183,16 @@ namespace ALROREN.Park.Charge
                 }
                 else if ("true".Equals(Config.Get("GetUnifiedReceivablesQrcodeFromOther")) && ReadDbSet.CustomerCode.ToLower() == "selrovik")
                 { 
+                    if (string.IsNullOrEmpty(order.OrderNo))
+                    {
+                        order.PayRequestSource = 1;
+                        order.AreaID = int.Parse(System.Configuration.ConfigurationManager.AppSettings["CatAreaID"].ToString());
+                        order.OrderNo = iOrderService.GetNewOrderNo();
+                        iOrderService.InsertOrder(order);
+                        CalcResult calcResult = new CalcResult();
+                        calcResult.CalcID = p.CalcId;
+                        UpdateTempChargeInfo(iOrderService, order, calcResult);
+                    }
                     GetUnifiedReceivablesQrcodeBySelrovik(order, ret);
                 }
                 else

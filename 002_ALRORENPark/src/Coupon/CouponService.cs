@@ -21,6 +21,10 @@ namespace ALROREN.Park.Coupon
         /// </summary>
         private DbContext _db;
         /// <summary>
+        /// 发行优惠券时的同步对象
+        /// </summary>
+        private static readonly object IssueLock = new object();
+        /// <summary>
         /// 获取数据库访问对象
         /// </summary>
         protected DbContext Db
@@ -198,6 +202,8 @@ namespace ALROREN.Park.Coupon
 
             #endregion
 
+            lock (IssueLock)
+            {
             #region 获取当天最大流水
 
             try
@@ -430,6 +436,7 @@ namespace ALROREN.Park.Coupon
             #endregion
 
             return couponIssueResult;
+            }
         }
 
         /// <summary>

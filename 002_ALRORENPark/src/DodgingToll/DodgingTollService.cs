@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
+using System.Globalization;
 using TordeNia.Common.Data;
 using ALROREN.Center.WSModel;
 
@@ -34,9 +35,9 @@ namespace ALROREN.Park.DodgingToll
         public List<DodgingTollModel> GetUnUploadDodgingList(DateTime inTimeStart, DateTime inTimeEnd)
         {
             // Returns unpaid (PayStatus 0) rows whose UploadStatus is 0 or null and whose
-            // InDateTime lies in the range, both ends included; the dates are formatted with the
-            // current culture's default DateTime text.
-            string strSql = string.Format("select * from Park_DodgingToll where isnull(UploadStatus,0) = 0 and InDateTime between '{0}' and '{1}' and PayStatus = 0",inTimeStart, inTimeEnd);
+            // InDateTime lies in the range, both ends included; the dates are formatted as
+            // culture-independent ISO 8601 text.
+            string strSql = string.Format(CultureInfo.InvariantCulture, "select * from Park_DodgingToll where isnull(UploadStatus,0) = 0 and InDateTime between '{0:yyyy-MM-ddTHH:mm:ss.fff}' and '{1:yyyy-MM-ddTHH:mm:ss.fff}' and PayStatus = 0",inTimeStart, inTimeEnd);
             DataTable dt = _db.QueryTable(strSql);
             List<DodgingTollModel> lsDt = new List<DodgingTollModel>();
             if (dt != null && dt.Rows.Count > 0)

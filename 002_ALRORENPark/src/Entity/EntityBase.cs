@@ -61,8 +61,8 @@ namespace ALROREN.Park.Entity
             }
             catch
             {
-                // Only decimal, ushort and short are converted; a mismatch on any other type is
-                // silently skipped.
+                // decimal, ushort and short are converted explicitly; any other type is converted
+                // to the property's type (or its underlying type when nullable).
                 if (setpropety != null)
                 {
                     if (setpropety.PropertyType == typeof(decimal))
@@ -76,6 +76,11 @@ namespace ALROREN.Park.Entity
                     else if (setpropety.PropertyType == typeof(short))
                     {
                         setpropety.SetValue(temp, Convert.ToInt16(keyvalue), null);
+                    }
+                    else
+                    {
+                        Type targetType = Nullable.GetUnderlyingType(setpropety.PropertyType) ?? setpropety.PropertyType;
+                        setpropety.SetValue(temp, Convert.ChangeType(keyvalue, targetType), null);
                     }
                 }
             }    

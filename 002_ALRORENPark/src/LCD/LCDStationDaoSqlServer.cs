@@ -123,8 +123,8 @@ namespace ALROREN.Park.LCD
             string strSql = 
                     "UPDATE Park_LcdStatusInfo SET Event=2,EventResult={0} "+
                                          "where Event = 2 and EventResult ={1} "+
-                                         "and CONVERT(varchar,OperTime,120)>='{2}';";
-            // e.g. validTime 30 at 10:00:00 sets the lower bound to 09:30:00.
+                                         "and CONVERT(varchar,OperTime,120)<'{2}';";
+            // e.g. validTime 30 at 10:00:00 sets the cutoff to 09:30:00.
             string strSql2 = string.Format(strSql, 0, 1, 
                 DateTime.Now.AddMinutes(-validTime).ToString("yyyy-MM-dd HH:mm:ss"));                         
             return Db.Excute(strSql2);

@@ -57,7 +57,7 @@ namespace ALROREN.Park.MCardCharge
 	            ,D.TariffID ChargeType
 	            ,GetDate() PayDateTime
 	            ,'{0}' PayMonth
-	            ,DATEADD(month,{0},C.ExpiryDate) CurExpiry
+	            ,DATEADD(month,{0},case when GETDATE()>C.ExpiryDate then GetDate() else C.ExpiryDate end) CurExpiry
 	            ,0 Preferential
 	            ,'{1}' Receivable
 	            ,'{1}' Paicl

@@ -49,10 +49,12 @@ namespace ALROREN.Park.MCardCharge
         /// <summary>
         /// 交费人编号全匹配查询
         /// </summary>
+        [DataMember]
         public string PayerPerNo { get; set; }
         /// <summary>
         /// 卡编码全匹配查询
         /// </summary>
+        [DataMember]
         public string CardCode { get; set; }
         /// <summary>
         /// 获取缴费排在前面的记录（在排好序之后的记录集上进行调用）

@@ -147,17 +147,16 @@ namespace ALROREN.Park.ManualOpen
 
         /// <summary>
         /// Returns openings from the last given number of seconds up to the database clock; for
-        /// example 60 selects rows whose OccurDateTime lies between one minute before the local
-        /// time and getdate().
+        /// example 60 selects rows whose OccurDateTime lies between one minute before getdate()
+        /// and getdate().
         /// </summary>
         public List<ManualOpenModel> GetManualOpenListByTimeInterval(int seconds)
         {
             var sb = new StringBuilder();
             sb.AppendFormat(GetQuerySQL(Config.LangID, 0));
-            // The start bound uses the local machine clock and its culture-dependent default
-            // string format, while the end bound uses the server clock, so both clocks and the
-            // date format affect which rows match.
-            sb.AppendFormat(" WHERE a.OccurDateTime between '{0}' and getdate()", DateTime.Now.AddSeconds(-1 * seconds).ToString());
+            // Both bounds are computed from the database server clock, so no date string is
+            // formatted on the local machine.
+            sb.AppendFormat(" WHERE a.OccurDateTime between dateadd(second, {0}, getdate()) and getdate()", -seconds);
 
             var dt = Db.QueryTable(sb.ToString());
             var list = new List<ManualOpenModel>();
@@ -177,7 +176,7 @@ namespace ALROREN.Park.ManualOpen
         /// </summary>
         public List<ManualOpenModel> GetManualOpenList(ManualOpenConditionModel condition)
         {
-            var sb = new StringBuilder(GetQuerySQL(Config.LangID, condition.TopCount.HasValue?condition.TopCount.Value:0));
+            var sb = new StringBuilder(GetQuerySQL(Config.LangID, condition != null && condition.TopCount.HasValue?condition.TopCount.Value:0));
             sb.Append(this.GetWhere(condition));
             sb.Append(" order by OccurDateTime asc ");
 

@@ -48,12 +48,13 @@ namespace ALROREN.Park.Order
 
         public void Add(OrderModel order)
         {
-            this.NoticeList.Enqueue(order);
+            lock (this.NoticeList) this.NoticeList.Enqueue(order);
         }
 
 
         //状态变量，说明Refund管理器正在运行中
         private bool _isRunning = false;
+        private volatile Thread _worker;
 
         #region Constructor
         private AutoRefundManager()
@@ -82,7 +83,7 @@ namespace ALROREN.Park.Order
                 {
                     foreach (var item in orderList)
                     {
-                        this.NoticeList.Enqueue(item);
+                        lock (this.NoticeList) this.NoticeList.Enqueue(item);
                     }
                 }
             }
@@ -92,9 +93,10 @@ namespace ALROREN.Park.Order
                 _isRunning = false;
                 return;
             }
-            // The worker runs until Stop clears _isRunning. Start can only launch a new thread
-            // after a failed load or after Stop.
+            // The worker runs until Stop clears _isRunning or it is no longer the current worker.
+            // Start can only launch a new thread after a failed load or after Stop.
             var t = new Thread(this.AutoRefund);
+            _worker = t;
             t.Start();
             Logger.GetRoot().Info("自动退款管理器已启动。");
         }
@@ -105,7 +107,7 @@ namespace ALROREN.Park.Order
 
             var currCount = 0;
 
-            while (_isRunning)
+            while (_isRunning && _worker == Thread.CurrentThread)
             {
                 if (this.NoticeList.Count == 0)
                 {
@@ -125,12 +127,13 @@ namespace ALROREN.Park.Order
                 currCount++;
                 try
                 {
-                    var order = this.NoticeList.Dequeue();
+                    OrderModel order;
+                    lock (this.NoticeList) order = this.NoticeList.Dequeue();
                     //如果没到轮询时间等一下
                     if (order.AutoRefundTime > DateTime.Now)
                     {
                         //加入队尾
-                        this.NoticeList.Enqueue(order);
+                        lock (this.NoticeList) this.NoticeList.Enqueue(order);
                         continue;
                     }
 
@@ -156,7 +159,7 @@ namespace ALROREN.Park.Order
                             // The same instance is re-queued and then changed, so the new count
                             // and due time travel with it. The wait grows linearly: with
                             // ConfigUtil.AutoRefundTime at 60, the third retry waits 180 s.
-                            this.NoticeList.Enqueue(order);
+                            lock (this.NoticeList) this.NoticeList.Enqueue(order);
                             //计算自动退款间隔
                             order.AutoRefundTimes = order.AutoRefundTimes + 1;
                             order.AutoRefundTime = DateTime.Now.AddSeconds(ConfigUtil.AutoRefundTime * order.AutoRefundTimes);
@@ -236,10 +239,11 @@ namespace ALROREN.Park.Order
             if (_manager == null)
                 return;
             Logger.GetRoot().Info("自动退款管理器正在停止中......");
+            _worker = null;
             _isRunning = false;
             // Pending orders are discarded, not saved. A later Start reloads them from
             // GetNeedAutoRefundList.
-            this.NoticeList.Clear();
+            lock (this.NoticeList) this.NoticeList.Clear();
         }
 
         public void Dispose()

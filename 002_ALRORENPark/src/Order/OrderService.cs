@@ -1063,8 +1063,8 @@ END";
         {
             return Db.Excute(string.Format(@"UPDATE Pay_Order SET EInvoiceID={1} WHERE OrderNo='{0}';
                   UPDATE Pay_OrderHistory SET EInvoiceID={1} WHERE OrderNo='{0}';
-                  UPDATE Park_InOutDataDetail SET EInvoiceID={1} WHERE BillSN='{0}';
-                  UPDATE Park_InOutDataDetail2 SET EInvoiceID={1} WHERE BillSN='{0}';
+                  UPDATE Park_InOutDataDetail SET EInvoiceID={1} WHERE OrderNo='{0}';
+                  UPDATE Park_InOutDataDetail2 SET EInvoiceID={1} WHERE OrderNo='{0}';
                   UPDATE Park_MonthlyCharge SET EInvoiceID={1} WHERE BillSN='{0}';", TSqlBuilder.GetValue4SqlServer(orderNo), einvoiceId));
         }
 

@@ -110,8 +110,8 @@ namespace ALROREN.Park.SCardCharge
                 if (rechargeResult != null && rechargeResult.Any())
                 {
                     dynamic result = rechargeResult.FirstOrDefault();
-                    ret.BeforeMoney = (decimal)(int)result.BeforeMoney;
-                    ret.AfterMoney = (decimal)(int)result.AfterMoney;
+                    ret.BeforeMoney = Convert.ToDecimal(result.BeforeMoney);
+                    ret.AfterMoney = Convert.ToDecimal(result.AfterMoney);
                 }
 
                 Db.Commit();

@@ -13,8 +13,7 @@ namespace ALROREN.Park.ShoppingBill
     {
         /// <summary>
         /// The class is [DataContract], so only members marked [DataMember] go over WCF.
-        /// ShoppingBillID through OrderNo have no attribute and arrive at their defaults (0, null,
-        /// DateTime.MinValue) on the receiving side.
+        /// Every property below, ShoppingBillID through DiscountRate, is marked and is sent.
         /// </summary>
         private Int64 _shoppingBillId;
         private string _shoppingBillNumber;
@@ -61,6 +60,7 @@ namespace ALROREN.Park.ShoppingBill
         /// <summary>
         /// 小票ID
         /// </summary>
+        [DataMember]
         public virtual Int64 ShoppingBillID
         {
             get { return _shoppingBillId; }
@@ -70,6 +70,7 @@ namespace ALROREN.Park.ShoppingBill
         /// <summary>
         /// 小票单号
         /// </summary>
+        [DataMember]
         public virtual string ShoppingBillNumber
         {
             get { return _shoppingBillNumber; }
@@ -79,6 +80,7 @@ namespace ALROREN.Park.ShoppingBill
         /// <summary>
         /// 小票时间
         /// </summary>
+        [DataMember]
         public virtual DateTime ShoppingDateTime
         {
             get { return _shoppingDateTime; }
@@ -88,6 +90,7 @@ namespace ALROREN.Park.ShoppingBill
         /// <summary>
         /// 小票金额
         /// </summary>
+        [DataMember]
         public virtual decimal ShoppingMoney
         {
             get { return _shoppingMoney; }
@@ -97,6 +100,7 @@ namespace ALROREN.Park.ShoppingBill
         /// <summary>
         /// 小票发生设备ID
         /// </summary>
+        [DataMember]
         public virtual int ShoppingDevID
         {
             get { return _shoppingDevId; }
@@ -106,6 +110,7 @@ namespace ALROREN.Park.ShoppingBill
         /// <summary>
         /// 开始使用时间
         /// </summary>
+        [DataMember]
         public virtual DateTime UseDatetime
         {
             get { return _useDateTime; }
@@ -115,6 +120,7 @@ namespace ALROREN.Park.ShoppingBill
         /// <summary>
         /// 1=车道,2=工作站
         /// </summary>
+        [DataMember]
         public virtual int SourceFlag
         {
             get { return _sourceFlag; }
@@ -124,6 +130,7 @@ namespace ALROREN.Park.ShoppingBill
         /// <summary>
         /// 计费标志
         /// </summary>
+        [DataMember]
         public virtual int CalcFlag
         {
             get { return _calcFlag; }
@@ -133,6 +140,7 @@ namespace ALROREN.Park.ShoppingBill
         /// <summary>
         /// 第三方订单号，例如：地下赊账缴费订单号,比如在线缴费订单号
         /// </summary>
+        [DataMember]
         public virtual string OrderNo
         {
             get { return _orderNo; }

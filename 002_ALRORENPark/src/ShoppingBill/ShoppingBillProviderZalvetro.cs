@@ -92,7 +92,7 @@ namespace ALROREN.Park.ShoppingBill
                     foreach (ShoppingBillModel tempShoppingBill in shoppingBills)
                     {
                         //判断是否存在已经兑换过的小票
-                        if (tempShoppingBill.BarCode == tempShoppingBill.CardID && tempShoppingBill.ShoppingMoney == shoppingBill.ShoppingMoney)
+                        if (tempShoppingBill.BarCode == shoppingBill.BarCode && tempShoppingBill.ShoppingMoney == shoppingBill.ShoppingMoney)
                         {
                             throw new Exception("小票已绑定车牌，不能重复使用");
                         }

@@ -57,7 +57,7 @@ namespace ALROREN.Park.Tariff
         /// <summary>
         /// 月租费率查询
         /// </summary>
-        [OperationContract]
+        [OperationContract(Name = "MonthTariffQueryById")]
         MonthTariffModel MonthTariffQuery(int tariffId);
         #endregion
 
@@ -90,7 +90,7 @@ namespace ALROREN.Park.Tariff
         /// <summary>
         /// 查询时租费率
         /// </summary>
-        [OperationContract]
+        [OperationContract(Name = "TemporaryTariffQueryById")]
         TemporaryTariffModel TemporaryTariffQuery(int traiffId);
 
         /// <summary>

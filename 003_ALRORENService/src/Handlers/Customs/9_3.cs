@@ -35,9 +35,19 @@ namespace ALROREN.Service.Handlers.Customs
                     Park.MCardCharge.ICharger charger = factory.CreateMCardCharger();
                     chargeResult = charger.Charge(param);
                   
-                    Park.MCardCharge.InfoResult result = new Park.MCardCharge.InfoResult();
-                    result=charger.GetCardInfo(param);
-                    resPacket.Data["expireDate"] = result.ExpiryDate.ToString("yyyy-MM-dd");
+                    try
+                    {
+                        Park.MCardCharge.InfoResult result = new Park.MCardCharge.InfoResult();
+                        result=charger.GetCardInfo(param);
+                        if (result != null && result.Success)
+                        {
+                            resPacket.Data["expireDate"] = result.ExpiryDate.ToString("yyyy-MM-dd");
+                        }
+                    }
+                    catch (Exception infoEx)
+                    {
+                        tordenia.os.Util.Logger.GetRoot().Error("查询月卡有效期时出现错误", infoEx);
+                    }
                 }
 
                 if (chargeResult == null)

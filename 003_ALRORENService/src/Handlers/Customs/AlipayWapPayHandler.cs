@@ -137,12 +137,12 @@ namespace ALROREN.Service.Handlers.Customs
             string req_id = payRequestTime.ToString("yyyyMMddHHmmss");
 
             //支付宝服务器主动通知商户网站里指定的页面http路径。
-            string notify_url1 = notifyUrl;
+            string notify_url1 = System.Security.SecurityElement.Escape(notifyUrl);
 
             //需http://格式的完整路径，不能加?id=123这类自定义参数
 
             //页面跳转同步通知页面路径
-            string call_back_url1 = callbackUrl;
+            string call_back_url1 = System.Security.SecurityElement.Escape(callbackUrl);
 
             //商户网站的wap地址，出现在支付宝支付宝内的我的账户页面，提示"上支付宝XXX页面购买"按照文案设置规则，"XXX"为获取到的请求a参数"发起支付app的app_name"的值，当发起的支付请求a参数中"发起支付app的app_name"的值为"WAP"时显示WAP首页的URL。
             string merchant_url1 = AlipayConfig.Instance().Merchant_Url;

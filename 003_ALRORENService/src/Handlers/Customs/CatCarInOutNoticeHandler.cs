@@ -138,7 +138,10 @@ namespace ALROREN.Service.Handlers.Customs
                 {
                     ret.Message = "通知车牌识别结果成功";
                     //推送进出场图片信息入队列
-                    _alratorImageQueue.Enqueue(AlratorParkInOutImage.From(carRecord, carRecordImageName));
+                    lock (_alratorImageQueue)
+                    {
+                        _alratorImageQueue.Enqueue(AlratorParkInOutImage.From(carRecord, carRecordImageName));
+                    }
                     //推送进出场图片信息
                     if (_alratorImageThread == null)
                     {
@@ -174,12 +177,19 @@ namespace ALROREN.Service.Handlers.Customs
                 try
                 {
                     //推送进出场图片信息
-                    if (_alratorImageQueue.Count == 0)
+                    AlratorParkInOutImage carRecordImage = null;
+                    lock (_alratorImageQueue)
+                    {
+                        if (_alratorImageQueue.Count > 0)
+                        {
+                            carRecordImage = _alratorImageQueue.Dequeue();
+                        }
+                    }
+                    if (carRecordImage == null)
                     {
                         Thread.Sleep(1000);
                         continue;
                     }
-                    AlratorParkInOutImage carRecordImage = _alratorImageQueue.Dequeue();
                     AlratorService ser = ObjectFactory.GetService<AlratorService>();
                     ResResult res = ser.PushParkInOutImage(appKey, carRecordImage);
                     //推送进出场图片信息失败时5秒后重试

@@ -100,11 +100,15 @@ namespace ALROREN.Service.Handlers.Customs
                             };
 
                             var _cmreQr2 = GetUrl(model2);
-                            if (_cmreQr2 != null){
+                            if (_cmreQr2 != null && _cmreQr2.data != null && !string.IsNullOrEmpty(_cmreQr2.data.url)){
                                 dynamicRes.ErrCode = 0;
                                 // The QR URL is carried in ErrMsg, matching the shape of the web
                                 // service result.
                                 dynamicRes.ErrMsg = _cmreQr2.data.url;
+                            }
+                            else
+                            {
+                                throw new Exception("动态二维码获取失败");
                             }
                         }
                         else
@@ -122,9 +126,13 @@ namespace ALROREN.Service.Handlers.Customs
                             };
 
                             var _cmreQr = GetUrl(model2);
-                            if (_cmreQr != null){
+                            if (_cmreQr != null && _cmreQr.data != null && !string.IsNullOrEmpty(_cmreQr.data.url)){
                                 dynamicRes.ErrCode = 0;
                                 dynamicRes.ErrMsg = _cmreQr.data.url;
+                            }
+                            else
+                            {
+                                throw new Exception("动态二维码获取失败");
                             }
                         }
                         else{

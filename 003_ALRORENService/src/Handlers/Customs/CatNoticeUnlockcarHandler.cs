@@ -54,6 +54,7 @@ namespace ALROREN.Service.Handlers.Customs
                     {
                         packet.Code = res.ErrCode;
                     }
+                    packet.Status = false;
                     packet.Message = res.ErrMsg;
                 }
             }

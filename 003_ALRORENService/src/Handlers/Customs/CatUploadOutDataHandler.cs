@@ -401,7 +401,10 @@ namespace ALROREN.Service.Handlers.Customs
             }
             else
             {
-                throw new Exception("源类型无效");
+                ret.Code = 521;
+                ret.Status = false;
+                ret.Message = "源类型无效";
+                return;
             }
             try
             {
@@ -617,6 +620,15 @@ namespace ALROREN.Service.Handlers.Customs
                 ret.Message = ex.Message;
             }
         }
+        private static DateTime ParseOutDate(string value)
+        {
+            DateTime d;
+            if (DateTime.TryParseExact(value, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
+            {
+                return d;
+            }
+            return DateUtil.FromLong(value);
+        }
         private static void SelrevanUploadOutData(JsonPacket req, ResJsonPacket ret)
         {
             // The configuration checks below run outside the try block. Their exceptions are not
@@ -644,7 +656,7 @@ namespace ALROREN.Service.Handlers.Customs
             //离场标志
             int isClose = 2;
             //出场时间
-            DateTime outTime = DateUtil.FromLong(req.Data["outDate"].ToString());
+            DateTime outTime = ParseOutDate(req.Data["outDate"].ToString());
             //是否为临时车(1-临时车,2-月租车),
             int tempCarFlag = 1;
             //出口名

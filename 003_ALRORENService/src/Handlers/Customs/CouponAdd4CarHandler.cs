@@ -111,6 +111,9 @@ namespace ALROREN.Service.Handlers.Customs
             {
                 try
                 {
+                    carUseCouponsNum = tollDataService.GetCarCouponsNumber(credential);
+                    if (sysCouponsNumber > 0 && carUseCouponsNum >= sysCouponsNumber)
+                        throw new Exception(string.Format("优惠券只能使用{0}张！carUseConponsNum={1}sysConponsNumber={2} ", sysCouponsNumber, carUseCouponsNum, sysCouponsNumber));
                     //增加优惠记录
                     int rst = AddCoupon(carIn, cardId, item, workStationNo, recordType, operId);
                     if (rst == 0)

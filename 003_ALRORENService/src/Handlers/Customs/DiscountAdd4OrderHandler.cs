@@ -104,7 +104,7 @@ namespace ALROREN.Service.Handlers.Customs
             //4.得到订单
             ALROREN.Center.WSModel.OrderModel order = orderService.GetOrder(orderNo);
 
-            if (order == null || order.Status == ALROREN.Center.WSModel.OrderStatus.Cancelled)
+            if (order == null || order.Status == ALROREN.Center.WSModel.OrderStatus.Cancelled || order.Status == ALROREN.Center.WSModel.OrderStatus.Overdue)
             {
                 throw new Exception("订单不存在或因超时而被取消");
             }

@@ -147,13 +147,35 @@ namespace ALROREN.Service.Handlers.Customs
                 }
                 if (string.IsNullOrEmpty(model.PlateNo))
                 {
+                    JsonPacket okRes = null;
+                    JsonPacket failRes = null;
+                    string failed = "";
                     foreach (string carNumber in model.CarNums)
                     {
                         model.PlateNo = carNumber;
-                        response = DiscountCar(carNumber, curModel);
-                        if (response.Status)
+                        JsonPacket carRes;
+                        try
+                        {
+                            carRes = DiscountCar(carNumber, curModel);
+                        }
+                        catch (CenterException ce)
+                        {
+                            carRes = new ResJsonPacket(false, ce.Code, ce.Message);
+                        }
+                        if (carRes.Status)
+                        {
+                            okRes = carRes;
                             curElcService.InsertElcChargingLog(model);
+                        }
+                        else
+                        {
+                            failRes = carRes;
+                            failed += carNumber + ":" + carRes.Message + ";";
+                        }
                     }
+                    response = okRes ?? failRes;
+                    if (okRes != null && failRes != null)
+                        response.Message = failed;
                 }
                 else
                 {

@@ -85,6 +85,7 @@ namespace ALROREN.Service.Handlers.Customs
                 if (carInfo.Cardstatus == 1) throw new Exception("月卡已停用，停用状态不能延期");
                 if (carInfo.Cardstatus == 6) throw new Exception("月卡已注销，不能延期");
                 if (carInfo.Cardstatus == 9) throw new Exception("月卡已删除，不能延期");
+                if (carInfo.Cardstatus != 3) throw new Exception("月卡状态异常，不能延期");
 
                 if (req.Data["payStandard"].ToString() == "0")
                 {

@@ -64,9 +64,14 @@ namespace ALROREN.Service.Handlers.Customs
     			}
     			else
     			{
-    				// The result of UnregisterFace is not checked; success is reported whenever
-    				// the enrollment existed and no exception was thrown.
+    				// Success is reported only when UnregisterFace returns true and no exception
+    				// was thrown.
     				bool flag = iFaceService.UnregisterFace(uuid);
+    				if (!flag)
+    				{
+    					resJsonPacket.Message = string.Format("注销人脸识别数据失败.uuid={0}.", uuid);
+    					return resJsonPacket;
+    				}
     				resJsonPacket.Status = true;
     				resJsonPacket.Code = 200;
     				resJsonPacket.Data["uuid"] = faceEnrollById.UUID;

@@ -365,7 +365,10 @@ namespace ALROREN.Service.Handlers.Customs
                 sysnUserModel.FstName = faceModel.UserName;
                 // Gender was always set during validation, so .Value cannot throw here.
                 sysnUserModel.Gender =faceModel.Gender.Value;
-                sysnUserModel.IdentityNo = faceModel.IDCard;
+                if (req.Data["idCard"] != null)
+                {
+                    sysnUserModel.IdentityNo = faceModel.IDCard;
+                }
                 sysnUserModel.IdentityType = "1";
                 sysnUserModel.IdentityTypeID = 1;
                 sysnUserModel.Mobile = faceModel.MobileNo;

@@ -80,6 +80,7 @@ namespace ALROREN.Service.Handlers.Customs
             try
             {
                 response = Center.Comm.HttpHelper.CreatePostHttpResponse(url, jsonData, 10000, "application/json", null, null, null, null);
+                if (response != null) response.Close();
                 resPacket.Code = 200;
                 resPacket.Status = true;
             }

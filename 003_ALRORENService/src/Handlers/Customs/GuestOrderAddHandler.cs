@@ -275,6 +275,7 @@ namespace ALROREN.Service.Handlers.Customs {
                 if (visitorParkCard == null) {
                     visitorParkCard = guestedParkCard;
                     visitorParkCard.CardNo = visitorCard.CardNo;
+                    guestedParkCard.CopyRightTo(visitorParkCard, startDate, expiryDate);
                     cardService.AddParkCardInfo(visitorParkCard);
                 } else {
                     guestedParkCard.CopyRightTo(visitorParkCard, startDate, expiryDate);
@@ -285,6 +286,7 @@ namespace ALROREN.Service.Handlers.Customs {
                 if (visitorAcssCard == null) {
                     visitorAcssCard = guestedAcssCard;
                     visitorAcssCard.CardNo = visitorCard.CardNo;
+                    guestedAcssCard.CopyRightTo(visitorAcssCard, startDate, expiryDate);
                     cardService.AddAcssCardInfo(visitorAcssCard);
                 } else {
                     guestedAcssCard.CopyRightTo(visitorAcssCard, startDate, expiryDate);

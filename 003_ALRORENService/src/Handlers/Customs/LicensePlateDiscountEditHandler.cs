@@ -70,15 +70,15 @@ namespace ALROREN.Service.Handlers.Customs
             }
 
             int businessId = onePlateDiscount.BusinessID;
-            // Unlike the other fields, businessId and discountId are required keys: when absent
-            // the indexer returns null and ToString throws before any response is built.
-            if (!string.IsNullOrEmpty(req.Data["businessId"].ToString()) && int.TryParse(req.Data["businessId"].ToString(), out businessId))
+            // Like the other fields, businessId and discountId are optional: when absent the
+            // stored values are kept.
+            if (req.Data["businessId"] != null && !string.IsNullOrEmpty(req.Data["businessId"].ToString()) && int.TryParse(req.Data["businessId"].ToString(), out businessId))
             {
                 onePlateDiscount.BusinessID = businessId;
             }
 
             int discountId = onePlateDiscount.DiscountID;
-            if (!string.IsNullOrEmpty(req.Data["discountId"].ToString()) && int.TryParse(req.Data["discountId"].ToString(), out discountId))
+            if (req.Data["discountId"] != null && !string.IsNullOrEmpty(req.Data["discountId"].ToString()) && int.TryParse(req.Data["discountId"].ToString(), out discountId))
             {
                 onePlateDiscount.DiscountID = discountId;
             }

@@ -42,6 +42,8 @@ namespace ALROREN.Service.Handlers.Customs
             {
                 if (LormeToReq.Data["commType"].ToString() != "3")
                 {
+                    LormeToRes.ShakeFlag = 0;
+
                     Logger.GetRoot().Error(string.Format("蓝鲸提交费用失败：commType参数值【{0}】无效", LormeToReq.Data["commType"].ToString()));
 
                     return LormeToRes;

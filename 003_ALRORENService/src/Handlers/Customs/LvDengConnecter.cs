@@ -20,6 +20,7 @@ namespace ALROREN.Service.Handlers.Customs
 
         private TcpClientUtil _tcpClientUtil;
         private Thread _reconnectThread;
+        private volatile bool _stopped;
 
         public LvDengConnecter()
         {
@@ -57,6 +58,7 @@ namespace ALROREN.Service.Handlers.Customs
         public void Start()
         {
             if (!_lvDengConfig.IsOpenGate) return;
+            _stopped = false;
             _tcpClientUtil = new TcpClientUtil(_lvDengConfig.IpAddr, _lvDengConfig.Port);
             _tcpClientUtil.OnConnectEvent += OnConnectEvent;
             _tcpClientUtil.OnDataRecievedEvent += OnDataRecievedEvent;
@@ -66,6 +68,7 @@ namespace ALROREN.Service.Handlers.Customs
 
         public void Stop()
         {
+            _stopped = true;
             if (_tcpClientUtil != null)
             {
                 _tcpClientUtil.Disconnect();
@@ -85,8 +88,6 @@ namespace ALROREN.Service.Handlers.Customs
 
             var byteLength = new byte[length];
             Array.Copy(data, 5, byteLength, 0, length);
-            if (isLittleEndian)
-                Array.Reverse(byteLength);
 
             var ipAndPort = Encoding.UTF8.GetString(byteLength);
             Logger.GetRoot().Info(string.Format("recevice data:[{0}]/[{1}]/[{2}].", data[0], length, ipAndPort));
@@ -139,7 +140,7 @@ namespace ALROREN.Service.Handlers.Customs
 
             _reconnectThread = new Thread(() =>
             {
-                while (true)
+                while (!_stopped)
                 {
                     if (_tcpClientUtil.IsConnected())
                     {
@@ -152,6 +153,7 @@ namespace ALROREN.Service.Handlers.Customs
                     }
                     Thread.Sleep(_lvDengConfig.IntervalSec * 1000);
                 }
+                _reconnectThread = null;
             });
             _reconnectThread.IsBackground = true;
             _reconnectThread.Start();

@@ -140,12 +140,14 @@ namespace ALROREN.Service.Handlers.Customs
                 {
                     if (service.ExistsDefaultCarType())
                     {
+                        factory.RollbackTransaction();
                         return new ResJsonPacket(false, 500, "默认车型系统内只允许存在一个");
                     }
                 }
                 //3、判断收费车型名称是否已经存在
                 if (service.ExistsCarType(cartypeName))
                 {
+                    factory.RollbackTransaction();
                     return new ResJsonPacket(false, 500, "该车型名称已存在");
                 }
                 CarTypeModel model = new CarTypeModel

@@ -82,6 +82,7 @@ namespace ALROREN.Service.Handlers.Customs
                 var sysInfoSetService = parkFactory.GetService<ISysInfoSetService>();
                 //ParkLocationType 切换为是按组计数时
                 string parkLocationType = sysInfoSetService.GetItemValue("PLS", "ParkLocationType");
+                bool isGroup = false;
                 //ParkLocationType=0时必须传车位标识单个车位，ParkLocationType=1时可以不传车位标识为车位组，传车位标识为单个车位
                 if(string.IsNullOrEmpty(parkLotNo) && (string.IsNullOrEmpty(parkLocationType) || parkLocationType == "0"))
                 {
@@ -100,6 +101,7 @@ namespace ALROREN.Service.Handlers.Customs
                         throw new Exception("车位分组不存在");
                     }
                     parkLotNo = parkLotGroup.GroupNo;
+                    isGroup = true;
                 }
 
                 var info = new ParkLotGroupStatusInfo()
@@ -110,8 +112,8 @@ namespace ALROREN.Service.Handlers.Customs
                     InDate = updateDate
                 };
 
-                //如果没有开启按组计数
-                if (string.IsNullOrEmpty(parkLocationType)||parkLocationType == "0")
+                //如果不是按车位分组更新
+                if (!isGroup)
                 {
                     //判断车位是否存在
                     if (!carService.ExistsParkLotInfo(parkLotNo))

@@ -138,8 +138,9 @@ namespace ALROREN.Service.Handlers.Customs
                 //判断主键是否在数据库系存在
                 if (!tariffService.IsExistsTemporaryTariff(temporaryTariff.TariffID))
                 {
-                    // This return skips the commit and rollback below, leaving the begun
-                    // transaction unresolved on this path.
+                    // This return skips the commit and rollback below, so the begun
+                    // transaction is rolled back here first.
+                    parkFactory.RollbackTransaction();
                     return new ResJsonPacket(false, 500, "该临时车收费规则编号在车场系统内不存在");
                 }
                 int result = tariffService.TemporaryTariffUpdate(temporaryTariff);
@@ -152,6 +153,7 @@ namespace ALROREN.Service.Handlers.Customs
                 else
                 {
                     ret.Status = false;
+                    parkFactory.RollbackTransaction();
                     return new ResJsonPacket(false, 500, "数据库更新临时车收费规则失败");
 
                 }

@@ -134,7 +134,7 @@ namespace ALROREN.Service.Handlers.Customs
             if (req.Data["Park"] != null && req.Data["Park"].ToString() != "")
             {
                 ParkCardModel parkCardModel = GetParkCardInfo(req.Data["Park"]);
-                if (cardService.ExistsGroupId(parkCardModel.GroupID))
+                if (parkCardModel.GroupID == 0 || cardService.ExistsGroupId(parkCardModel.GroupID))
                 {
                     model.ParkCardInfo.GroupID = parkCardModel.GroupID;
                 }

@@ -57,7 +57,6 @@ namespace ALROREN.Service.Handlers.Customs
                     throw new Exception("无效的卡类型");
                 }
             }
-            cardType = 0;
 
             ResJsonPacket packet = new ResJsonPacket();
             PubFactory pubFactory = new PubFactory();

@@ -90,7 +90,7 @@ namespace ALROREN.Service.Packages
             get { return Encoding.Default.GetString(Data, 56, remarklen).Trim(); }
             set
             {
-                SetStringAndPad(value, 56, Encoding.Default.GetBytes(value).Length);
+                SetStringAndPad(value, 56, remarklen);
             }
         }
 

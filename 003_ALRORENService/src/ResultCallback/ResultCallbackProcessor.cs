@@ -178,6 +178,7 @@ namespace ALROREN.Service.ResultCallback
                 Logger.GetRoot().Error("车场服务器无法回调人脸下发结果", ex);
                 return false;
             }
+            if (httpResponse != null) httpResponse.Close();
             return true;
         }
         #endregion

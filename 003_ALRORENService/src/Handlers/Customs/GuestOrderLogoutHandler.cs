@@ -53,11 +53,12 @@ namespace ALROREN.Service.Handlers.Customs
                 var faceService = fac.GetService<IFaceService>();
                 var guestService = fac.GetService<IGuestService>();
                 // The existence check and logout run inside the transaction. The early return
-                // below leaves it uncommitted.
+                // below rolls it back.
                 fac.BeginTransaction();
 
                 if (!guestService.ExistsOrder(orderNo))
                 {
+                    fac.RollbackTransaction();
                     return new ResJsonPacket(false, 500, string.Format("该访客订单编号（{0}）不存在", orderNo));
                 }
 

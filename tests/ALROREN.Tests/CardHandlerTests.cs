@@ -238,6 +238,7 @@ namespace ALROREN.Tests
 
             var res = Service.Post("pub/card/update", new { CredentialType = "1", Credential = "苏M00001", Mobile = "13911111111", Park = new { GroupID = "5" } });
             var noGroup = Service.Post("pub/card/update", new { CredentialType = "2", Credential = "苏M00001", Park = new { GroupID = "9" } });
+            var groupKept = Service.Post("pub/card/update", new { CredentialType = "1", Credential = "苏M00001", HomeAddr = "一号楼101", Park = new { } });
 
             Assert.True((bool)res["status"], (string)res["message"]);
             Assert.Equal("U1", (string)res["data"]["UserNo"]);
@@ -245,6 +246,9 @@ namespace ALROREN.Tests
             Assert.Equal(5, Db.Single<int>("select UserGroupID from Park_CardInfo where CardNo = 'M001'"));
             Assert.Equal(1, Db.Single<int>("select CardGroupType from Park_CardInfo where CardNo = 'M001'"));
             Assert.Equal("该组号不存在", (string)noGroup["message"]);
+            Assert.True((bool)groupKept["status"], (string)groupKept["message"]);
+            Assert.Equal("一号楼101", Db.Single<string>("select HomeAddr from Pub_HR_User where UserNo = 'U1'"));
+            Assert.Equal(5, Db.Single<int>("select UserGroupID from Park_CardInfo where CardNo = 'M001'"));
         }
 
         [Fact]

@@ -27,7 +27,7 @@ namespace ALROREN.Tests
                 "delete from Park_OtherSysDiscount", "delete from Park_TariffM", "delete from Park_ChargePeriod",
                 "delete from Park_CarType", "delete from Park_BusinessSet", "delete from Park_TollDevice", "delete from Park_YC_Discount",
                 "delete from Park_ShoppingBill", "delete from Park_ChargingLog", "delete from Park_ScoreData",
-                "delete from Sys_InfoSet where SysType = 'Parking' and ItemName in ('EnableChargingDiscount', 'ChargeingOverTime', 'DiscountType', 'ElcBusinesss')",
+                "delete from Sys_InfoSet where SysType = 'Parking' and ItemName in ('EnableChargingDiscount', 'ChargeingOverTime', 'DiscountType', 'ElcBusinesss', 'VoucherCount')",
                 "delete from Sys_InfoSet where SysType = 'System' and ItemName in ('CustomerCode', 'ParkWebService')",
                 "insert into Park_CarType(CarTypeID, CarTypeName, FreeMin) values (1, '小型车', 0)",
                 "insert into Park_TariffM(TariffID, CarType, ChargeMode, MaxCharge) values (1, 1, 2, 0)",
@@ -72,6 +72,14 @@ namespace ALROREN.Tests
 
             var notIn = Service.Post("park/coupon/add4car", new { operId = 1, credentialType = 1, credential = "粤B00000", barcode = "C001", wsNo = "WS1" });
             Assert.Equal(700, (int)notIn["code"]);
+
+            // two coupons a car: of two more in one request only the first is recorded
+            Db.Execute("insert into Sys_InfoSet(SysType, ItemName, ItemValue) values ('Parking', 'VoucherCount', '2')",
+                "insert into Coupon(CouponNumber, CouponType, BusinessID, Status, UsageCount) values ('C002', 1, 1, 0, 1), ('C003', 1, 1, 0, 1)");
+            var two = Service.Post("park/coupon/add4car", new { operId = 1, credentialType = 1, credential = Plate, barcode = "C002,C003", wsNo = "WS1" });
+            Assert.Equal(1, TollDataOf("C002"));
+            Assert.Equal(0, TollDataOf("C003"));
+            Assert.Contains("优惠券只能使用2张", (string)two["message"]);
         }
 
         [Fact]
@@ -159,6 +167,10 @@ namespace ALROREN.Tests
             var edited = Service.Post("park/licenseplatediscount/edit", new { plateDiscountId = id, licensePlate = "粤B54321", startTime = "2024-05-01 00:00:00", endTime = "2024-07-01 00:00:00", businessId = 1, discountId = 1 });
             Assert.True((bool)edited["status"], (string)edited["message"]);
             Assert.Equal("粤B54321", Db.Single<string>("select LicensePlate from Park_YC_Discount where AutoID = " + id));
+            // an edit of the end time alone keeps the merchant and the discount
+            var endOnly = Service.Post("park/licenseplatediscount/edit", new { plateDiscountId = id, endTime = "2024-08-01 00:00:00" });
+            Assert.True((bool)endOnly["status"], (string)endOnly["message"]);
+            Assert.Equal(1, Db.Single<int>("select DiscountID from Park_YC_Discount where AutoID = " + id));
 
             var deleted = Service.Post("park/licenseplatediscount/delete", new { plateDiscountId = id });
             Assert.True((bool)deleted["status"], (string)deleted["message"]);

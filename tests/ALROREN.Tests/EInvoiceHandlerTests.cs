@@ -17,7 +17,7 @@ namespace ALROREN.Tests
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Center.Reset();
-            Db.Execute("delete from Pay_Order", "delete from Pay_OrderHistory", "delete from Pay_EInvoice", "delete from Pay_EInvoiceGoods",
+            Db.Execute("delete from Pay_Order", "delete from Pay_OrderHistory", "delete from Park_InOutDataDetail", "delete from Pay_EInvoice", "delete from Pay_EInvoiceGoods",
                 "delete from Pay_RedEInvoice", "delete from Sys_InfoSet where SysType = 'Parking' and ItemName in"
                     + " ('MaxOrderQtyInEveryEInvoince', 'MaxEInvoinceOpenAmount', 'EinvoiceExpirationData', 'InvoiceOnlyForCurrentMonth')",
                 "insert into Sys_InfoSet(SysType, ItemName, ItemValue) values ('Parking', 'MaxOrderQtyInEveryEInvoince', '2')",
@@ -79,6 +79,12 @@ namespace ALROREN.Tests
 
             // Issued once only.
             AssertRefused(Open(new { orderNo = "E1", gfmc = "示例公司" }), 500, "【E1】订单状态为已开票，无法再开票");
+
+            // so is an order that has gone into the exit records
+            Db.Execute("insert into Park_InOutDataDetail(CardInOutID, OrderNo, BillSN, InDateTime, OutDateTime, ChargeDateTime, Amount, OutLicensePlate)"
+                + " values (801, 'D1', 'B801', now() - interval 1 hour, now(), now(), 4, '粤B55555')");
+            Assert.True((bool)Open(new { orderNo = "D1", gfmc = "示例公司" })["status"]);
+            AssertRefused(Open(new { orderNo = "D1", gfmc = "示例公司" }), 500, "【D1】订单状态为已开票，无法再开票");
         }
 
         [Fact]

@@ -145,6 +145,7 @@ namespace ALROREN.Tests
         {
             Clear("13800007404", "7404");
             User("7404", "人脸丙", "13800007404");
+            Db.Execute("update Pub_HR_User set IdentityNo = '110101199001017404' where UserNo = '7404'");
             Face("FE-UPD", "7404", "人脸丙", "13800007404", 1);
             var req = Person("人脸丙改", "13800007404");
             req["uuid"] = "FE-UPD";
@@ -156,6 +157,8 @@ namespace ALROREN.Tests
             Assert.Equal(200, (int)res["code"]);
             Assert.Equal("人脸丙改", Db.Single<string>("select UserName from Pub_FaceEnroll where UUID='FE-UPD'"));
             Assert.Equal("人脸丙改", Db.Single<string>("select FstName from Pub_HR_User where UserNo='7404'"));
+            // the request has no idCard: the stored one is kept
+            Assert.Equal("110101199001017404", Db.Single<string>("select IdentityNo from Pub_HR_User where UserNo='7404'"));
             Assert.Equal(20, Db.Single<int>("select GrantID from Pub_FaceGrant where UUID='FE-UPD' and ModuleType='171'"));
             Assert.Equal("177", Pushed("FE-UPD"));
         }

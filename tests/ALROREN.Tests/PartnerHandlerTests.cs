@@ -160,6 +160,8 @@ namespace ALROREN.Tests
             Db.Execute("insert into Park_InChargeTemp(CardID, CardNo, CardInID, CalcType, Aeceivable, Amount, PayType, BillSN, ChargeDateTime, CreateDateTime)"
                 + " values ('粤B10014', '粤B10014', 903, -100, 13, 13, 0, 'ALROREN903', now(), now())");
             var pay = new { commType = "3", carNo = "粤B10014", payNo = "PN1", companyNo = "1001", glideNo = "GL1", dayPayTime = "155", nightPayTime = "0", dayPaySum = "13", nightPaySum = "0" };
+            // another commType is refused
+            Assert.Equal(0, (int)Service.Post("lormeto/payfeeinfo", new { commType = "1", carNo = "粤B10014" })["shakeFlag"]);
 
             var res = Service.Post("lormeto/payfeeinfo", pay);
             Assert.Equal(1, (int)res["shakeFlag"]);
@@ -341,6 +343,16 @@ namespace ALROREN.Tests
             });
             Assert.Equal("延期失败，失败原因：月卡已停用，停用状态不能延期", (string)stopped["message"]);
             Assert.Equal(0L, Db.Single<long>("select count(*) from Park_MonthlyCharge"));
+
+            // nor is a card in any state but normal (3), which would be extended without a payment record
+            MonthCard("EM3", "粤B10013", 2);
+            var other = Service.Post("eltaro/mcard/set", new
+            {
+                carPlate = "粤B10013", payStandard = "1", payCount = "1", payTime = "2030-01-20 10:00:00", beginDate = "2030-02-01",
+                endDate = "2030-02-28", needPay = "300", actualPay = "300", billSN = "EB5", remark = ""
+            });
+            Assert.False((bool)other["status"]);
+            Assert.Equal(new DateTime(2030, 1, 31, 23, 59, 59), Db.Single<DateTime>("select ExpiryDate from Park_CardInfo where CardNo = 'EM3'"));
         }
 
         [Fact]

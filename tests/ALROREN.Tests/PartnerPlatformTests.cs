@@ -146,6 +146,12 @@ namespace ALROREN.Tests
             Assert.Equal(0, (int)res["resCode"]);
             Assert.Equal(1, (int)res["inNum"]);
             Assert.Equal(0, (int)res["outNum"]);
+
+            // a car that came in the day before and left in the period is an exit only
+            Db.Execute("insert into Park_InOutData(CardInOutID, LicensePlate, AreaID, InDateTime, LeaveDateTime) values (701, '苏A10005', 1, '2024-04-30 20:00:00', '2024-05-01 08:00:00')");
+            res = Service.Post("alvebex/traffic/get", new { startTime = "20240501000000", endTime = "20240501235959" });
+            Assert.Equal(1, (int)res["inNum"]);
+            Assert.Equal(1, (int)res["outNum"]);
         }
 
         [Fact]

@@ -61,6 +61,9 @@ namespace ALROREN.Tests
             Assert.Equal("G01", Db.Single<string>("select GroupNo from PLS_ParkLotGroupStatus where LicensePlateNo = '粤B22222'"));
             Assert.Equal(1, Db.Single<int>("select count(*) from PLS_ParkLotGroupHisStatus where LicensePlateNo = '粤B22222' and Status = 1"));
             AssertError(Service.Post("park/lotstatus/update", new { parkLotName = "A-001", status = "1", updateDate = "2024-05-01 09:00:00" }), "车位分组不存在");
+            // a space number still updates that single space
+            Assert.True((bool)Service.Post("park/lotstatus/update", new { parkLotNo = "L001", status = "0", updateDate = "2024-05-01 09:30:00" })["status"]);
+            Assert.Equal(0, Db.Single<int>("select Status from PLS_ParkLotStatus where ParkLotNo = 'L001'"));
         }
 
         [Fact]

@@ -61,8 +61,7 @@ namespace ALROREN.Service.Handlers.Customs
                     body1 = Convert.ToBase64String(crypto.TransformFinalBlock(buffer, 0, buffer.Length));
 
                     var retData = httpcomm.Send(body1, 4000);
-                    JObject post = new JObject();
-                    post = JObject.Parse(retData.ToString());
+                    JObject post = JObject.Parse(retData.ToString());
                     reData.Data = post;
                     reData.Code = 200;
                     reData.Status = true;
@@ -81,8 +80,7 @@ namespace ALROREN.Service.Handlers.Customs
                     body1 = Convert.ToBase64String(crypto.TransformFinalBlock(buffer, 0, buffer.Length));
 
                     var retData = httpcomm.Send(body1, 3000);
-                    JObject post = new JObject();
-                    post = JObject.Parse(retData.ToString());
+                    JObject post = JObject.Parse(retData.ToString());
                     reData.Data = post;
                     reData.Code = 200;
                     reData.Status = true;

@@ -45,8 +45,7 @@ namespace ALROREN.Service.Handlers.Customs
                     byte[] bytesData = Encoding.UTF8.GetBytes(json);
                     json = System.Convert.ToBase64String(encryptor.TransformFinalBlock(bytesData, 0, bytesData.Length));
                     JObject send = http.Send(json, 4000);
-                    JObject send2 = new JObject();
-                    send2 = JObject.Parse(send.ToString());
+                    JObject send2 = JObject.Parse(send.ToString());
                     ret.Data = send2;
                     ret.Code = 200;
                     ret.Status = true;
@@ -62,8 +61,7 @@ namespace ALROREN.Service.Handlers.Customs
                     byte[] bytesData = Encoding.UTF8.GetBytes(json);
                     json = System.Convert.ToBase64String(encryptor.TransformFinalBlock(bytesData, 0, bytesData.Length));
                     JObject send = http.Send(json, 3000);
-                    JObject send2 = new JObject();
-                    send2 = JObject.Parse(send.ToString());
+                    JObject send2 = JObject.Parse(send.ToString());
                     ret.Data = send2;
                     ret.Code = 200;
                     ret.Status = true;

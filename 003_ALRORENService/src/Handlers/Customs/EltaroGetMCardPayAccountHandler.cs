@@ -51,8 +51,7 @@ namespace ALROREN.Service.Handlers.Customs
                 
                 string sql = string.Format(SQL_TEMPLATE_QUERY, req.Data["beginDate"].ToString().Replace("'", "''"), req.Data["endDate"].ToString().Replace("'", "''"));
 
-                DataTable dt = new DataTable();
-                dt = context.QueryTable(sql);
+                DataTable dt = context.QueryTable(sql);
 
                 if (dt.Rows.Count % 20 == 0)
                 {

@@ -37,8 +37,7 @@ namespace ALROREN.Service.Handlers.Customs
                   
                     try
                     {
-                        Park.MCardCharge.InfoResult result = new Park.MCardCharge.InfoResult();
-                        result=charger.GetCardInfo(param);
+                        Park.MCardCharge.InfoResult result = charger.GetCardInfo(param);
                         if (result != null && result.Success)
                         {
                             resPacket.Data["expireDate"] = result.ExpiryDate.ToString("yyyy-MM-dd");

@@ -1,4 +1,4 @@
--- Tables read or written by the parking program (002_ALRORENPark, 003_ALRORENService), in the
+-- Tables read or written by the parking program (ALROREN.Park, ALROREN.Service), in the
 -- types SQL Server would have, for MariaDB 10.11 (lower_case_table_names=1, utf8mb4).
 -- Types follow how the C# converts each column: INT/BIGINT/SMALLINT as the code reads them,
 -- DECIMAL(18,2) for money, TINYINT(1) for bit flags (reaches C# as bool), DATETIME(3) for

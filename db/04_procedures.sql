@@ -1,6 +1,6 @@
--- Stored procedures called by the parking program (002 Charge/ and Car/ DAOs, 003's LormeTo
+-- Stored procedures called by the parking program (ALROREN.Park's Charge/ and Car/ DAOs, ALROREN.Service's LormeTo
 -- handler), written for MariaDB from what their callers pass and read. Procedures named only by
--- 002's BLL/ are not here: BLL/ is not in the build.
+-- ALROREN.Park's BLL/ are not here: BLL/ is not in the build.
 --
 -- Parameter names are the C# SqlParameter names without '@' (the SQL Server stand-in passes an
 -- RPC's parameters to CALL by name, in the declared order; a parameter the caller does not send

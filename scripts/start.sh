@@ -18,6 +18,6 @@ for f in db/start/*.sql; do
         --default-character-set=utf8mb4 alroren <"$f"
 done
 
-dotnet build 003_ALRORENService/ALROREN.Service.csproj -c Debug -nologo -v q
-cd 003_ALRORENService/bin/Debug/net10.0
+dotnet build ALROREN.Service/ALROREN.Service.csproj -c Debug -nologo -v q
+cd ALROREN.Service/bin/Debug/net10.0
 dotnet ALROREN.Service.dll

@@ -4,7 +4,7 @@
  * on the System/AppPort port. It answers each with the response packet of the same command and
  * serial number, execute status 0 (X5003: 1, paid), and the response fields the service's X5xxxResPackage classes
  * read; it logs what it was asked to do. Payload layouts are those of
- * 003_ALRORENService/src/Packages/X5xxx*.cs.
+ * ALROREN.Service/src/Packages/X5xxx*.cs.
  * What it answers can be changed through the control channel (ControlChannel.cs): "silent"
  * (no answer at all), "busy" (X5002 execute status 1), the CalcId for an exit scan, the X5015
  * status bytes.

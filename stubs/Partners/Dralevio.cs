@@ -1,4 +1,4 @@
-// Stand-in for the Dralevio booking system's reserved-car entry notice (003 Handlers/Customs/Dralevio, settings
+// Stand-in for the Dralevio booking system's reserved-car entry notice (ALROREN.Service Handlers/Customs/Dralevio, settings
 // dralevio.ip / .username / .password / .methodname): the handler calls https://{dralevio.ip}/BM/{method}, so this file
 // also serves HTTPS on 127.0.0.1 (port TlsPort of appsettings.json or PARTNERS_TLS_PORT; certificate and key from the
 // PEM files PARTNERS_TLS_CERT / PARTNERS_TLS_KEY that scripts/stubs.sh makes) and hands each request on to the

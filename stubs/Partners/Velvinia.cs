@@ -1,4 +1,4 @@
-// Stand-in for the Velvinia canteen payment platform (003 Handlers/Customs/Velvinia, settings velvinia.*.url):
+// Stand-in for the Velvinia canteen payment platform (ALROREN.Service Handlers/Customs/Velvinia, settings velvinia.*.url):
 // access token, and deductions from a diner's balance by amount (card/face) or by the diner's QR code.
 using System;
 using System.Collections.Concurrent;

@@ -187,11 +187,7 @@ namespace ALROREN.Park.Charge
                     {
                         order.PayRequestSource = 1;
                         order.AreaID = int.Parse(System.Configuration.ConfigurationManager.AppSettings["CatAreaID"].ToString());
-                        order.OrderNo = iOrderService.GetNewOrderNo();
-                        iOrderService.InsertOrder(order);
-                        CalcResult calcResult = new CalcResult();
-                        calcResult.CalcID = p.CalcId;
-                        UpdateTempChargeInfo(iOrderService, order, calcResult);
+                        InsertNewOrder(iOrderService, order, p.CalcId);
                     }
                     GetUnifiedReceivablesQrcodeBySelrovik(order, ret);
                 }
@@ -268,11 +264,7 @@ namespace ALROREN.Park.Charge
                 ResetAmount(order);
                 if (string.IsNullOrEmpty(order.OrderNo))
                 {
-                    order.OrderNo = iOrderService.GetNewOrderNo();
-                    iOrderService.InsertOrder(order);
-                    CalcResult calcResult = new CalcResult();
-                    calcResult.CalcID = p.CalcId;
-                    UpdateTempChargeInfo(iOrderService, order, calcResult);
+                    InsertNewOrder(iOrderService, order, p.CalcId);
                 }
 
                 CAToneParkWebService catPark = WSProxyFactory.GetCAToneParkWebService();
@@ -418,11 +410,7 @@ namespace ALROREN.Park.Charge
                 ResetAmount(order);
                 if (string.IsNullOrEmpty(order.OrderNo))
                 {
-                    order.OrderNo = iOrderService.GetNewOrderNo();
-                    iOrderService.InsertOrder(order);
-                    CalcResult calcResult = new CalcResult();
-                    calcResult.CalcID = p.CalcId;
-                    UpdateTempChargeInfo(iOrderService, order, calcResult);
+                    InsertNewOrder(iOrderService, order, p.CalcId);
                 }
 
                 CAToneParkWebService catPark = ALROREN.Center.WSProxy.WSProxyFactory.GetCAToneParkWebService();
@@ -1971,6 +1959,18 @@ namespace ALROREN.Park.Charge
             }
         }
 
+        /// <summary>
+        /// 为尚无订单号的计费生成新订单，并把计费记录关联到该订单
+        /// </summary>
+        private void InsertNewOrder(IOrderService iOrderService, OrderModel order, long calcId)
+        {
+            order.OrderNo = iOrderService.GetNewOrderNo();
+            iOrderService.InsertOrder(order);
+            CalcResult calcResult = new CalcResult();
+            calcResult.CalcID = calcId;
+            UpdateTempChargeInfo(iOrderService, order, calcResult);
+        }
+
         private void GetUnifiedReceivablesQrcodeFromCat(GetUnifiedReceivablesQrcodeParameter p,
             IOrderService iOrderService, OrderModel order, GetUnifiedReceivablesQrcodeResult ret)
         {
@@ -1982,11 +1982,7 @@ namespace ALROREN.Park.Charge
             ResetAmount(order);
             if (string.IsNullOrEmpty(order.OrderNo))
             {
-                order.OrderNo = iOrderService.GetNewOrderNo();
-                iOrderService.InsertOrder(order);
-                CalcResult calcResult = new CalcResult();
-                calcResult.CalcID = p.CalcId;
-                UpdateTempChargeInfo(iOrderService, order, calcResult);
+                InsertNewOrder(iOrderService, order, p.CalcId);
             }
 
             Logger.GetRoot().Info("正在从云平台获取统一收款码: " + order.OrderNo);

@@ -79,7 +79,8 @@ namespace ALROREN.Client.Setup.Config.ViewModels
 
         /// <summary>
         /// Toggles the TCP server protocol. Turning it on also disables the heartbeat job, so the
-        /// old heartbeat route and the TCP protocol are never both on.
+        /// old heartbeat route and the TCP protocol are never both on; turning it off enables the
+        /// job only while reporting (CatEnabled) is on.
         /// </summary>
         public bool CatTcpServiceEnabled
         {
@@ -98,8 +99,8 @@ namespace ALROREN.Client.Setup.Config.ViewModels
                 // First throws if no job with this name exists, or if any jobs/add element lacks a
                 // name attribute.
                 var arr = _doc.Descendants("jobs").Descendants("add").ToList().First(i => i.Attribute("name").Value == "上报停车场心跳到车安通");
-                // The job's enable flag is always the inverse of the protocol flag.
-                arr.Attribute("enable").Value = value ? "false" : "true";
+                // The same rule as the CatEnabled setter: on only with reporting on and the protocol off.
+                arr.Attribute("enable").Value = !value && CatEnabled ? "true" : "false";
 
                 OnPropertyChanged("CatTcpServiceEnabled");
             }

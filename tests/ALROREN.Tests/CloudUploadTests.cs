@@ -103,6 +103,13 @@ namespace ALROREN.Tests
             AssertError(Service.Post("cat/upload/indata", new { areaId = 1, cardInId = 9102, licensePlate = "粤B31002", inDate = "2024-05-01 08:00:00" }), 521, "入场记录不存在");
             Center.Received("UploadInData4");
             Assert.Empty(Received("/aibee/park/inout"));
+
+            // bjgdt's push needs the sourceType; without it the cloud's answer is kept and the push fails
+            CarIn(9103, "粤B31003");
+            Codes("bjgdt", null);
+            var noSource = Service.Post("cat/upload/indata", new { areaId = 1, cardInId = 9103, licensePlate = "粤B31003", inDate = "2024-05-01 08:00:00" });
+            AssertError(noSource, 521, "源类型无效");
+            Assert.Equal("0", (string)noSource["data"]["payNoPsw"]);
         }
 
         [Fact]

@@ -48,7 +48,7 @@ namespace ALROREN.Tests
         }
 
         [Fact]
-        public void TariffServiceStoresATemporaryTariffWithItsPeriods()
+        public void TariffServiceStoresATemporaryTariffWithItsPeriodsAndAMonthTariff()
         {
             Db.Execute("delete from Park_TariffM", "delete from Park_ChargePeriod");
             var tariffs = _factory.GetService<ITariffService>();
@@ -58,13 +58,22 @@ namespace ALROREN.Tests
                 AreaNo = "A1", CarType = 1, ChargeMode = 2, MaxCharge = 20, Midnight = DateTime.Today,
                 ChargePeriod = new List<ParkChargePeriod>
                 {
-                    new ParkChargePeriod { PeriodName = "全天", StTime = DateTime.Today, EndTime = DateTime.Today, FreeMinutes = 15, FstSectTime = 60, FstSectCharge = 5, SectTime = 30, SectCharge = 2 }
+                    new ParkChargePeriod { PeriodName = "全天", StTime = DateTime.Today, EndTime = DateTime.Today, FreeMinutes = 15, FstSectTime = 60, FstSectCharge = 5, SectTime = 30, SectCharge = 2, MaxCharge = 10, Remark = "白天" }
                 }
             });
 
             var tariff = tariffs.TemporaryTariffQuery(id);
             Assert.Equal(20, tariff.MaxCharge);
-            Assert.Equal(60, Assert.Single(tariff.ChargePeriod).FstSectTime);
+            var period = Assert.Single(tariff.ChargePeriod);
+            Assert.Equal(60, period.FstSectTime);
+            // the period's own cap and remark, not the tariff's
+            Assert.Equal(10, period.MaxCharge);
+            Assert.Equal("白天", period.Remark);
+
+            // a month tariff may be added without a charge
+            Db.Execute("delete from Park_MonthTariff");
+            int monthId = tariffs.AddMonthTariff(new MonthTariffModel { TariffName = "月租", CarTypeID = 1 });
+            Assert.Null(Db.Single<int?>("select Charge from Park_MonthTariff where TariffID = " + monthId));
         }
 
         [Fact]

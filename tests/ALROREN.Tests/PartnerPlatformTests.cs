@@ -178,6 +178,18 @@ namespace ALROREN.Tests
 
             // the order cannot be paid twice; a car not in the park has no fee; plate or barcode is required
             Assert.Equal("订单已支付", (string)Service.Post("alvebex/parkingfee/pay", new { feeId, plateNo = "苏A10005", amount = 700 })["resMsg"]);
+
+            // a ticket card is queried and paid by its barcode, the card's NumNo
+            Db.Execute("delete from Pub_CardInfo where CardNo = 'T0006'", "insert into Pub_CardInfo(CardNo, CardID, NumNo) values ('T0006', 'T0006', 'N0006')",
+                "insert into Park_InData(CardID, CardNo, LicensePlate, CardMaterial, CarType, AreaID, InDateTime) values ('T0006', 'T0006', '', 1, 1, 1, '"
+                    + DateTime.Now.AddMinutes(-85).ToString("yyyy-MM-dd HH:mm:ss") + "')",
+                "insert into Park_InDataDetail(CardInID, InControllerNo, InDateTime) select CardInID, 'C01', InDateTime from Park_InData where CardNo = 'T0006'");
+            var ticket = Service.Post("alvebex/parkingpaymentinfo/get", new { barcode = "N0006" });
+            Assert.Equal(700, (int)ticket["unPayAmount"]);
+            string ticketFeeId = (string)ticket["feeId"];
+            Assert.Equal(0, (int)Service.Post("alvebex/parkingfee/pay", new { feeId = ticketFeeId, barcode = "N0006", unPayAmount = 700, amount = 700, payType = 1,
+                payTime = DateTime.Now.ToString("yyyyMMddHHmmss") })["resCode"]);
+            Assert.Equal(1, Db.Single<int>("select Status from Pay_Order where OrderNo = '" + ticketFeeId + "'"));
             Assert.Equal(1, (int)Service.Post("alvebex/parkingpaymentinfo/get", new { plateNo = "苏A19998" })["resCode"]);
             AssertError(Service.Post("alvebex/parkingpaymentinfo/get", new { parkId = "1001" }), "车牌号或条形码必须输入一个");
         }

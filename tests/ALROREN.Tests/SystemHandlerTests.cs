@@ -69,6 +69,7 @@ namespace ALROREN.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "alroren-logs-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            Db.Execute("delete from Park_WorkStation", "insert into Park_WorkStation(WorkStationNo, MappedDirectory) values ('WS1', '" + dir + "')");
             try
             {
                 File.WriteAllText(Path.Combine(dir, "today.log"), "今天的日志");
@@ -108,6 +109,9 @@ namespace ALROREN.Tests
                 Assert.Equal("请求的日志不存在", (string)noLogs["message"]);
                 var noDir = Service.Post("pub/systemlog/get", new { LogType = "P", LogDirectory = dir + "-x", LogDate = today }, new { rowindex = 0, pagesize = 64 });
                 Assert.Equal("1", (string)noDir["data"]["FileExists"]);
+                // a folder that no workstation lists is not read
+                var unlisted = Service.Post("pub/systemlog/get", new { LogType = "P", LogDirectory = Path.GetDirectoryName(dir), LogDate = today }, new { rowindex = 0, pagesize = 64 });
+                Assert.Equal("1", (string)unlisted["data"]["FileExists"]);
             }
             finally
             {

@@ -361,6 +361,7 @@ namespace ALROREN.Park.BLL
                 throw new Exception("取消失败,未找到计费记录");
             }
             IDataReader dr = TordeNia.CardSystem.Function.DbHelperMSSQL.RunProcedure("Post_ParkingCharge", p);
+            dr.Close();
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Data;
+using System.Data.SqlClient;
 using ALROREN.Center.Comm.Data;
 using TordeNia.Common.Data;
 
@@ -368,7 +369,7 @@ namespace ALROREN.Park.Tariff
         public int AddMonthTariff(MonthTariffModel monthTariffModel)
         {
             if (Db.Excute(string.Format("INSERT INTO Park_MonthTariff(TariffName,CarTypeID,Charge,Remark,CDateTime) values('{0}',{1},{2},'{3}','{4}')",
-                TSqlBuilder.GetValue4SqlServer(monthTariffModel.TariffName), monthTariffModel.CarTypeID, monthTariffModel.Charge, TSqlBuilder.GetValue4SqlServer(monthTariffModel.Remark), DateTime.Now)) > 0)
+                TSqlBuilder.GetValue4SqlServer(monthTariffModel.TariffName), monthTariffModel.CarTypeID, monthTariffModel.Charge.HasValue ? monthTariffModel.Charge.ToString() : "null", TSqlBuilder.GetValue4SqlServer(monthTariffModel.Remark), DateTime.Now)) > 0)
             {
                 //返回主键
                 return Db.GetSingle<short>(string.Format("SELECT TariffID FROM Park_MonthTariff WHERE TariffName = '{0}' and CarTypeID = {1} ", TSqlBuilder.GetValue4SqlServer(monthTariffModel.TariffName), monthTariffModel.CarTypeID));
@@ -476,11 +477,12 @@ namespace ALROREN.Park.Tariff
         /// <returns>临时收费方案列表</returns>
         public TemporaryTariffModel TemporaryTariffQuery(int traiffId)
         {
-            string sql = string.Format(@"select * from Park_TariffM a
-                                        left join Park_ChargePeriod b on a.tariffid = b.TariffID
-                                        where a.tariffid = {0}", traiffId);
+            // The tariff and its periods come as two result sets, as both tables have MaxCharge and Remark.
+            string sql = @"select * from Park_TariffM where tariffid = @tariffId
+                                        select * from Park_ChargePeriod where TariffID = @tariffId";
 
-            DataTable dt = Db.QueryTable(sql);
+            DataSet ds = Db.QueryDataSet(sql, new SqlParameter("@tariffId", traiffId));
+            DataTable dt = ds.Tables[0];
 
             TemporaryTariffModel model = null;
 
@@ -492,7 +494,7 @@ namespace ALROREN.Park.Tariff
             if (dt != null && dt.Rows.Count > 0)
             {
                 model.ChargePeriod = new List<ParkChargePeriod>();
-                foreach (DataRow row in dt.Rows)
+                foreach (DataRow row in ds.Tables[1].Rows)
                 {
                     ParkChargePeriod parkChargePeriod = ConvertToParkChargePeriodModel(row);
                     model.ChargePeriod.Add(parkChargePeriod);

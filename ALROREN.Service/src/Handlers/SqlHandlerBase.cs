@@ -5,6 +5,7 @@ using ALROREN.Center.Comm.Packets;
 using Newtonsoft.Json.Linq;
 using ALROREN.Service.Configurations;
 using TordeNia.Common.Data;
+using System.Data.SqlClient;
 
 namespace ALROREN.Service.Handlers
 {
@@ -49,6 +50,7 @@ namespace ALROREN.Service.Handlers
             string[] arr = Config.Args.Select(i => i.Name).ToArray();
 
             object[] argValues = new object[arr.Length];
+            SqlParameter[] parameters = new SqlParameter[arr.Length];
 
             for (int i = 0; i < argValues.Length; i++)
             {
@@ -64,8 +66,9 @@ namespace ALROREN.Service.Handlers
                     val = Config.Args.First(arg => arg.Name == arr[i]).Value;
                 }
 
-                // 防注入
-                argValues[i] = string.IsNullOrWhiteSpace(val) ? string.Empty : val.Replace("'", "''");
+                // 防注入: the value goes in as the parameter @pN, written where the sql has {N}
+                argValues[i] = "@p" + i;
+                parameters[i] = new SqlParameter("@p" + i, string.IsNullOrWhiteSpace(val) ? string.Empty : val);
             }
 
             string sql = string.Format(Config.Sql.Value, argValues);
@@ -74,7 +77,7 @@ namespace ALROREN.Service.Handlers
 
             using (DbContext dbc = new DbContext(Conn))
             {
-                list = dbc.Query(sql);
+                list = dbc.Query(sql, parameters);
             }
 
             return HandleCore(list, reqBase.QueryFormat);

@@ -95,8 +95,9 @@ namespace ALROREN.Service.Handlers.Customs
                 ALROREN.Park.ParkFactory feeFactory = new ALROREN.Park.ParkFactory();
                 ALROREN.Park.Charge.CalcBase cac = feeFactory.CreateCalculator();
 
-                calcParameter.Credential = licence;
-                calcParameter.CredentialType = 1;//1-车牌0-计费卡
+                // the plate, or else the barcode, which is the card's NumNo
+                calcParameter.Credential = string.IsNullOrEmpty(licence) ? barcode : licence;
+                calcParameter.CredentialType = string.IsNullOrEmpty(licence) ? 2 : 1;//1-车牌2-卡面号
 
                 //直接支付
                 calcParameter.PayType = Center.WSModel.PayType.MiniProgram;

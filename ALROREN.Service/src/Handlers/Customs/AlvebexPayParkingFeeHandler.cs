@@ -144,8 +144,9 @@ namespace ALROREN.Service.Handlers.Customs
                     commitPar.SourceFlag = orderModel.SourceFlag;
                     commitPar.WSNo = orderModel.WorkStationNo;
                 }
-                commitPar.Credential = plateNo;
-                commitPar.CredentialType = 1;
+                // the plate, or else the barcode, which is the card's NumNo (1-车牌 2-卡面号)
+                commitPar.Credential = string.IsNullOrEmpty(plateNo) ? barcode : plateNo;
+                commitPar.CredentialType = string.IsNullOrEmpty(plateNo) ? 2 : 1;
                 commitPar.Aeceivable = (decimal)(unPayAmount / 100);
                 commitPar.PayAmount = (decimal)(paymentAmount / 100);
                 commitPar.PayDateTime = payTime;

@@ -440,19 +440,18 @@ namespace ALROREN.Service.Handlers.Customs
 
         private static void BjgdtUploadInData(JsonPacket req, ResJsonPacket ret)
         {
-            // A missing sourceType throws before the try block, so this exception leaves the
-            // method instead of being turned into a 521.
+            // A missing sourceType ends in 521, as the other failures of this push do.
             int sourceType = -1;
-            if (req.Data["sourceType"] != null)
-            {
-                int.TryParse(req.Data["sourceType"].ToString(), out sourceType);
-            }
-            else
-            {
-                throw new Exception("源类型无效");
-            }
             try
             {
+                if (req.Data["sourceType"] != null)
+                {
+                    int.TryParse(req.Data["sourceType"].ToString(), out sourceType);
+                }
+                else
+                {
+                    throw new Exception("源类型无效");
+                }
                 JObject record = new JObject();
                 ResResult res = new ResResult();
                 if (0 == sourceType)

@@ -47,6 +47,8 @@ namespace ALROREN.Service.Handlers.Customs {
                 proxy.ToBlack(uuId);// 调用ws的同步方法
 
             } catch (Exception e) {
+                res.Code = (int)System.Net.HttpStatusCode.InternalServerError;
+                res.Status = false;
                 res.Message = e.Message;
                 ALROREN.Center.Comm.Logger.GetRoot().Error("添加人脸黑名单时出现错误：", e);
             }

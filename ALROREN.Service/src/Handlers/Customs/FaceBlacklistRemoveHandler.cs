@@ -67,8 +67,7 @@ namespace ALROREN.Service.Handlers.Customs
                     return new ResJsonPacket(false, 500, "该黑名单已解除");
                 }
 
-                // Success is set before the remote call, so if ToWhile throws the catch keeps code
-                // 200 and status true and only sets the message.
+                // Success is set before the remote call; if ToWhile throws, the catch sets the failure.
                 resJsonPacket.Code = 200;
                 resJsonPacket.Status = true;
                 ALROREN.Center.WSProxy.ShakeWebService.ShakeSoapClient shakeWebService = WSProxyFactory.GetShakeWebService();
@@ -78,6 +77,8 @@ namespace ALROREN.Service.Handlers.Customs
             }
             catch (Exception ex)
             {
+                resJsonPacket.Code = 500;
+                resJsonPacket.Status = false;
                 resJsonPacket.Message = ex.Message;
                 Logger.GetRoot().Error("解除人脸黑名单时出现错误：", ex);
             }

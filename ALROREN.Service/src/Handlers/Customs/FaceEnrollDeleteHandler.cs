@@ -87,9 +87,9 @@ namespace ALROREN.Service.Handlers.Customs
     		}
     		catch (Exception ex)
     		{
-    			// Status remains false from the defaults; the exception itself is not passed to
-    			// the logger, only the uuid.
+    			// The exception itself is not passed to the logger, only the uuid.
     			resJsonPacket.Code = 500;
+    			resJsonPacket.Status = false;
     			resJsonPacket.Message = ex.Message;
     			Logger.GetRoot().Error(string.Format("注销人脸识别数据(uuid={0})时出现错误：", uuid));
     		}

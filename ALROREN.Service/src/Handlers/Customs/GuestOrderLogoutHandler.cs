@@ -45,11 +45,11 @@ namespace ALROREN.Service.Handlers.Customs
             var res = new ResJsonPacket();
             res.Code = 500;
             res.Status = false;
+            var fac = new PubFactory();
 
             try
             {
                 orderNo = req.Data["orderNo"].ToString();
-                var fac = new PubFactory();
                 var faceService = fac.GetService<IFaceService>();
                 var guestService = fac.GetService<IGuestService>();
                 // The existence check and logout run inside the transaction. The early return
@@ -81,6 +81,11 @@ namespace ALROREN.Service.Handlers.Customs
             }
             catch (Exception ex)
             {
+                // A logout that failed before the commit is rolled back.
+                if (!res.Status)
+                {
+                    fac.RollbackTransaction();
+                }
                 res.Code = 500;
                 res.Message = ex.Message;
                 // Only the orderNo is logged, and the exception detail goes into the reply

@@ -6,6 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Data.SqlClient;
+using TordeNia.Common.Data;
 
 namespace ALROREN.Service.Handlers.Customs
 {
@@ -130,7 +132,14 @@ namespace ALROREN.Service.Handlers.Customs
                 else
                 {
                     //搜索日志文件并压缩为zip文件
-                    if (!Directory.Exists(logDirectory))
+                    // Only a folder that pub/workstation/get lists is read: the service's own log folder or a
+                    // workstation's mapped directory.
+                    bool listed = logDirectory == Path.Combine(Directory.GetCurrentDirectory(), "log");
+                    using (DbContext db = new DbContext(Conn))
+                    {
+                        listed = listed || db.GetSingle<int>("select count(*) from Park_WorkStation where MappedDirectory = @dir", new SqlParameter("@dir", logDirectory)) > 0;
+                    }
+                    if (!listed || !Directory.Exists(logDirectory))
                     {
                         res.Data["FileExists"] = "1";
                         throw new Exception("无法在基础数据服务中找到目录");

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TordeNia.Common.Data;
+using System.Data.SqlClient;
 namespace ALROREN.Service.Handlers.Customs.Welvavel
 {
     /// <summary>
@@ -87,6 +88,7 @@ namespace ALROREN.Service.Handlers.Customs.Welvavel
             // 设定参数名称数组
             var arr = this.Config.Args.Select(i => i.Name).ToArray();
             var prams = new object[arr.Length];
+            var parameters = new SqlParameter[arr.Length];
             for (var i = 0; i < prams.Length; i++)
             {
                 string arg = null;
@@ -96,7 +98,9 @@ namespace ALROREN.Service.Handlers.Customs.Welvavel
                 else
                     arg = this.Config.Args.First(i2 => i2.Name == arr[i]).Value;
 
-                prams[i] = string.IsNullOrWhiteSpace(arg) ? string.Empty : arg.Replace("'", "''");
+                // the value goes in as the parameter @pN, written where the sql has {N}
+                prams[i] = "@p" + i;
+                parameters[i] = new SqlParameter("@p" + i, string.IsNullOrWhiteSpace(arg) ? string.Empty : arg);
             }
 
             //1、按照"Config.SQL.Value"组装SQL语句
@@ -106,7 +110,7 @@ namespace ALROREN.Service.Handlers.Customs.Welvavel
             IEnumerable<object> res = null;
             using (var db = new DbContext(Conn))
             {
-                res = db.Query(sql);
+                res = db.Query(sql, parameters);
             }
             var packet2 = this.HandleCore(res, packet.QueryFormat);
 

@@ -178,6 +178,8 @@ namespace ALROREN.Tests
 
             // the order cannot be paid twice; a car not in the park has no fee; plate or barcode is required
             Assert.Equal("订单已支付", (string)Service.Post("alvebex/parkingfee/pay", new { feeId, plateNo = "苏A10005", amount = 700 })["resMsg"]);
+            Assert.Equal(1, (int)Service.Post("alvebex/parkingpaymentinfo/get", new { plateNo = "苏A19998" })["resCode"]);
+            AssertError(Service.Post("alvebex/parkingpaymentinfo/get", new { parkId = "1001" }), "车牌号或条形码必须输入一个");
 
             // a ticket card is queried and paid by its barcode, the card's NumNo
             Db.Execute("delete from Pub_CardInfo where CardNo = 'T0006'", "insert into Pub_CardInfo(CardNo, CardID, NumNo) values ('T0006', 'T0006', 'N0006')",
@@ -190,8 +192,6 @@ namespace ALROREN.Tests
             Assert.Equal(0, (int)Service.Post("alvebex/parkingfee/pay", new { feeId = ticketFeeId, barcode = "N0006", unPayAmount = 700, amount = 700, payType = 1,
                 payTime = DateTime.Now.ToString("yyyyMMddHHmmss") })["resCode"]);
             Assert.Equal(1, Db.Single<int>("select Status from Pay_Order where OrderNo = '" + ticketFeeId + "'"));
-            Assert.Equal(1, (int)Service.Post("alvebex/parkingpaymentinfo/get", new { plateNo = "苏A19998" })["resCode"]);
-            AssertError(Service.Post("alvebex/parkingpaymentinfo/get", new { parkId = "1001" }), "车牌号或条形码必须输入一个");
         }
 
         // ---------- Norretec: monthly-card payment by plate ----------

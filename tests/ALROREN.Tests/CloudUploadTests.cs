@@ -87,6 +87,12 @@ namespace ALROREN.Tests
             var pushed = LastSent("/aibee/park/inout");
             Assert.Equal(0, (int)pushed["inOut"]);
             Assert.Contains("in%2F9101.jpg", (string)pushed["imgUrl"]);
+
+            // a booked car's entry goes to jjrr's platform
+            Codes("jjrr", null);
+            res = Service.Post("cat/upload/indata", new { areaId = 1, cardInId = 9101, licensePlate = "粤B31001", inDate = "2024-05-01 08:00:00", sourceType = 2, videoCtrlNo = "V1", username = "张三", idCard = "110101199001011234" });
+            Assert.Equal("推送入场记录成功", (string)res["message"]);
+            Assert.Equal("2024-05-01 08:00:00", (string)LastSent("/jjrr/records")["time"]);
         }
 
         [Fact]
@@ -128,6 +134,12 @@ namespace ALROREN.Tests
             Assert.Contains("9111", sent.ToString());
             Assert.Equal(0L, Db.Single<long>("select count(*) from Park_NopswPayCar where PlateNo = '粤B31011'"));
             Assert.Equal(1, (int)LastSent("/aibee/park/inout")["inOut"]);
+
+            // a booked car's exit goes to norvolia's platform
+            Codes("norvolia", null);
+            res = Service.Post("cat/upload/outdata", new { areaId = 1, cardInId = 9111, outDate = "2024-05-01 10:00:00", sourceType = 2, videoCtrlNo = "V1", username = "张三", idCard = "110101199001011234" });
+            Assert.Equal("推送出场记录成功", (string)res["message"]);
+            Assert.Equal("2024-05-01 10:00:00", (string)LastSent("/norvolia/records")["time"]);
 
             AssertError(Service.Post("cat/upload/outdata", new { areaId = 1, cardInId = 9111, outDate = "2024/05/01 10:00" }), 500,
                 "String '2024/05/01 10:00' was not recognized as a valid DateTime.");

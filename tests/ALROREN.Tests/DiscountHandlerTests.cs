@@ -224,6 +224,12 @@ namespace ALROREN.Tests
             var deleted = Service.Post("park/shoppingbill/delete4order", new { orderNo = calc.OrderNo, barcode = "B100", counter = "01" });
             Assert.True((bool)deleted["status"], (string)deleted["message"]);
             Assert.Equal(0, Db.Single<int>("select count(*) from Park_ShoppingBill"));
+
+            // once the car has left, the order is not recalculated and the bill is not kept
+            Center.AddBill("01", "B101", "3", "1");
+            Db.Execute("delete from Park_InData");
+            Assert.Equal("未找到入场记录", Message("park/shoppingbill/add4order", new { orderNo = calc.OrderNo, barcode = "B101", counter = "01", money = "3" }));
+            Assert.Equal(0, Db.Single<int>("select count(*) from Park_ShoppingBill"));
         }
 
         [Fact]

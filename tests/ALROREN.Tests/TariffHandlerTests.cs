@@ -60,6 +60,11 @@ namespace ALROREN.Tests
             Assert.Equal(45, Db.Single<int>("select FreeMin from Park_CarType where CarTypeID = 2 and Description = '货车'"));
             Assert.Equal("该车型名称不存在", (string)Service.Post("park/cartype/update", new { carTypeName = "无此车型", carTypeId = "2" })["message"]);
 
+            // the default type is edited with its flag kept; another type may not take the flag
+            Assert.True((bool)Service.Post("park/cartype/update", new { carTypeName = "小型车", carTypeId = "1", defaultCharge = "true", freeMin = "10" })["status"]);
+            Assert.Equal(10, Db.Single<int>("select FreeMin from Park_CarType where CarTypeID = 1 and DefaultCharge = 1"));
+            Assert.Equal("默认车型系统内只允许存在一个", (string)Service.Post("park/cartype/update", new { carTypeName = "大型车", carTypeId = "2", defaultCharge = "true" })["message"]);
+
             Db.Execute("insert into Park_MonthTariff(TariffID, TariffName, CarTypeID, Charge) values (1, '月租', 2, 300)");
             Assert.Equal("该收费车型已被绑定，不允许修改！", (string)Service.Post("park/cartype/update", new { carTypeName = "大型车", carTypeId = "2", freeMin = "5" })["message"]);
             Assert.Equal("该收费车型已被绑定，不允许修改！", (string)Service.Post("park/cartype/delete", new { carTypeId = "2" })["message"]);
@@ -75,6 +80,9 @@ namespace ALROREN.Tests
             var res = Service.Post("park/monthtariff/add", new { tariffName = "月租A", carTypeId = "2", charge = "300", remark = "大车" });
             Assert.True((bool)res["status"]);
             Assert.Equal(300, Db.Single<int>("select Charge from Park_MonthTariff where CarTypeID = 2 and TariffID = " + (int)res["data"]["tariffId"]));
+            // a second tariff of the same name answers its own id
+            var again = Service.Post("park/monthtariff/add", new { tariffName = "月租A", carTypeId = "2", charge = "200" });
+            Assert.Equal(200, Db.Single<int>("select Charge from Park_MonthTariff where TariffID = " + (int)again["data"]["tariffId"]));
 
             Assert.Equal("对应收费车型编号不存在", (string)Service.Post("park/monthtariff/add", new { tariffName = "月租B", carTypeId = "9" })["message"]);
         }
@@ -132,6 +140,11 @@ namespace ALROREN.Tests
 
             Assert.Equal("时段数与时段详情必须对应", (string)Service.Post("park/temptariff/add", new { areaNo = "A", carTypeId = "1", chargeMode = "2", midnight = "2024-01-01", timeNumber = "1", chargePeriod = Periods })["message"]);
             Assert.Equal("临时车收费规则为空", (string)Service.Post("park/temptariff/query", new { tariffId = id + 1 })["message"]);
+
+            // the same tariff once more gets its own id, and its periods go to that id
+            int again = (int)Service.Post("park/temptariff/add", new { areaNo = "A", carTypeId = "1", chargeMode = "2", midnight = "2024-01-01 00:00:00", timeNumber = "2", maxCharge = "50", chargePeriod = Periods })["data"]["tariffId"];
+            Assert.NotEqual(id, again);
+            Assert.Equal("2|2", Db.Single<int>("select count(*) from Park_ChargePeriod where TariffID = " + id) + "|" + Db.Single<int>("select count(*) from Park_ChargePeriod where TariffID = " + again));
         }
 
         [Fact]

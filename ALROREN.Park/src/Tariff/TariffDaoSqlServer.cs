@@ -372,7 +372,7 @@ namespace ALROREN.Park.Tariff
                 TSqlBuilder.GetValue4SqlServer(monthTariffModel.TariffName), monthTariffModel.CarTypeID, monthTariffModel.Charge.HasValue ? monthTariffModel.Charge.ToString() : "null", TSqlBuilder.GetValue4SqlServer(monthTariffModel.Remark), DateTime.Now)) > 0)
             {
                 //返回主键
-                return Db.GetSingle<short>(string.Format("SELECT TariffID FROM Park_MonthTariff WHERE TariffName = '{0}' and CarTypeID = {1} ", TSqlBuilder.GetValue4SqlServer(monthTariffModel.TariffName), monthTariffModel.CarTypeID));
+                return Db.GetSingle<short>(string.Format("SELECT MAX(TariffID) FROM Park_MonthTariff WHERE TariffName = '{0}' and CarTypeID = {1} ", TSqlBuilder.GetValue4SqlServer(monthTariffModel.TariffName), monthTariffModel.CarTypeID));
             }
             return -1;
         }
@@ -392,7 +392,7 @@ namespace ALROREN.Park.Tariff
                 TSqlBuilder.GetValue4SqlServer(temporaryTariff.AreaNo), temporaryTariff.CarType, temporaryTariff.ChargeMode, temporaryTariff.Midnight, 
                 temporaryTariff.StayOver, temporaryTariff.MaxCharge, TSqlBuilder.GetValue4SqlServer(temporaryTariff.Remark), Convert.ToInt32(temporaryTariff.Generated), DateTime.Now));
 
-            int tariffId = Db.GetSingle<short>(string.Format(@"select TariffID from Park_TariffM where AreaNo = '{0}' and CarType = {1} and ChargeMode = {2} and StayOver = {3} and MaxCharge = {4} and Generated = {5} ",
+            int tariffId = Db.GetSingle<short>(string.Format(@"select MAX(TariffID) from Park_TariffM where AreaNo = '{0}' and CarType = {1} and ChargeMode = {2} and StayOver = {3} and MaxCharge = {4} and Generated = {5} ",
                 TSqlBuilder.GetValue4SqlServer(temporaryTariff.AreaNo), temporaryTariff.CarType, temporaryTariff.ChargeMode, temporaryTariff.StayOver, temporaryTariff.MaxCharge, Convert.ToInt32(temporaryTariff.Generated))); 
             if (tariffId < 0)
             {

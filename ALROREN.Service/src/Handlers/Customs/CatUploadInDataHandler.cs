@@ -688,7 +688,7 @@ namespace ALROREN.Service.Handlers.Customs
                 ResResult res = new ResResult();
                 string username = null;
                 string idNumber = null;
-                DateTime inDate = DateUtil.FromLong(req.Data["inDate"].ToString());
+                DateTime inDate = DateTime.ParseExact(req.Data["inDate"].ToString(), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 string videoCtrlNo = req.Data["videoCtrlNo"].ToString();
                 // Missing channel, name or id-card values end the upload quietly and leave ret
                 // unchanged. videoCtrlNo must be present in the request, because ToString on a
@@ -764,7 +764,7 @@ namespace ALROREN.Service.Handlers.Customs
             string carID = req.Data["licensePlate"].ToString();
             int carType = 1;//1常规车辆卡，2临时车辆或未知
             int cardType = 1;//1常规车辆卡，2临时车辆或未知
-            DateTime inDate = ALROREN.Center.Comm.DateUtil.FromLong(req.Data["inDate"].ToString());
+            DateTime inDate = DateTime.ParseExact(req.Data["inDate"].ToString(), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             int interiorCarType = 1;//系统结算记录类型（1临时卡记录2包期卡记录称重记录）
             string lanewayNo = "";
 

@@ -569,9 +569,9 @@ namespace ALROREN.Service.Handlers.Customs
                 tordenia.os.Util.ResResult ret0 = new tordenia.os.Util.ResResult();
                 string username = null;
                 string idCard = null;
-                // The outDate value is passed to DateUtil.FromLong here, while Handle parses the
-                // same field as a formatted string. Both readings of the field are kept.
-                DateTime inDate = DateUtil.FromLong(req.Data["outDate"].ToString());
+                // outDate is read in either form that ParseOutDate accepts, as Handle's formatted
+                // string or as yyyyMMddHHmmss.
+                DateTime inDate = ParseOutDate(req.Data["outDate"].ToString());
                 // The videoCtrlNo key is read without a null check, so a missing key throws and
                 // becomes a 521. An empty value, an empty username or an empty idCard each end the
                 // method quietly with the result unchanged.

@@ -118,10 +118,10 @@ namespace ALROREN.Service.Handlers.Customs
                 ICarService carService = pf.GetService<ICarService>();
 
                 // Only one default charge type may exist. This is checked only when the request
-                // sets defaultCharge to true.
+                // sets defaultCharge to true, and the type that is already the default may keep it.
                 if (carType.DefaultCharge.HasValue && carType.DefaultCharge.Value)
                 {
-                    if (carService.ExistsDefaultCarType())
+                    if (carService.ExistsDefaultCarType() && !carService.GetCartype().Exists(c => c.CarTypeName == carType.CarTypeName && c.DefaultCharge == true))
                     {
                         return new ResJsonPacket(false, 500, "默认车型系统内只允许存在一个");
                     }

@@ -106,6 +106,8 @@ namespace ALROREN.Service.Handlers.Customs
             }
             catch (Exception ex)
             {
+                //撤销本次添加的购物小票
+                shoppingbillSvc.DeleteShoppingBillByBarCode(barcode);
                 resp.Code = 500;
                 resp.Message = ex.Message;
 
